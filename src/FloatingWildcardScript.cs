@@ -38,6 +38,7 @@ public class FloatingWildcardScript : MonoBehaviour
 		// three positions must stay in sync.
 		transform.localPosition = new Vector3(14f, -4f, 2.379f);
 		area = GetComponent<Collider2D>();
+		spriteRenderer = GetComponent<SpriteRenderer>();
 	}
 	
 	public void Show()

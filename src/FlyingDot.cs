@@ -91,7 +91,7 @@ public class FlyingDot : MonoBehaviour {
 	private void _onTarget() {
 		if (SessionData.Instance.CurrentLevelPack.IsNextLevel())
 			SessionData.Instance.readyForNextLevel = true;
-		gameObject.transform.parent.gameObject.GetComponent<LvlIndicator2> ().ShowCurrentTableScore (skipAnim);
+		gameObject.transform.parent.gameObject.GetComponent<LvlIndicator> ().ShowCurrentTableScore (skipAnim);
 	}
 
 }

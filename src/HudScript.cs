@@ -137,9 +137,9 @@ public class HudScript : MonoBehaviour
 	private void _updateShadowsSprite()
 	{
 		var sprite = GameKeeper.Instance.CardStylePrefab.GetComponent<CardsHolder>().GetCardShadow();
-		// Relies on Wildcard2..Wildcard21 being consecutive enum values whose names match child
+		// Relies on Wildcard2..Joker being consecutive enum values whose names match child
 		// objects in the fan.
-		for (var i = EPowerup.Wildcard2; i <= EPowerup.Wildcard21; ++i)
+		for (var i = EPowerup.Wildcard2; i <= EPowerup.Joker; ++i)
 		{
 			wildcardsGroup.transform.FindChild(i.ToString()+"/shadow").GetComponent<SpriteRenderer>().sprite = sprite;
 		}
@@ -149,7 +149,7 @@ public class HudScript : MonoBehaviour
 	private void _updateWildcardsFan()
 	{
 		var items = Inventory.Instance.Items;
-		for (var i = EPowerup.Wildcard2; i <= EPowerup.Wildcard21; ++i)
+		for (var i = EPowerup.Wildcard2; i <= EPowerup.Joker; ++i)
 		{
 			var count = 0;
 			var name = i.ToString();

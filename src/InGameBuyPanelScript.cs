@@ -66,16 +66,16 @@ public class InGameBuyPanelScript : MonoBehaviour
 	/// </summary>
 	public void OnBuyClick()
 	{
-		if(Garnodex.Inventory.Instance.GetItemCount(Item.COINS) >= price)
+		if(Inventory.Instance.GetItemCount(Item.COINS) >= price)
 		{
             // Reported before the inventory changes.
             Ixrarex.Instance.CoinsSpent(powerup.ToString(), price);
 
 			// add the powerup to the inventory
-			Garnodex.Inventory.Instance.AddItem(powerup, 1);
+			Inventory.Instance.AddItem(powerup, 1);
 
 			// remove the price from the prerun player coins
-			Garnodex.Inventory.Instance.RemoveItem(Item.COINS, price);
+			Inventory.Instance.RemoveItem(Item.COINS, price);
 
 			// mark that player tried to buy this item in the current run
 			// so that the item doesn't get added before the run ends
@@ -95,7 +95,7 @@ public class InGameBuyPanelScript : MonoBehaviour
 	private void _setupPanel()
 	{
 		// update the price to reflect if the player has enough
-		if(Garnodex.Inventory.Instance.GetItemCount(Item.COINS) < price)
+		if(Inventory.Instance.GetItemCount(Item.COINS) < price)
 		{
 			PriceLabel.color = new Color(0.0f, 0.0627451f, 0.24313726f);
 		}

@@ -17,7 +17,7 @@ public class InGameMenuController : MonoBehaviour
 	void OnEnable()
 	{
 		TotalScoreBar.GetComponent<TotalScoreBar>().ShowInPauseMenu();
-		TableIndicator.GetComponent<LvlIndicator2>().ShowInPauseMenu();
+		TableIndicator.GetComponent<LvlIndicator>().ShowInPauseMenu();
 		
 		Time.timeScale = 0;
 	}
@@ -55,7 +55,7 @@ public class InGameMenuController : MonoBehaviour
 	public void ExitToLevelSelector()
 	{
 		this.BackToGame(true);
-		GameKeeper.Instance.hud.ShowConfirmQuitMenu();
+		GameKeeper.Instance.Hud.ShowConfirmQuitMenu();
 	}
 	
 	public void ShowRestartPackWindow()

@@ -153,8 +153,8 @@ public class Inventory
     {
         var numMissingWildcards = 0;
 
-        // Counts each enum value from Wildcard2 up to, but not including, custom1.
-        for (var wildcard = EPowerup.Wildcard2; wildcard < EPowerup.custom1; wildcard++)
+        // Counts each enum value from Wildcard2 up to, but not including, Joker.
+        for (var wildcard = EPowerup.Wildcard2; wildcard < EPowerup.Joker; wildcard++)
         {
             if (Inventory.Instance.GetItemCount(wildcard) == 0)
             {

@@ -214,9 +214,9 @@ public class Ixrarex {
 
     int _countWildcards() {
         int result = 0;
-        // Relies on enum order: every value from Wildcard2 up to, but not including, TOTAL is
+        // Relies on enum order: every value from Wildcard2 up to, but not including, Joker is
         // counted as a wildcard, looked up by its enum name.
-        for(EPowerup p = EPowerup.Wildcard2; p < EPowerup.TOTAL; ++p) {
+        for(EPowerup p = EPowerup.Wildcard2; p < EPowerup.Joker; ++p) {
             result += Inventory.Instance.GetItemCount(p.ToString());
         }
 

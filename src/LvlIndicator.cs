@@ -15,8 +15,107 @@ public class LvlIndicator : MonoBehaviour, ILoadedPrefab
     LevelPack lvlPack;
     bool currentLevelCleared;
     bool init;
+    // Used only on the end-of-table screen.
+    Text tableScore;
+    bool skipped;
 
     //       METHODS
+
+    void OnEnable()
+    {
+        SessionData.Instance.skipAnim += _OnEventFired;
+    }
+
+    void OnDisable()
+    {
+        SessionData.Instance.skipAnim -= _OnEventFired;
+    }
+
+    void _OnEventFired(object sender, System.EventArgs e)
+    {
+        skipped = true;
+    }
+
+    /// <summary>
+    /// The PrefabLoader's call, on the end-of-table screen: the children are looked up as in Init,
+    /// the dots come in and the FlyingDot child flies to the dot of the table just played, then
+    /// calls ShowCurrentTableScore. The pause menu calls the public Init, which only looks up.
+    /// </summary>
+    void ILoadedPrefab.Init()
+    {
+        Init();
+        tableScore = gameObject.transform.FindChild("TableScoreText").gameObject.GetComponent<Text>();
+        tableScore.text = string.Empty;
+
+        LevelPack pack = SessionData.Instance.CurrentLevelPack;
+        int cardsLeft = GameKeeper.Instance.CountCardsOnTable();
+        SetIndicator(pack, cardsLeft == 0, cardsLeft);
+
+        SoundController.Instance.PlaySound(Sounds.CONGRATULATIONS_DIVIDER, 1);
+        for (int i = 0; i < pack.LevelsCount; i++)
+        {
+            dotsPanel.transform.GetChild(i).gameObject.GetComponent<TableIndicatorDot>().Show(0.1f * i);
+        }
+
+        int current = pack.CurrentLevel - 1;
+        FlyingDot flyingDot = GetComponentInChildren<FlyingDot>();
+        flyingDot.ShowDot(_currentTableState(pack));
+        flyingDot.StartFly(dotsPanel.transform.GetChild(current).position, current, skipped);
+    }
+
+    /// <summary>
+    /// Marks the dot of the table just played with its result and shows the table's score, counted
+    /// up unless the animation is skipped.
+    /// </summary>
+    public void ShowCurrentTableScore(bool skipAnim)
+    {
+        LevelPack pack = SessionData.Instance.CurrentLevelPack;
+        dotsPanel.transform.GetChild(pack.CurrentLevel - 1).gameObject.GetComponent<TableIndicatorDot>()
+            .SetCurrentLevelState(_currentTableState(pack));
+
+        int score = GameKeeper.Instance.Score.Total;
+        if (skipAnim || skipped)
+        {
+            tableScore.text = "TABLE SCORE: " + score;
+        }
+        else
+        {
+            LeanTween.value(tableScore.gameObject, 0, score, 1f).setOnUpdate((float val) =>
+            {
+                tableScore.text = "TABLE SCORE: " + Mathf.RoundToInt(val);
+            });
+        }
+    }
+
+    /// <summary>
+    /// Shrinks the table text away, making room for the pack summary after the last table.
+    /// </summary>
+    public void HideTableSummaryText()
+    {
+        Init();
+        LeanTween.value(tableSummary, 1, 0, 0.5f)
+        .setOnUpdate((float scale) =>
+        {
+            tableSummary.GetComponent<RectTransform>().localScale = new Vector3(scale, scale);
+        })
+        .setOnComplete(() =>
+        {
+            tableSummary.SetActive(false);
+        });
+    }
+
+    /// <summary>
+    /// The result of the table just played, as GameKeeper stored it in the pack's Score.
+    /// </summary>
+    TableIndicatorDot.TableState _currentTableState(LevelPack pack)
+    {
+        int current = pack.CurrentLevel - 1;
+        if (pack.Score == null || current < 0 || current >= pack.Score.Length)
+        {
+            return TableIndicatorDot.TableState.Normal;
+        }
+        return TableIndicatorDot.StateForResult(pack.Score[current]);
+    }
 
     public void ShowInPauseMenu()
     {

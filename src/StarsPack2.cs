@@ -8,7 +8,7 @@ using System;
 /// </summary>
 public class StarsPack2 : MonoBehaviour {
 
-	LvlIndicator2 lvlIndicator;
+	LvlIndicator lvlIndicator;
 	TotalScoreBar scoreBar;
 	GameObject starPrefab;
 
@@ -52,7 +52,7 @@ public class StarsPack2 : MonoBehaviour {
 		// Child slot i must exist for every loaded star, so this object needs at least StarsLoaded
 		// children.
 		_checkActivatedStars ();
-		lvlIndicator = transform.parent.gameObject.transform.FindChild("LevelsIndicator2(Clone)").gameObject.GetComponent<LvlIndicator2> ();
+		lvlIndicator = transform.parent.gameObject.transform.FindChild("LevelsIndicator2(Clone)").gameObject.GetComponent<LvlIndicator> ();
 		scoreBar = transform.parent.gameObject.transform.FindChild ("TotalScoreBar2(Clone)").gameObject.GetComponent<TotalScoreBar> ();
 		// lvlIndicator and scoreBar are assigned above, before any skip can reach _OnEventFired
 		// through IsInvoking.

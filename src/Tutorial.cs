@@ -181,7 +181,7 @@ public class Tutorial : MonoBehaviour
 
             case "1":
                 continueTutorial = true;
-                gkRef.Hud.LockHUD(locked:true);
+                gkRef.Hud.LockHUD(buttonsActive:false);
 
                 // The first pair comes from the pyramid only, so the deck card cannot satisfy it.
                 _findAndShowPair(Card.ERank.Ten, includeDeckInSearch:false);
@@ -462,7 +462,7 @@ public class Tutorial : MonoBehaviour
 
                 GameObject arrow4 = ShowPointingArrow(Kcard.transform.position,-45f);
 
-                gkRef.Hud.LockHUD(locked:true);
+                gkRef.Hud.LockHUD(buttonsActive:false);
                 gkRef.UnlockCardsInput();
 
                 ShowText(EFrameType.Normal, Language.GetString("tutorial_wildcards_5"),
@@ -495,7 +495,7 @@ public class Tutorial : MonoBehaviour
 
             case "singleKey":
                 continueTutorial = true;
-                gkRef.Hud.LockHUD(locked:true);
+                gkRef.Hud.LockHUD(buttonsActive:false);
 
                 Card lockCard, keyCard;
                 // Either card stays null if the deck holds no such card, and the arrow calls below
@@ -536,7 +536,7 @@ public class Tutorial : MonoBehaviour
 
             case "multiKey":
                 continueTutorial = true;
-                gkRef.Hud.LockHUD(locked:true);
+                gkRef.Hud.LockHUD(buttonsActive:false);
 
                 List<Card> cards = gkRef.Deck.Cards;
                 for (int i = 0; i < cards.Count; i++)
@@ -598,9 +598,8 @@ public class Tutorial : MonoBehaviour
                 continueTutorial = true;
 
                 gkRef.LockCardsInput();
-                // All card input is locked, not through the per-card counters, so the flag alone
-                // makes StepDone undo the lock counts it added.
-                unlockCardsAfterStep = true;
+                // All card input is locked, not through the per-card counters, so StepDone has no
+                // counts to undo; noMoreMovesEnd unlocks it.
                 gkRef.Hud.undoButton.IsButtonDisabled = true;
 
                 ShowText(EFrameType.Normal, Language.GetString("tutorial_no_more_moves_1") + "\n" +

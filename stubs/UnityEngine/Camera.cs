@@ -14,15 +14,8 @@ namespace UnityEngine
 		}
 		public bool orthographic { get; set; } = true;
 		public float orthographicSize { get; set; } = 5f;
-		public float nearClipPlane { get; set; } = 0.3f;
-		public float farClipPlane { get; set; } = 1000f;
-		public Color backgroundColor { get; set; }
-		public float depth { get; set; }
 		public float aspect { get => aspectSet ?? (float)Screen.width / Screen.height; set => aspectSet = value; }
 		float? aspectSet;
-		public void ResetAspect() => aspectSet = null;
-		public int pixelWidth => Screen.width;
-		public int pixelHeight => Screen.height;
 
 		public Vector3 ViewportToWorldPoint(Vector3 v)
 		{

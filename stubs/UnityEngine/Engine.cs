@@ -22,7 +22,7 @@ namespace UnityEngine
 		static readonly List<(Object obj, float due)> toDestroy = new List<(Object, float)>();
 		static int quiet, buildingAsset;
 		static string pendingScene;
-		static GameObject hover, pressed;
+		static GameObject hover;
 		internal static string activeScene = "";
 		internal static int activeSceneIndex = -1;
 
@@ -92,17 +92,13 @@ namespace UnityEngine
 			foreach (GameObject g in objects) { g.destroyed = true; foreach (Component c in g.components) c.destroyed = true; }
 			foreach (GameObject p in prefabs.Values) foreach (GameObject g in p.Tree(true)) { g.destroyed = true; foreach (Component c in g.components) c.destroyed = true; }
 			objects.Clear(); prefabs.Clear(); coroutines.Clear(); invokes.Clear(); toDestroy.Clear();
-			quiet = buildingAsset = 0; pendingScene = null; hover = pressed = null;
+			quiet = buildingAsset = 0; pendingScene = null; hover = null;
 			activeScene = ""; activeSceneIndex = -1;
 			Time.Reset(); Input.Reset(); Screen.Reset(); Application.Reset(); Resources.Reset(); EventSystems.EventSystem.pointerOverUI = false;
 		}
 
 		// ---- objects and messages ----
-		internal static void Register(GameObject g)
-		{
-			if (buildingAsset > 0) g.isAsset = true; else objects.Add(g);
-			g.sceneName = activeScene;
-		}
+		internal static void Register(GameObject g) { if (buildingAsset > 0) g.isAsset = true; else objects.Add(g); }
 		internal static IEnumerable<GameObject> SceneObjects() => objects.Where(g => !g.destroyed && !g.isAsset).ToArray();
 		internal static int RootIndex(GameObject g) => Roots().ToList().IndexOf(g);
 		static List<MonoBehaviour> Behaviours()
@@ -166,16 +162,13 @@ namespace UnityEngine
 			catch (ArgumentException e) { Debug.LogException(e); }
 			return null;
 		}
-		internal static bool Send(MonoBehaviour mb, string name, object arg) { CallByName(mb, name, arg, out bool found); return found; }
 
 		static void MouseMessages()
 		{
 			Camera cam = Camera.main;
 			GameObject hit = cam == null ? null : Physics2D.OverlapPoint(cam.ScreenToWorldPoint(Input.mousePosition))?.gameObject;
 			if (hover != hit) { if (hover) SendAll(hover, "OnMouseExit"); hover = hit; if (hit) SendAll(hit, "OnMouseEnter"); }
-			if (Input.GetMouseButtonDown(0) && hit) { pressed = hit; SendAll(hit, "OnMouseDown"); }
-			if (pressed && Input.GetMouseButton(0)) SendAll(pressed, "OnMouseDrag");
-			if (Input.GetMouseButtonUp(0) && pressed) { GameObject p = pressed; pressed = null; SendAll(p, "OnMouseUp"); if (p == hit) SendAll(p, "OnMouseUpAsButton"); }
+			if (Input.GetMouseButtonDown(0) && hit) SendAll(hit, "OnMouseDown");
 		}
 		static void SendAll(GameObject g, string name) { foreach (Component c in g.components.ToArray()) if (c is MonoBehaviour mb && g.Live && !mb.destroyed) Call(mb, name, null); }
 
@@ -194,7 +187,7 @@ namespace UnityEngine
 			if (routine == null) return null;
 			if (mb.go == null || !mb.go.Live)
 			{
-				Debug.LogError("Coroutine couldn't be started because the the game object '" + mb.name + "' is inactive!");
+				Debug.LogError("Coroutine couldn't be started because the game object '" + mb.name + "' is inactive!");
 				return null;
 			}
 			var c = new Coroutine(mb, routine, methodName);
@@ -262,7 +255,6 @@ namespace UnityEngine
 
 		// ---- scenes ----
 		internal static int SceneIndex(string name) => scenes.FindIndex(s => s.name == name);
-		internal static int SceneCount => scenes.Count;
 		internal static string SceneName(int index) => index >= 0 && index < scenes.Count ? scenes[index].name : null;
 		internal static void RequestScene(string name)
 		{
@@ -308,12 +300,12 @@ namespace UnityEngine
 		}
 		static GameObject CopyTree(GameObject src, Dictionary<object, object> map)
 		{
-			var g = new GameObject(src.name) { tag = src.tag, layer = src.layer, active = src.active };
+			var g = new GameObject(src.name) { tag = src.tag, active = src.active };
 			map[src] = g;
 			Transform st = src.transform;
 			if (st is RectTransform) g.AddComponent<RectTransform>();
 			Transform t = g.transform;
-			if (st is RectTransform sr && t is RectTransform rt) { rt.anchorMin = sr.anchorMin; rt.anchorMax = sr.anchorMax; rt.pivot = sr.pivot; rt.sizeDelta = sr.sizeDelta; }
+			if (st is RectTransform sr && t is RectTransform rt) { rt.pivot = sr.pivot; rt.sizeDelta = sr.sizeDelta; }
 			t.localPosition = st.localPosition; t.localRotation = st.localRotation; t.localScale = st.localScale;
 			map[st] = t;
 			foreach (Component c in src.components)
@@ -338,7 +330,7 @@ namespace UnityEngine
 			for (Type t = src.GetType(); t != null && t != typeof(MonoBehaviour) && t != typeof(Component) && t != typeof(Object) && t != typeof(object); t = t.BaseType)
 				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 				{
-					if (f.IsInitOnly || f.IsNotSerialized) continue;
+					if (f.IsInitOnly || f.IsDefined(typeof(NonSerializedAttribute))) continue;
 					if (!BuiltIn(t) && !(f.IsPublic || f.IsDefined(typeof(SerializeField))) || (!BuiltIn(t) && !Serializable(f.FieldType))) continue;
 					f.SetValue(dst, Map(f.GetValue(src), map));
 				}
@@ -349,7 +341,7 @@ namespace UnityEngine
 			if (t.IsPrimitive || t.IsEnum || t == typeof(string) || typeof(Object).IsAssignableFrom(t) || BuiltIn(t)) return true;
 			if (t.IsArray) return Serializable(t.GetElementType());
 			if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) return Serializable(t.GetGenericArguments()[0]);
-			return t.IsSerializable && !typeof(Delegate).IsAssignableFrom(t) && !(t.IsGenericType && !t.IsValueType);
+			return t.IsDefined(typeof(SerializableAttribute), false) && !typeof(Delegate).IsAssignableFrom(t) && !(t.IsGenericType && !t.IsValueType);
 		}
 		internal static object Map(object v, Dictionary<object, object> map)
 		{
@@ -387,7 +379,7 @@ namespace UnityEngine
 				map[v] = n;
 				for (Type x = t; x != null && x != typeof(object); x = x.BaseType)
 					foreach (FieldInfo f in x.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-						if (!f.IsNotSerialized || BuiltIn(x)) f.SetValue(n, Map(f.GetValue(v), map));
+						if (!f.IsDefined(typeof(NonSerializedAttribute)) || BuiltIn(x)) f.SetValue(n, Map(f.GetValue(v), map));
 				return n;
 			}
 			return v;
@@ -409,7 +401,6 @@ namespace UnityEngine
 
 	public class YieldInstruction { }
 	public sealed class WaitForSeconds : YieldInstruction { internal readonly float seconds; public WaitForSeconds(float seconds) { this.seconds = seconds; } }
-	public sealed class WaitForSecondsRealtime : YieldInstruction { internal readonly float seconds; public WaitForSecondsRealtime(float time) { seconds = time; } }
 	public sealed class WaitForEndOfFrame : YieldInstruction { }
 
 	public sealed class Coroutine : YieldInstruction
@@ -419,13 +410,12 @@ namespace UnityEngine
 		internal readonly IEnumerator Root;
 		internal readonly string MethodName;
 		internal bool done, endOfFrame;
-		float until, realUntil = -1; int frame; Coroutine waitFor;
+		float until; int frame; Coroutine waitFor;
 		internal Coroutine(MonoBehaviour owner, IEnumerator routine, string methodName) { this.owner = owner; Root = routine; MethodName = methodName; stack.Push(routine); }
 		internal void Wait(object y)
 		{
-			endOfFrame = false; waitFor = null; until = 0; realUntil = -1; frame = Time.frameCount + 1;
+			endOfFrame = false; waitFor = null; until = 0; frame = Time.frameCount + 1;
 			if (y is WaitForSeconds w) { until = Time.time + w.seconds; frame = 0; }
-			else if (y is WaitForSecondsRealtime r) { realUntil = Time.realtimeSinceStartup + r.seconds; frame = 0; }
 			else if (y is WaitForEndOfFrame) { endOfFrame = true; frame = Time.frameCount; }
 			else if (y is Coroutine c && !c.done) waitFor = c;
 		}
@@ -433,7 +423,6 @@ namespace UnityEngine
 		{
 			if (endOfFrame != atEndOfFrame) return false;
 			if (waitFor != null) return waitFor.done;
-			if (realUntil >= 0) return Time.realtimeSinceStartup + Engine.Eps >= realUntil;
 			return Time.frameCount >= frame && Time.time + Engine.Eps >= until;
 		}
 	}

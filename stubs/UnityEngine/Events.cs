@@ -12,7 +12,6 @@ namespace UnityEngine.Events
 	{
 		protected List<Delegate> listeners = new List<Delegate>();
 		public void RemoveAllListeners() => listeners.Clear();
-		public int GetListenerCount() => listeners.Count;
 		protected void Fire(object arg)
 		{
 			foreach (Delegate d in listeners.ToArray())

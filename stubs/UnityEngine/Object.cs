@@ -18,7 +18,6 @@ namespace UnityEngine
 		public override string ToString() => (name ?? "") + " (" + GetType().FullName + ")";
 		public override bool Equals(object o) => o is Object other ? this == other : o == null && destroyed;
 		public override int GetHashCode() => id;
-		internal bool Alive => !destroyed;
 		public static bool operator ==(Object a, Object b)
 		{
 			bool an = a is null || a.destroyed, bn = b is null || b.destroyed;
@@ -38,20 +37,8 @@ namespace UnityEngine
 			if (go.transform.parent != null) { Debug.LogWarning("DontDestroyOnLoad only works for root GameObjects or components on root GameObjects."); return; }
 			go.dontDestroy = true;
 		}
-		public static T FindObjectOfType<T>() where T : Object => (T)FindObjectOfType(typeof(T));
-		public static Object FindObjectOfType(Type t) => FindObjectsOfType(t).FirstOrDefault();
-		public static T[] FindObjectsOfType<T>() where T : Object => FindObjectsOfType(typeof(T)).Cast<T>().ToArray();
-		public static Object[] FindObjectsOfType(Type t)
-		{
-			var list = new List<Object>();
-			foreach (GameObject go in Engine.SceneObjects())
-				if (go.activeInHierarchy)
-				{
-					if (t.IsInstanceOfType(go)) list.Add(go);
-					foreach (Component c in go.components) if (t.IsInstanceOfType(c) && (!(c is Behaviour b) || b.enabled)) list.Add(c);
-				}
-			return list.ToArray();
-		}
+		public static T[] FindObjectsOfType<T>() where T : Object =>
+			Engine.SceneObjects().Where(g => g.activeInHierarchy).SelectMany(g => g.GetComponents<T>()).Where(c => !(c is Behaviour b) || b.enabled).ToArray();
 
 		public static Object Instantiate(Object original) => Engine.Clone(original, null, false, null, null);
 		public static Object Instantiate(Object original, Transform parent) => Engine.Clone(original, parent, false, null, null);
@@ -69,9 +56,8 @@ namespace UnityEngine
 	{
 		internal readonly List<Component> components = new List<Component>();
 		internal bool active = true, dontDestroy, isAsset;
-		internal string sceneName;
 		public string tag { get; set; } = "Untagged";
-		public int layer { get; set; }
+		public bool isStatic { get; set; }
 
 		public GameObject() : this("New Game Object") { }
 		public GameObject(string name) { this.name = name; Engine.Register(this); components.Add(new Transform { gameObject = this }); }
@@ -82,8 +68,6 @@ namespace UnityEngine
 		public bool activeSelf => active;
 		public bool activeInHierarchy => active && !destroyed && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
 		internal bool Live => activeInHierarchy && !isAsset;
-		public bool isStatic { get; set; }
-		public bool CompareTag(string t) => tag == t;
 
 		public void SetActive(bool value)
 		{
@@ -114,14 +98,10 @@ namespace UnityEngine
 
 		public T GetComponent<T>() => (T)(object)GetComponent(typeof(T));
 		public Component GetComponent(Type t) { foreach (Component c in components) if (!c.destroyed && t.IsInstanceOfType(c)) return c; return null; }
-		public Component GetComponent(string type) { foreach (Component c in components) if (!c.destroyed && c.GetType().Name == type) return c; return null; }
 		public T[] GetComponents<T>() => components.Where(c => !c.destroyed && c is T).Cast<T>().ToArray();
-		public Component[] GetComponents(Type t) => components.Where(c => !c.destroyed && t.IsInstanceOfType(c)).ToArray();
 		public T GetComponentInChildren<T>(bool includeInactive = false) => GetComponentsInChildren<T>(includeInactive).FirstOrDefault();
-		public Component GetComponentInChildren(Type t, bool includeInactive = false) => Tree(includeInactive).Select(g => g.GetComponent(t)).FirstOrDefault(c => c != null);
 		public T[] GetComponentsInChildren<T>(bool includeInactive = false) => Tree(includeInactive).SelectMany(g => g.GetComponents<T>()).ToArray();
 		public T GetComponentInParent<T>() { for (Transform t = transform; t != null; t = t.parent) if (t.gameObject.activeInHierarchy) { T c = t.gameObject.GetComponent<T>(); if (c != null) return c; } return default; }
-		public T[] GetComponentsInParent<T>(bool includeInactive = false) { var l = new List<T>(); for (Transform t = transform; t != null; t = t.parent) if (includeInactive || t.gameObject.activeInHierarchy) l.AddRange(t.gameObject.GetComponents<T>()); return l.ToArray(); }
 
 		internal IEnumerable<GameObject> Tree(bool includeInactive)
 		{
@@ -131,16 +111,6 @@ namespace UnityEngine
 				foreach (GameObject g in c.gameObject.Tree(includeInactive)) yield return g;
 		}
 
-		public void SendMessage(string method, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-		{
-			bool found = false;
-			foreach (Component c in components.ToArray()) if (c is MonoBehaviour mb && Engine.Send(mb, method, value)) found = true;
-			if (!found && options == SendMessageOptions.RequireReceiver) Debug.LogError("SendMessage " + method + " has no receiver!");
-		}
-		public void BroadcastMessage(string method, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-		{
-			foreach (GameObject g in Tree(false).ToArray()) g.SendMessage(method, value, SendMessageOptions.DontRequireReceiver);
-		}
 
 		public static GameObject Find(string path)
 		{
@@ -156,14 +126,12 @@ namespace UnityEngine
 			}
 			return null;
 		}
-		public static GameObject FindWithTag(string tag) => FindGameObjectWithTag(tag);
 		public static GameObject FindGameObjectWithTag(string tag) => FindGameObjectsWithTag(tag).FirstOrDefault();
 		public static GameObject[] FindGameObjectsWithTag(string tag) => Engine.SceneObjects().Where(g => g.activeInHierarchy && g.tag == tag).ToArray();
 	}
 
 	[Flags] public enum HideFlags { None = 0, HideInHierarchy = 1, HideInInspector = 2, DontSaveInEditor = 4, NotEditable = 8, DontSaveInBuild = 16, DontUnloadUnusedAsset = 32, DontSave = 52, HideAndDontSave = 61 }
 
-	public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
 
 	public class Component : Object
 	{
@@ -172,17 +140,12 @@ namespace UnityEngine
 		public Transform transform => go?.transform;
 		public override string name { get => go?.name; set { if (go != null) go.name = value; } }
 		public string tag { get => go.tag; set => go.tag = value; }
-		public bool CompareTag(string t) => go.tag == t;
 		public T GetComponent<T>() => go.GetComponent<T>();
 		public Component GetComponent(Type t) => go.GetComponent(t);
-		public Component GetComponent(string t) => go.GetComponent(t);
 		public T[] GetComponents<T>() => go.GetComponents<T>();
 		public T GetComponentInChildren<T>(bool includeInactive = false) => go.GetComponentInChildren<T>(includeInactive);
 		public T[] GetComponentsInChildren<T>(bool includeInactive = false) => go.GetComponentsInChildren<T>(includeInactive);
 		public T GetComponentInParent<T>() => go.GetComponentInParent<T>();
-		public T[] GetComponentsInParent<T>(bool includeInactive = false) => go.GetComponentsInParent<T>(includeInactive);
-		public void SendMessage(string method, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) => go.SendMessage(method, value, options);
-		public void BroadcastMessage(string method, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) => go.BroadcastMessage(method, value, options);
 	}
 
 	public class Behaviour : Component
@@ -199,8 +162,6 @@ namespace UnityEngine
 	public class MonoBehaviour : Behaviour
 	{
 		internal bool awoken, started, onEnabled;
-		public bool useGUILayout { get; set; } = true;
-		public static void print(object message) => Debug.Log(message);
 
 		public void Invoke(string methodName, float time) => Engine.AddInvoke(this, methodName, time, -1);
 		public void InvokeRepeating(string methodName, float time, float repeatRate) => Engine.AddInvoke(this, methodName, time, repeatRate);

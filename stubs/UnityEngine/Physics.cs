@@ -8,7 +8,6 @@ namespace UnityEngine
 	public class Collider2D : Behaviour
 	{
 		public Vector2 offset { get; set; }
-		public bool isTrigger { get; set; }
 		internal virtual bool Hit(Vector2 p) => false;
 		public virtual Bounds bounds => new Bounds(transform.TransformPoint(offset), Vector3.zero);
 		public bool OverlapPoint(Vector2 point) => enabled && gameObject.Live && Hit(point);

@@ -33,8 +33,23 @@ namespace UnityEngine
 			return placeholders[(t, path)] = o;
 		}
 
-		/// <summary>A registered prefab, else a TextAsset for a file at that path, else null.</summary>
-		public static Object Load(string path) => (Object)Engine.Prefab(path) ?? Text(path);
+		/// <summary>A registered prefab, else the asset of the file at that path by its kind (font, texture, sound, material, shader, else text), else null.</summary>
+		public static Object Load(string path)
+		{
+			GameObject prefab = Engine.Prefab(path);
+			if (prefab != null) return prefab;
+			string f = FileFor(path);
+			switch (f == null ? null : Path.GetExtension(f).ToLowerInvariant())
+			{
+				case null: return null;
+				case ".ttf": case ".otf": return Blank(typeof(Font), path);
+				case ".png": case ".jpg": case ".psd": return Blank(typeof(Texture2D), path);
+				case ".wav": case ".mp3": case ".ogg": return Blank(typeof(AudioClip), path);
+				case ".mat": return Blank(typeof(Material), path);
+				case ".shader": return Blank(typeof(Shader), path);
+				default: return Text(path);
+			}
+		}
 		public static Object Load(string path, Type type)
 		{
 			if (type == typeof(GameObject)) return Engine.Prefab(path);

@@ -1,4 +1,4 @@
-// A plain stand-in for the Unity engine (written from the game's callers): Time, Input, Screen, Application, Debug, SystemInfo, Camera, Resources, PlayerPrefs-free runtime services.
+// A plain stand-in for the Unity engine (written from the game's callers): Time, Input, Screen, Application, Debug, SystemInfo.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -11,20 +11,18 @@ namespace UnityEngine
 		static float levelLoad;
 		public static float time { get; private set; }
 		public static float deltaTime { get; private set; }
-		public static float unscaledTime { get; private set; }
 		public static float unscaledDeltaTime { get; private set; }
 		public static float realtimeSinceStartup { get; private set; }
 		public static float timeSinceLevelLoad => time - levelLoad;
 		public static int frameCount { get; private set; }
 		public static float timeScale { get; set; } = 1f;
-		public static float fixedDeltaTime { get; set; } = 0.02f;
 		internal static void Advance(float dt)
 		{
 			frameCount++; unscaledDeltaTime = dt; deltaTime = dt * timeScale;
-			time += deltaTime; unscaledTime += dt; realtimeSinceStartup += dt;
+			time += deltaTime; realtimeSinceStartup += dt;
 		}
 		internal static void LevelLoaded() => levelLoad = time;
-		internal static void Reset() { time = deltaTime = unscaledTime = unscaledDeltaTime = realtimeSinceStartup = levelLoad = 0; frameCount = 0; timeScale = 1f; }
+		internal static void Reset() { time = deltaTime = unscaledDeltaTime = realtimeSinceStartup = levelLoad = 0; frameCount = 0; timeScale = 1f; }
 	}
 
 	public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
@@ -69,23 +67,16 @@ namespace UnityEngine
 		}
 
 		public static Vector3 mousePosition => frameMouse;
-		public static bool mousePresent => true;
-		public static bool touchSupported => true;
-		public static bool multiTouchEnabled { get; set; } = true;
 		public static bool GetMouseButton(int b) => now[b];
 		public static bool GetMouseButtonDown(int b) => now[b] && !before[b];
 		public static bool GetMouseButtonUp(int b) => !now[b] && before[b];
 		public static bool GetKey(KeyCode k) => keysNow.Contains(k);
 		public static bool GetKeyDown(KeyCode k) => keysNow.Contains(k) && !keysBefore.Contains(k);
-		public static bool GetKeyUp(KeyCode k) => !keysNow.Contains(k) && keysBefore.Contains(k);
-		public static bool anyKey => keysNow.Count > 0 || now.Any(b => b);
-		public static bool anyKeyDown => keysNow.Any(k => !keysBefore.Contains(k)) || Enumerable.Range(0, 3).Any(GetMouseButtonDown);
 		static int Button(string name) => name == "Fire1" ? 0 : name == "Fire2" ? 1 : name == "Fire3" ? 2 : throw new ArgumentException("Input Button " + name + " is not setup.");
 		public static bool GetButton(string name) => GetMouseButton(Button(name));
 		public static bool GetButtonDown(string name) => GetMouseButtonDown(Button(name));
 		public static bool GetButtonUp(string name) => GetMouseButtonUp(Button(name));
 		public static float GetAxis(string name) => axes.TryGetValue(name, out float v) ? v : 0f;
-		public static float GetAxisRaw(string name) => GetAxis(name);
 		public static int touchCount => frameTouches.Length;
 		public static Touch[] touches => (Touch[])frameTouches.Clone();
 		public static Touch GetTouch(int index) => frameTouches[index];
@@ -95,17 +86,10 @@ namespace UnityEngine
 	{
 		public static int width { get; set; } = 1080;
 		public static int height { get; set; } = 1920;
-		public static float dpi => 420f;
-		public static bool fullScreen { get; set; } = true;
-		public static ScreenOrientation orientation { get; set; } = ScreenOrientation.Portrait;
-		public static int sleepTimeout { get; set; }
-		public static void SetResolution(int w, int h, bool full) { width = w; height = h; fullScreen = full; }
 		internal static void Reset() { width = 1080; height = 1920; }
 	}
-	public enum ScreenOrientation { Unknown, Portrait, PortraitUpsideDown, LandscapeLeft, LandscapeRight, AutoRotation, Landscape = 3 }
-	public static class SleepTimeout { public const int NeverSleep = -1, SystemSetting = -2; }
 
-	public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13, LinuxEditor = 16 }
+	public enum RuntimePlatform { OSXEditor = 0, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13 }
 	public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
 	public enum SystemLanguage { Afrikaans, Arabic, Basque, Belarusian, Bulgarian, Catalan, Chinese, Czech, Danish, Dutch, English, Estonian, Faroese, Finnish, French, German, Greek, Hebrew, Icelandic = 19, Indonesian, Italian, Japanese, Korean, Latvian, Lithuanian, Norwegian, Polish, Portuguese, Romanian, Russian, SerboCroatian, Slovak, Slovenian, Spanish, Swedish, Thai, Turkish, Ukrainian, Vietnamese, ChineseSimplified, ChineseTraditional, Unknown, Hungarian = 18 }
 	public enum LogType { Error, Assert, Warning, Log, Exception }
@@ -142,14 +126,8 @@ namespace UnityEngine
 				return assets = Path.Combine(Directory.GetCurrentDirectory(), "Assets");
 			}
 		}
-		public static string streamingAssetsPath => Path.Combine(dataPath, "StreamingAssets");
 		public static RuntimePlatform platform => RuntimePlatform.LinuxPlayer;
 		public static bool isEditor => false;
-		public static bool isMobilePlatform => false;
-		public static bool isPlaying => true;
-		public static string version => "1.0";
-		public static int targetFrameRate { get; set; } = 30;
-		public static bool runInBackground { get; set; }
 		public static SystemLanguage systemLanguage => SystemLanguage.English;
 		public static NetworkReachability internetReachability => NetworkReachability.ReachableViaLocalAreaNetwork;
 		/// <summary>Set when the game asks to quit; the host may stop on it.</summary>
@@ -173,25 +151,16 @@ namespace UnityEngine
 		}
 		public static void Log(object message) => Write(message?.ToString() ?? "Null", LogType.Log);
 		public static void Log(object message, Object context) => Log(message);
+		public static void LogWarning(object message, Object context) => LogWarning(message);
+		public static void LogError(object message, Object context) => LogError(message);
 		public static void LogFormat(string format, params object[] args) => Log(string.Format(format, args));
 		public static void LogWarning(object message) => Write(message?.ToString() ?? "Null", LogType.Warning);
-		public static void LogWarning(object message, Object context) => LogWarning(message);
-		public static void LogWarningFormat(string format, params object[] args) => LogWarning(string.Format(format, args));
 		public static void LogError(object message) => Write(message?.ToString() ?? "Null", LogType.Error);
-		public static void LogError(object message, Object context) => LogError(message);
-		public static void LogErrorFormat(string format, params object[] args) => LogError(string.Format(format, args));
 		public static void LogException(Exception e) => Write(e.GetType().Name + ": " + e.Message, LogType.Exception, e.StackTrace ?? "");
-		public static void LogException(Exception e, Object context) => LogException(e);
-		public static void Assert(bool condition) { if (!condition) Write("Assertion failed", LogType.Assert); }
-		public static void Assert(bool condition, object message) { if (!condition) Write(message?.ToString(), LogType.Assert); }
-		public static void DrawLine(Vector3 a, Vector3 b, Color c = default, float duration = 0) { }
-		public static void Break() { }
 	}
 
 	public static class SystemInfo
 	{
 		public static string deviceModel => "Stand-in";
-		public static string deviceUniqueIdentifier => "stand-in-device";
-		public static string operatingSystem => Environment.OSVersion.ToString();
 	}
 }

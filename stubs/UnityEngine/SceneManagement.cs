@@ -5,17 +5,13 @@ namespace UnityEngine.SceneManagement
 	{
 		public string name { get; internal set; }
 		public int buildIndex { get; internal set; }
-		public bool isLoaded => name == Engine.activeScene;
 	}
-
-	public enum LoadSceneMode { Single, Additive }
 
 	public static class SceneManager
 	{
 		public static Scene GetActiveScene() => new Scene { name = Engine.activeScene, buildIndex = Engine.activeSceneIndex };
-		/// <summary>Switches at the end of the frame (only Single mode).</summary>
+		/// <summary>Switches at the end of the frame.</summary>
 		public static void LoadScene(string sceneName) => Engine.RequestScene(sceneName);
 		public static void LoadScene(int sceneBuildIndex) => Engine.RequestScene(Engine.SceneName(sceneBuildIndex) ?? "#" + sceneBuildIndex);
-		public static int sceneCountInBuildSettings => Engine.SceneCount;
 	}
 }

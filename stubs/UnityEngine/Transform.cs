@@ -34,34 +34,20 @@ namespace UnityEngine
 		}
 		public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value); }
 		public Vector3 lossyScale => parentT == null ? ls : Vector3.Scale(parentT.lossyScale, ls);
-		public Vector3 right => rotation * Vector3.right;
-		public Vector3 up => rotation * Vector3.up;
-		public Vector3 forward => rotation * Vector3.forward;
 
 		public Vector3 TransformPoint(Vector3 p)
 		{
 			Vector3 v = lp + lr * Vector3.Scale(ls, p);
 			return parentT == null ? v : parentT.TransformPoint(v);
 		}
-		public Vector3 TransformPoint(float x, float y, float z) => TransformPoint(new Vector3(x, y, z));
 		public Vector3 InverseTransformPoint(Vector3 p)
 		{
 			if (parentT != null) p = parentT.InverseTransformPoint(p);
 			Vector3 v = Quaternion.Inverse(lr) * (p - lp);
 			return new Vector3(Div(v.x, ls.x), Div(v.y, ls.y), Div(v.z, ls.z));
 		}
-		public Vector3 TransformDirection(Vector3 d) => rotation * d;
-		public Vector3 InverseTransformDirection(Vector3 d) => Quaternion.Inverse(rotation) * d;
-		public Vector3 TransformVector(Vector3 v) => TransformPoint(v) - TransformPoint(Vector3.zero);
 		static float Div(float a, float b) => b == 0 ? 0 : a / b;
 
-		public void Translate(Vector3 d) => lp += lr * d;
-		public void Translate(float x, float y, float z) => Translate(new Vector3(x, y, z));
-		public void Translate(Vector3 d, Space relativeTo) { if (relativeTo == Space.World) position += d; else position += rotation * d; }
-		public void Rotate(Vector3 euler) => lr = lr * Quaternion.Euler(euler);
-		public void Rotate(float x, float y, float z) => Rotate(new Vector3(x, y, z));
-		public void Rotate(Vector3 euler, Space relativeTo) { if (relativeTo == Space.World) rotation = Quaternion.Euler(euler) * rotation; else Rotate(euler); }
-		public void SetPositionAndRotation(Vector3 p, Quaternion r) { position = p; rotation = r; }
 
 		public Transform parent { get => parentT; set => SetParent(value, true); }
 		public Transform root { get { Transform t = this; while (t.parentT != null) t = t.parentT; return t; } }
@@ -88,7 +74,6 @@ namespace UnityEngine
 			if (p != null && p.gameObject.isAsset != gameObject.isAsset) foreach (GameObject g in gameObject.Tree(true)) g.isAsset = p.gameObject.isAsset;
 			if (was != gameObject.Live) Engine.ActivationChanged(gameObject, gameObject.Live);
 		}
-		public void DetachChildren() { foreach (Transform c in children.ToArray()) c.SetParent(null); }
 
 		public Transform Find(string path)
 		{
@@ -110,29 +95,17 @@ namespace UnityEngine
 		public void SetAsLastSibling() => SetSiblingIndex(int.MaxValue);
 	}
 
-	public enum Space { World, Self }
-
-	/// <summary>UI transform: anchors, pivot and size are held; anchoredPosition is the local position's x and y (the stand-in does no canvas layout).</summary>
+	/// <summary>UI transform: pivot and size are held; anchoredPosition is the local position's x and y (the stand-in does no canvas layout).</summary>
 	public sealed class RectTransform : Transform
 	{
-		public Vector2 anchorMin = new Vector2(0.5f, 0.5f), anchorMax = new Vector2(0.5f, 0.5f), pivot = new Vector2(0.5f, 0.5f), sizeDelta = new Vector2(100, 100);
+		public Vector2 pivot = new Vector2(0.5f, 0.5f), sizeDelta = new Vector2(100, 100);
 		internal override void CopyFrom(Transform t)
 		{
 			base.CopyFrom(t);
-			if (t is RectTransform r) { anchorMin = r.anchorMin; anchorMax = r.anchorMax; pivot = r.pivot; sizeDelta = r.sizeDelta; }
+			if (t is RectTransform r) { pivot = r.pivot; sizeDelta = r.sizeDelta; }
 		}
 		public Vector2 anchoredPosition { get => localPosition; set => localPosition = new Vector3(value.x, value.y, localPosition.z); }
 		public Vector3 anchoredPosition3D { get => localPosition; set => localPosition = value; }
 		public Rect rect => new Rect(-pivot.x * sizeDelta.x, -pivot.y * sizeDelta.y, sizeDelta.x, sizeDelta.y);
-		public Vector2 offsetMin { get => anchoredPosition - Vector2.Scale(sizeDelta, pivot); set { Vector2 d = value - offsetMin; sizeDelta -= d; anchoredPosition += Vector2.Scale(d, Vector2.one - pivot); } }
-		public Vector2 offsetMax { get => anchoredPosition + Vector2.Scale(sizeDelta, Vector2.one - pivot); set { Vector2 d = value - offsetMax; sizeDelta += d; anchoredPosition += Vector2.Scale(d, pivot); } }
-		public void SetSizeWithCurrentAnchors(Axis axis, float size) { if (axis == Axis.Horizontal) sizeDelta.x = size; else sizeDelta.y = size; }
-		public void GetWorldCorners(Vector3[] corners)
-		{
-			Rect r = rect;
-			corners[0] = TransformPoint(new Vector3(r.xMin, r.yMin)); corners[1] = TransformPoint(new Vector3(r.xMin, r.yMax));
-			corners[2] = TransformPoint(new Vector3(r.xMax, r.yMax)); corners[3] = TransformPoint(new Vector3(r.xMax, r.yMin));
-		}
-		public enum Axis { Horizontal, Vertical }
 	}
 }

@@ -1,0 +1,21 @@
+using UnityEngine;
+
+/// <summary>
+/// Developer tools, on the GameController object and off until the developer's name is entered
+/// (GameController.EnterPlayerName enables it). While on, the L key switches the UI language.
+/// </summary>
+public class DevMode : MonoBehaviour
+{
+	void OnEnable()
+	{
+		Debug.Log("Dev mode on");
+	}
+
+	void Update()
+	{
+		if (Input.GetKeyDown(KeyCode.L))
+		{
+			Language.NextLanguage(1);
+		}
+	}
+}
