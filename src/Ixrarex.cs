@@ -165,14 +165,13 @@ public class Ixrarex {
             return;
         }
 
-        // This is an alias, not a copy. Later calls keep writing into the same Post until
-        // FinishedLevel enqueues it.
+        // A table left without FinishedLevel (quit to the selector) leaves its keys behind, so each
+        // level starts a fresh Post; later calls keep writing into it until FinishedLevel enqueues it.
+        current = new Post();
         Ixrarex.Post post = current;
 
         var currentPack = this.currentPack;
         post.Url = LEVEL_STATS_URL;
-        // Dictionary.Add throws on a repeated key, so StartLevel needs a fresh current Post. It
-        // must not run twice before FinishedLevel.
         post.Data.Add("build_number", 8.ToString());
 
         post.Data.Add("pack_uuid", currentPack.PackName);

@@ -20,7 +20,7 @@ public class MyScrollBar : MonoBehaviour
 	public void SetScrollBar (int steps)
 	{
 		// Rebuilt from scratch on each call, so repeated refreshes do not pile up dots.
-		for (int i = 0; i < links.Count; i++) {
+		for (int i = 1; i < links.Count - 1; i++) { // the dots between the two decors
 			Destroy (links[i].gameObject);
 		}
 		links.Clear ();

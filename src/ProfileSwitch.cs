@@ -59,7 +59,7 @@ public class ProfileSwitch : MonoBehaviour
                 reader.Close();
                 
                 JSON data = new JSON();
-                data.serialized = playerData;
+                data.serialized = Garnodex.GameController.DecryptAndDecompressData(playerData);
                 // Each file must hold a "player" object with a "name" field.
                 namesToDisplay[i] = data.ToJSON("player").ToString("name");
             }

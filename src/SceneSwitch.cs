@@ -19,6 +19,8 @@ public class SceneSwitch : MonoBehaviour
 
     private void _changeScene()
     {
+        // Restored here rather than when LoadScene is set, so a save asked for in that frame is on disk first.
+        SessionData.Instance.RestoreGameState();
         Application.LoadLevel(SessionData.Instance.LoadScene);
     }
 

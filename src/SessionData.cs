@@ -174,7 +174,6 @@ public class SessionData
             // from there.
             sceneToLoad = value;                
             readyForNextLevel = false;
-            RestoreGameState();
             Application.LoadLevel("LoadingScreen");
         }
     }

@@ -68,9 +68,11 @@ namespace UnityEngine
 					if (Call(mb, "Start", null) is IEnumerator e) StartCoroutine(mb, e, null);
 				}
 			foreach (MonoBehaviour mb in Behaviours()) if (mb.started && mb.isActiveAndEnabled && !mb.destroyed) Call(mb, "Update", null);
-			foreach (Inv inv in invokes.ToArray())
+			// Invokes and timed destroys come due in time order, as Unity's delayed calls do.
+			foreach (Inv inv in invokes.OrderBy(i => i.due).ToArray())
 			{
 				if (inv.dead || Time.time + Eps < inv.due) continue;
+				foreach (var d in toDestroy.Where(d => d.due < inv.due).ToArray()) { toDestroy.Remove(d); DestroyNow(d.obj); }
 				if (inv.mb.destroyed) { inv.dead = true; continue; }
 				if (inv.rate < 0) inv.dead = true; else inv.due += Math.Max(inv.rate, FrameTime);
 				Call(inv.mb, inv.name, null);
@@ -78,6 +80,7 @@ namespace UnityEngine
 			invokes.RemoveAll(i => i.dead);
 			foreach (Coroutine c in coroutines.ToArray()) if (!c.done && c.Due(false)) Step(c);
 			foreach (MonoBehaviour mb in Behaviours()) if (mb.started && mb.isActiveAndEnabled && !mb.destroyed) Call(mb, "LateUpdate", null);
+			GUI.drawn.Clear();
 			foreach (MonoBehaviour mb in Behaviours()) if (mb.isActiveAndEnabled && !mb.destroyed) Call(mb, "OnGUI", null);
 			foreach (Coroutine c in coroutines.ToArray()) if (!c.done && c.Due(true)) Step(c);
 			coroutines.RemoveAll(c => c.done);
@@ -94,7 +97,7 @@ namespace UnityEngine
 			objects.Clear(); prefabs.Clear(); coroutines.Clear(); invokes.Clear(); toDestroy.Clear();
 			quiet = buildingAsset = 0; pendingScene = null; hover = null;
 			activeScene = ""; activeSceneIndex = -1;
-			Time.Reset(); Input.Reset(); Screen.Reset(); Application.Reset(); Resources.Reset(); EventSystems.EventSystem.pointerOverUI = false;
+			Time.Reset(); Input.Reset(); Screen.Reset(); Application.Reset(); Resources.Reset(); GUI.drawn.Clear(); EventSystems.EventSystem.pointerOverUI = false;
 		}
 
 		// ---- objects and messages ----
@@ -170,7 +173,7 @@ namespace UnityEngine
 			if (hover != hit) { if (hover) SendAll(hover, "OnMouseExit"); hover = hit; if (hit) SendAll(hit, "OnMouseEnter"); }
 			if (Input.GetMouseButtonDown(0) && hit) SendAll(hit, "OnMouseDown");
 		}
-		static void SendAll(GameObject g, string name) { foreach (Component c in g.components.ToArray()) if (c is MonoBehaviour mb && g.Live && !mb.destroyed) Call(mb, name, null); }
+		internal static void SendAll(GameObject g, string name) { foreach (Component c in g.components.ToArray()) if (c is MonoBehaviour mb && g.Live && !mb.destroyed) Call(mb, name, null); }
 
 		// ---- invokes ----
 		internal static void AddInvoke(MonoBehaviour mb, string name, float delay, float rate)

@@ -20,10 +20,12 @@ namespace UnityEngine
 		Mouse0 = 323, Mouse1, Mouse2
 	}
 
+	/// <summary>Immediate-mode GUI: nothing is drawn or clicked; `drawn` holds the texts of the last OnGUI pass, for the host to print.</summary>
 	public static class GUI
 	{
-		public static bool Button(Rect position, string text) => false;
-		public static string TextField(Rect position, string text, int maxLength) => text;
+		public static readonly System.Collections.Generic.List<string> drawn = new System.Collections.Generic.List<string>();
+		public static bool Button(Rect position, string text) { drawn.Add(text); return false; }
+		public static string TextField(Rect position, string text, int maxLength) { drawn.Add(text); return text; }
 	}
 
 	public static class Gizmos

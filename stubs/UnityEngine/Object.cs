@@ -69,6 +69,7 @@ namespace UnityEngine
 		public bool activeInHierarchy => active && !destroyed && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
 		internal bool Live => activeInHierarchy && !isAsset;
 
+		public void SendMessage(string methodName) => Engine.SendAll(this, methodName);
 		public void SetActive(bool value)
 		{
 			if (value == active) return;
@@ -141,6 +142,7 @@ namespace UnityEngine
 		public override string name { get => go?.name; set { if (go != null) go.name = value; } }
 		public string tag { get => go.tag; set => go.tag = value; }
 		public T GetComponent<T>() => go.GetComponent<T>();
+		public void SendMessage(string methodName) => go.SendMessage(methodName);
 		public Component GetComponent(Type t) => go.GetComponent(t);
 		public T[] GetComponents<T>() => go.GetComponents<T>();
 		public T GetComponentInChildren<T>(bool includeInactive = false) => go.GetComponentInChildren<T>(includeInactive);

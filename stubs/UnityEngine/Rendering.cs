@@ -64,7 +64,9 @@ namespace UnityEngine
 
 	public class Font : Object
 	{
-		public Material material { get; set; }
+		Material mat;
+		/// <summary>The font's own material (a placeholder font makes one named after it).</summary>
+		public Material material { get => mat ??= new Material { name = name }; set => mat = value; }
 	}
 
 	public class AudioClip : Object { }
