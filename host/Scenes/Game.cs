@@ -195,7 +195,7 @@ namespace Host
 						Build.Go("CardsRev").With<CardsThemeRev>(r => r.Revers = new[] { S("card_back_" + theme) }));
 				}
 
-				Build.Prefab("Game/ScoreText", () => Build.Go("ScoreText").With<TextMesh>().With<ScoreTextEffect>());
+				Build.Prefab("Game/ScoreText", () => TextMeshLabel("ScoreText", null, TextMeshStyleManager.TextMeshStyle.GUI).With<ScoreTextEffect>());
 
 				Build.Prefab("WildcardBox/CardMatrix", () =>
 				{
@@ -342,8 +342,8 @@ namespace Host
 				Styled("main_hud", hudGo, "main_hud").At(0f, -4.4f, 5f);
 				Styled("cards_hud", hudGo, "cards_hud").At(3f, -4.49f, 5f);
 				Styled("deck_holder", hudGo, "deck_holder").At(-0.98f, -4.49f, 4f);
-				Styled("holder1", hudGo, "holder").At(2.267f, -4.49f, 4f);
-				Styled("holder2", hudGo, "holder").At(3.748f, -4.49f, 4f);
+				Styled("holder1", hudGo, "holder1").At(2.267f, -4.49f, 4f);
+				Styled("holder2", hudGo, "holder2").At(3.748f, -4.49f, 4f);
 				hud.bonusMeter = Build.SpriteObj("bonus_meter", hudGo, "bonus_meter").At(-8.3f, 0.2f, 1f).GetComponent<SpriteRenderer>();
 				hud.flareTransform = Styled("flare", hudGo, "flare").At(-8.3f, -2.15f, 0.9f).transform;
 				GameObject multiplier = WorldCanvas("multiplier_canvas", hudGo).At(-8.3f, -1.65f, 0.8f);
