@@ -21,7 +21,7 @@ namespace Host
 		///   KeyLockMenu (KeyLockMenuButtons), FixedCardMenu (FixedCardButton: Suits/Ranks/Powerups toggles named after the
 		///   enum values), CardInDeckMenu (ScrollView/Content, Scrollbar, Summary, CardSelect with FixedCardInDeckPanel),
 		///   DeckControllerMenu (CardsInDeck, FullDeck). Menus are saved inactive; keys open them (KeypadEnter, Keypad0, F2).
-		/// Prefabs: EditorCardButton, SelectionFrame_2, SelectionBox, Editor/CardFrame.
+		/// Prefabs: EditorCardButton, SelectionFrame_2, SelectionBox, Editor/CardFrame, Themes/default/rev/CardsRev.
 		/// </summary>
 		static partial void RegisterEditor()
 		{
@@ -46,6 +46,10 @@ namespace Host
 				Build.Prefab("SelectionFrame_2", () => Build.SpriteObj("SelectionFrame_2", null, "selection_frame_2"));
 				Build.Prefab("SelectionBox", () => Build.Go("SelectionBox").With<MeshFilter>().With<MeshRenderer>());
 				Build.Prefab("Editor/CardFrame", () => Build.SpriteObj("CardFrame", null, "card_frame"));
+
+				// the backs of the theme a layout saved without a theme gets ("" reads as "default"); Game.cs has the others
+				Build.Prefab("Themes/default/rev/CardsRev", () =>
+					Build.Go("CardsRev").With<CardsThemeRev>(r => r.Revers = new[] { Build.Sprite("card_back_default") }));
 			}
 
 			static GameObject Field(string name, GameObject parent, string text, float x, float y)
