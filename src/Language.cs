@@ -14,7 +14,7 @@ public static class Language
 
     public static string MISSING_STRING = "MISSING_STRING";
 
-    private static int langIndex = 1;
+    private static int langIndex = 0;
 
     public static string GetString(string key)
     {
@@ -79,8 +79,8 @@ public static class Language
         
     }
     /// <summary>
-    /// Toggles between two languages by parity: starting from 1, NextLanguage(1) gives 2, which
-    /// loads English; another step gives 3, Polish.
+    /// Toggles between two languages by parity: starting from 0, NextLanguage(1) gives 1, which
+    /// loads Polish; another step gives 2, English.
     /// </summary>
     public static void NextLanguage(int nb)
     {

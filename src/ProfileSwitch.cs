@@ -80,7 +80,7 @@ public class ProfileSwitch : MonoBehaviour
         if(showProfiles)
         {
                      
-            for(int i = 0; i < filesPaths.Length; i++)
+            for(int i = 0; filesPaths != null && i < filesPaths.Length; i++)
             {
                 if(GUI.Button(new Rect(0,0+60*i,240,60), namesToDisplay[i])) {
                     FileInfo fileInfo = new FileInfo(filesPaths[i]);
