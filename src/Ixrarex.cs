@@ -206,6 +206,8 @@ public class Ixrarex {
         coinsSpent = 0;
         coinsPurchased = 0;
         sequenceList = string.Empty;
+        nPowerupsFound = 0;
+        foundPowerups.Length = 0;
 
         usedPowerups.Clear();
         spendings.Clear();
@@ -346,8 +348,9 @@ public class Ixrarex {
             return;
         }
 
-        // FinishedLevel has already replaced current, so this goes into a new Post that is queued
-        // on the next sync.
+        // FinishedLevel has already replaced current, so this goes into a new Post (to the level
+        // stats URL) that is queued on the next sync.
+        current.Url = LEVEL_STATS_URL;
         current.Data.Add("pack_stat[stars_earned]", pack.Stars.ToString());
         currentPack = null;
     }
@@ -357,7 +360,7 @@ public class Ixrarex {
 
     public void ItemConsumed(string itemId, int delta, int newTotal) {
         if(itemId == Item.COINS) {
-            coinsSpent += delta;
+            coinsSpent -= delta;
         } else {
             // All wildcard variants share one "wildcard" key.
             if(itemId.StartsWith("Wildcard")) {

@@ -58,6 +58,9 @@ public class LevelPackController : MonoBehaviour
 		SoundController.Instance.LoadSound (Sounds.LVL_SELECTOR_PAGE_CHANGE);
 
 		SoundController.Instance.PlayMusic(Music.MENU);
+
+		// stats queued so far, also those an earlier run kept in session.dat
+		Ixrarex.Instance.TrySynchronizeData ();
 	}
 
 	/// <summary>

@@ -1,0 +1,175 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading;
+using System.Threading.Tasks;
+using Xunit;
+
+namespace Game.Tests
+{
+	/// <summary>J15: stats posts to the stats server, kept in session.dat while it can't be reached; J16: the shop.</summary>
+	public class StatsAndShopTests
+	{
+		const string Pack = "click Canvas/Pager/HorizontalLayoutPanel/GridLayoutNamed(Clone)#0/GridLayout/Holder(Clone)#0/LevelPackPrefab(Clone)";
+		const string Box = "HUD/canvas/wildcard_box/";
+
+		[Fact]
+		public void StatsAreKeptInSessionDatWhileTheServerIsDownAndSentAtTheNextStart()
+		{
+			using (var game = new GameHost())
+			{
+				string session = Path.Combine(game.DataPath, "session.dat");
+				game.Play(null, "wait 1");
+				// the first table, its tutorial passed: a King wildcard bought, the Tens taken, the table restarted
+				WyrmTale.JSON save = game.ReadSave();
+				var pack = new WyrmTale.JSON();
+				pack["best_score"] = 1;
+				save.ToJSON("lvlPacks")["first-steps"] = pack;
+				File.WriteAllText(game.SavePath, Garnodex.GameController.EncryptAndCompressData(save.serialized));
+				var closed = new TcpListener(IPAddress.Loopback, 0);
+				closed.Start();
+				closed.Stop();
+				string played = Play(game, ((IPEndPoint)closed.LocalEndpoint).Port, "wait 1", Pack, "wait 4",
+					"click HUD/wildcards/wildcards_area", "wait 2", "click " + Box + "matrix_WildcardK/add_button", "wait 2",
+					"click " + Box + "ui_slots/slot_WildcardK_ui/slot_ui/buy_button", "wait 2", "click " + Box + "close_button", "wait 1",
+					"tap -0.75 -1.3", "tap 0.75 -1.3", "wait 1", "tree HUD/canvas", "click HUD/pause", "wait 1",
+					"click HUD/canvas/pause_menu/btn_restart", "wait 1", "click HUD/canvas/restart_window/btn_yes", "wait 3");
+				Assert.Contains("coins_label \"500\"", played);
+				Assert.Contains("score_label \"50\"", played);
+				string kept = Garnodex.GameController.DecryptAndDecompressData(File.ReadAllText(session));
+				Assert.Contains("\"level_uuid\":\"first-steps-1\"", kept);
+
+				// the next start with the server up sends what was kept; then the daily bonus posts a store transaction
+				var posts = new List<string>();
+				TcpListener server = Serve(posts);
+				try
+				{
+					Play(game, ((IPEndPoint)server.LocalEndpoint).Port, "wait 1", new Func<bool>(() => !File.Exists(session)),
+						"wait 3", "click DailyBonus/PopupDialog/GetRewardButton", new Func<bool>(() => posts.Count == 2));
+				}
+				finally
+				{
+					server.Stop();
+				}
+				Assert.StartsWith("POST http://stats-server.example/api/v1/level_stats ", posts[0]);
+				foreach (string field in new[] { "pack_uuid=first-steps&", "level_uuid=first-steps-1&", "position_in_pack=1&",
+					"[coins_at_start]=1000&", "[score_earned]=50&", "[cards_on_table]=11&", "[coins_spent]=500&", "[coins_spent_on_wildcard]=500" })
+					Assert.Contains(field, posts[0]);
+				Assert.StartsWith("POST http://stats-server.example/api/v1/store_transactions ", posts[1]);
+				Assert.Contains("product_code=daily_bonus_1&", posts[1]);
+			}
+		}
+
+		[Fact]
+		public void BankAndCoinButtonsOpenTheShopAndAnUnpaidPurchaseAddsNothing()
+		{
+			using (var game = new GameHost())
+			{
+				string output = game.Play(null, "wait 1", "click Canvas/HUD/BankButton", "wait 0.5", "tree Shop(Clone)",
+					"click Shop(Clone)/shuffle_5", "click Shop(Clone)/CloseButton", "click Canvas/HUD/CoinsButton", "wait 0.5",
+					"tree Shop(Clone)", "click Shop(Clone)/coins_1000", "wait 1", "tree Shop(Clone)/Message", "tree Canvas/HUD/CoinsButton");
+				string[] shop = output.Split("Shop(Clone) (0 0)");
+				Assert.Equal(3, shop.Length);
+				Assert.Contains("shuffle_5", shop[1]);
+				Assert.DoesNotContain("coins_1000", shop[1]);
+				Assert.Contains("coins_1000", shop[2]);
+				Assert.DoesNotContain("shuffle_5", shop[2]);
+				Assert.Contains("Message \"The store did not take the payment. Nothing was bought.\"", shop[2]);
+				Assert.Contains("CoinsLabel \"1000\"", shop[2]);
+				WyrmTale.JSON inventory = game.ReadSave().ToJSON("inventory");
+				Assert.Equal(1000, inventory.ToInt("coins"));
+				Assert.Equal(3, inventory.ToInt("Shuffle"));
+			}
+		}
+
+		/// <summary>
+		/// Starts the host like GameHost.Play, reaching the stats server through http_proxy on that port. Game time runs
+		/// only in commands, so at a condition among the commands it types "wait 0.1" every 0.1 s of real time while the
+		/// posts travel, until the condition holds (it must within 20 s).
+		/// </summary>
+		static string Play(GameHost game, int proxyPort, params object[] commands)
+		{
+			var psi = new ProcessStartInfo("dotnet", Path.Combine(AppContext.BaseDirectory, "Host.dll"))
+			{
+				RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true, WorkingDirectory = GameHost.Root,
+			};
+			psi.Environment["GAME_DATA_PATH"] = game.DataPath;
+			psi.Environment["GAME_ASSETS_PATH"] = Path.Combine(GameHost.Root, "Assets");
+			psi.Environment["http_proxy"] = "http://127.0.0.1:" + proxyPort;
+			using (Process p = Process.Start(psi))
+			{
+				var err = p.StandardError.ReadToEndAsync();
+				var output = p.StandardOutput.ReadToEndAsync();
+				int missed = 0;
+				foreach (object c in commands)
+				{
+					var condition = c as Func<bool>;
+					if (condition == null)
+						p.StandardInput.WriteLine(c);
+					for (DateTime end = DateTime.Now.AddSeconds(20); condition != null && !condition() && DateTime.Now < end; Thread.Sleep(100))
+						p.StandardInput.WriteLine("wait 0.1");
+					if (condition != null && !condition())
+						missed++;
+				}
+				p.StandardInput.Close();
+				if (!p.WaitForExit(120000))
+					p.Kill(true);
+				Assert.True(missed == 0, "a condition was not reached: " + output.Result + err.Result);
+				return output.Result + err.Result;
+			}
+		}
+
+		/// <summary>A stats server for the test: each request as "request-line decoded-form", answered 200.</summary>
+		static TcpListener Serve(List<string> requests)
+		{
+			var listener = new TcpListener(IPAddress.Loopback, 0);
+			listener.Start();
+			Task.Run(() =>
+			{
+				try
+				{
+					while (true)
+					{
+						TcpClient client = listener.AcceptTcpClient();
+						Task.Run(() => Answer(client, requests));
+					}
+				}
+				catch (SocketException) { }
+				catch (ObjectDisposedException) { }
+			});
+			return listener;
+		}
+
+		static void Answer(TcpClient client, List<string> requests)
+		{
+			using (client)
+			using (var reader = new StreamReader(client.GetStream(), Encoding.ASCII))
+			{
+				try
+				{
+					string request, line;
+					while ((request = reader.ReadLine()) != null)
+					{
+						int length = 0;
+						while (!string.IsNullOrEmpty(line = reader.ReadLine()))
+							if (line.StartsWith("Content-Length:", StringComparison.OrdinalIgnoreCase))
+								length = int.Parse(line.Substring(15).Trim());
+						var body = new char[length];
+						for (int read = 0, n; read < length; read += n)
+							if ((n = reader.Read(body, read, length - read)) == 0)
+								return;
+						byte[] answer = Encoding.ASCII.GetBytes("HTTP/1.1 200 OK\r\nContent-Length: 0\r\n\r\n");
+						client.GetStream().Write(answer, 0, answer.Length);
+						lock (requests)
+							requests.Add(request.Substring(0, request.LastIndexOf(' ') + 1) + WebUtility.UrlDecode(new string(body)) + "&");
+					}
+				}
+				catch (IOException) { }
+			}
+		}
+	}
+}
