@@ -1,7 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 
-public class ButtonsPanel : MonoBehaviour {
+public class ButtonsPanel : MonoBehaviour, ILoadedPrefab {
 
 	public GameObject MenuBtn;
 	public GameObject ContinueBtn;

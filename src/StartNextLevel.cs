@@ -62,6 +62,16 @@ public class StartNextLevel : MonoBehaviour
 			RestartBlink();
 		}
 
+		if (SessionData.Instance.readyForNextLevel)
+		{
+			// The screen's buttons take clicks once the next table is ready.
+			ButtonsPanel buttons = FindObjectOfType<ButtonsPanel>();
+			if (buttons != null)
+			{
+				buttons.EnableButtons();
+			}
+		}
+
 		if (!_tapped() || started)
 		{
 			return;

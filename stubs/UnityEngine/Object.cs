@@ -39,6 +39,7 @@ namespace UnityEngine
 		}
 		public static T[] FindObjectsOfType<T>() where T : Object =>
 			Engine.SceneObjects().Where(g => g.activeInHierarchy).SelectMany(g => g.GetComponents<T>()).Where(c => !(c is Behaviour b) || b.enabled).ToArray();
+		public static T FindObjectOfType<T>() where T : Object => FindObjectsOfType<T>().FirstOrDefault();
 
 		public static Object Instantiate(Object original) => Engine.Clone(original, null, false, null, null);
 		public static Object Instantiate(Object original, Transform parent) => Engine.Clone(original, parent, false, null, null);
