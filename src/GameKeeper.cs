@@ -151,6 +151,8 @@ public class GameKeeper : MonoBehaviour
 		Ixrarex.Instance.StartLevel(level);
 		SoundController.Instance.PlayMusic(level.GetThemeMusic());
 		Hud.ShowIntroText();
+		// The cards wait for the tutorial, whose steps look for the table's cards as dealt.
+		LockCardsInput();
 		Invoke("_runTutorial", TUTORIAL_DELAY);
 	}
 
@@ -571,6 +573,11 @@ public class GameKeeper : MonoBehaviour
 
 	public void ShuffleCardsOnTable()
 	{
+		// The faces stay as dealt until the tutorial has looked for its cards.
+		if (IsInvoking("_runTutorial"))
+		{
+			return;
+		}
 		Inventory.Instance.RemoveItem(EPowerup.Shuffle, 1);
 		DeselectCard();
 
@@ -827,6 +834,7 @@ public class GameKeeper : MonoBehaviour
 		{
 			return;
 		}
+		UnlockCardsInput();
 
 		LevelPack pack = SessionData.Instance.CurrentLevelPack;
 		if (!SessionData.Instance.backToEditor && pack.BestScore == 0)

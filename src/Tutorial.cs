@@ -265,9 +265,12 @@ public class Tutorial : MonoBehaviour
             #region step 9
 
             case "9":
-                // Step 8 runs through Invoke and never becomes currentActiveStep when step 9
-                // starts, so it is marked complete here.
-                StepDone("8");
+                // Step 8 is recorded here if it is not yet; directly, as StepDone would also clear
+                // step 9 as the current step, which would then record an empty id.
+                if (!IsStepCompleted("8"))
+                {
+                    completedSteps.Add("8");
+                }
                 _pointPlayerToDeck();
                 ShowText(EFrameType.Normal, Language.GetString("tutorial_text_6"),
                          new Vector3(0f, -1f, 0f), false);

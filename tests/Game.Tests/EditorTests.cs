@@ -1,5 +1,4 @@
 using System;
-using System.Diagnostics;
 using System.Globalization;
 using System.IO;
 using System.Linq;
@@ -14,7 +13,7 @@ namespace Game.Tests
 		const string Down = "UICanvas/DownPanel/";
 		readonly string work = Path.Combine(Path.GetTempPath(), "pairs-editor-" + Guid.NewGuid().ToString("N"));
 
-		public EditorTests() { Directory.CreateDirectory(Path.Combine(work, "data")); }
+		public EditorTests() { Directory.CreateDirectory(work); }
 
 		public void Dispose() { Directory.Delete(work, true); }
 
@@ -85,26 +84,11 @@ namespace Game.Tests
 			Assert.Contains("LoadInputField [input_field] input \"lv/1\"", parts[1]);
 		}
 
-		/// <summary>Runs the host at Editor as GameHost.Play does, but in the temp folder.</summary>
+		/// <summary>Runs the host at Editor in the temp folder.</summary>
 		string Editor(params string[] commands)
 		{
-			var psi = new ProcessStartInfo("dotnet", Path.Combine(AppContext.BaseDirectory, "Host.dll") + " Editor")
-			{
-				RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true, WorkingDirectory = work,
-			};
-			psi.Environment["GAME_DATA_PATH"] = Path.Combine(work, "data");
-			psi.Environment["GAME_ASSETS_PATH"] = Path.Combine(GameHost.Root, "Assets");
-			using (Process p = Process.Start(psi))
-			{
-				var err = p.StandardError.ReadToEndAsync();
-				var output = p.StandardOutput.ReadToEndAsync();
-				foreach (string c in commands)
-					p.StandardInput.WriteLine(c);
-				p.StandardInput.Close();
-				if (!p.WaitForExit(120000))
-					p.Kill(true);
-				return output.Result + err.Result;
-			}
+			using (var game = new GameHost { WorkingDirectory = work })
+				return game.Play("Editor", commands);
 		}
 
 		string LevelFile(string name) => Path.Combine(work, "C:/HWF2P/Levels/" + name + ".txt");

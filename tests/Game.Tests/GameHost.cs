@@ -1,7 +1,9 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Runtime.CompilerServices;
+using System.Threading;
 
 [assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
 
@@ -14,6 +16,10 @@ namespace Game.Tests
 	{
 		public static readonly string Root = FindRoot();
 		public readonly string DataPath = Path.Combine(Path.GetTempPath(), "pairs-test-" + Guid.NewGuid().ToString("N"));
+		/// <summary>Where the host runs (the editor writes its levels under it).</summary>
+		public string WorkingDirectory = Root;
+		/// <summary>More settings for the host's environment.</summary>
+		public readonly Dictionary<string, string> Environment = new Dictionary<string, string>();
 
 		public string SavePath => Path.Combine(DataPath, "User/Player/save.txt");
 
@@ -27,24 +33,42 @@ namespace Game.Tests
 			return save;
 		}
 
-		/// <summary>Starts the host at the scene (Boot when null), types the commands, returns all it printed.</summary>
-		public string Play(string scene, params string[] commands)
+		/// <summary>
+		/// Starts the host at the scene (Boot when null), types the commands, returns all it printed. A Func&lt;bool&gt;
+		/// among the commands is a condition met in real time (posts travel while no game time runs): "wait 0.1" is
+		/// typed every 0.1 s until it holds, which it must within 20 s.
+		/// </summary>
+		public string Play(string scene, params object[] commands)
 		{
 			var psi = new ProcessStartInfo("dotnet", Path.Combine(AppContext.BaseDirectory, "Host.dll") + (scene == null ? "" : " " + scene))
 			{
-				RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true, WorkingDirectory = Root,
+				RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true, WorkingDirectory = WorkingDirectory,
 			};
 			psi.Environment["GAME_DATA_PATH"] = DataPath;
 			psi.Environment["GAME_ASSETS_PATH"] = Path.Combine(Root, "Assets");
+			foreach (var setting in Environment)
+				psi.Environment[setting.Key] = setting.Value;
 			using (Process p = Process.Start(psi))
 			{
 				var err = p.StandardError.ReadToEndAsync();
 				var output = p.StandardOutput.ReadToEndAsync();
-				foreach (string c in commands)
-					p.StandardInput.WriteLine(c);
+				bool missed = false;
+				foreach (object c in commands)
+				{
+					if (c is Func<bool> condition)
+					{
+						for (DateTime end = DateTime.Now.AddSeconds(20); !condition() && DateTime.Now < end; Thread.Sleep(100))
+							p.StandardInput.WriteLine("wait 0.1");
+						missed |= !condition();
+					}
+					else
+						p.StandardInput.WriteLine(c);
+				}
 				p.StandardInput.Close();
 				if (!p.WaitForExit(120000))
 					p.Kill(true);
+				if (missed)
+					throw new Xunit.Sdk.XunitException("a condition was not reached: " + output.Result + err.Result);
 				return output.Result + err.Result;
 			}
 		}

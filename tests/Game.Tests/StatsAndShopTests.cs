@@ -33,7 +33,8 @@ namespace Game.Tests
 				var closed = new TcpListener(IPAddress.Loopback, 0);
 				closed.Start();
 				closed.Stop();
-				string played = Play(game, ((IPEndPoint)closed.LocalEndpoint).Port, "wait 1", Pack, "wait 4",
+				game.Environment["http_proxy"] = "http://127.0.0.1:" + ((IPEndPoint)closed.LocalEndpoint).Port;
+				string played = game.Play(null, "wait 1", Pack, "wait 4",
 					"click HUD/wildcards/wildcards_area", "wait 2", "click " + Box + "matrix_WildcardK/add_button", "wait 2",
 					"click " + Box + "ui_slots/slot_WildcardK_ui/slot_ui/buy_button", "wait 2", "click " + Box + "close_button", "wait 1",
 					"tap -0.75 -1.3", "tap 0.75 -1.3", "wait 1", "tree HUD/canvas", "click HUD/pause", "wait 1",
@@ -48,7 +49,8 @@ namespace Game.Tests
 				TcpListener server = Serve(posts);
 				try
 				{
-					Play(game, ((IPEndPoint)server.LocalEndpoint).Port, "wait 1", new Func<bool>(() => !File.Exists(session)),
+					game.Environment["http_proxy"] = "http://127.0.0.1:" + ((IPEndPoint)server.LocalEndpoint).Port;
+					game.Play(null, "wait 1", new Func<bool>(() => !File.Exists(session)),
 						"wait 3", "click DailyBonus/PopupDialog/GetRewardButton", new Func<bool>(() => posts.Count == 2));
 				}
 				finally
@@ -83,43 +85,6 @@ namespace Game.Tests
 				WyrmTale.JSON inventory = game.ReadSave().ToJSON("inventory");
 				Assert.Equal(1000, inventory.ToInt("coins"));
 				Assert.Equal(3, inventory.ToInt("Shuffle"));
-			}
-		}
-
-		/// <summary>
-		/// Starts the host like GameHost.Play, reaching the stats server through http_proxy on that port. Game time runs
-		/// only in commands, so at a condition among the commands it types "wait 0.1" every 0.1 s of real time while the
-		/// posts travel, until the condition holds (it must within 20 s).
-		/// </summary>
-		static string Play(GameHost game, int proxyPort, params object[] commands)
-		{
-			var psi = new ProcessStartInfo("dotnet", Path.Combine(AppContext.BaseDirectory, "Host.dll"))
-			{
-				RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true, WorkingDirectory = GameHost.Root,
-			};
-			psi.Environment["GAME_DATA_PATH"] = game.DataPath;
-			psi.Environment["GAME_ASSETS_PATH"] = Path.Combine(GameHost.Root, "Assets");
-			psi.Environment["http_proxy"] = "http://127.0.0.1:" + proxyPort;
-			using (Process p = Process.Start(psi))
-			{
-				var err = p.StandardError.ReadToEndAsync();
-				var output = p.StandardOutput.ReadToEndAsync();
-				int missed = 0;
-				foreach (object c in commands)
-				{
-					var condition = c as Func<bool>;
-					if (condition == null)
-						p.StandardInput.WriteLine(c);
-					for (DateTime end = DateTime.Now.AddSeconds(20); condition != null && !condition() && DateTime.Now < end; Thread.Sleep(100))
-						p.StandardInput.WriteLine("wait 0.1");
-					if (condition != null && !condition())
-						missed++;
-				}
-				p.StandardInput.Close();
-				if (!p.WaitForExit(120000))
-					p.Kill(true);
-				Assert.True(missed == 0, "a condition was not reached: " + output.Result + err.Result);
-				return output.Result + err.Result;
 			}
 		}
 
