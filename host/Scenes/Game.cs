@@ -23,8 +23,8 @@ namespace Host
 		///   canvas: the labels, darken (WildcardBoxDarkenScript, its collider on while the box is open),
 		///   wildcard_box (WildcardBoxScript, inactive: close_button, cards_row_N/card_RANK and card_Joker,
 		///   ui_slots/slot_RANK and slot_RANK_ui (WildcardSlotUiScript), interface/buy_missing_button ...),
-		///   pause_menu (InGameMenuController, SoundMenu in options), restart_window, quit_window (its Yes reports the
-		///   table to Ixrarex and loads LevelPack).
+		///   pause_menu (InGameMenuController, SoundMenu in options), restart_window, quit_window (its Yes loads
+		///   LevelPack).
 		/// - CongratulationScreen (PrefabLoader, inactive until a table ends): the end screens CongratulationScreen2/...
 		/// - _http (HttpScript), MainCamera; FontStyleManager, TextMeshStyleManager and the HUD's bitmap-font title (Styles.cs).
 		///   The Tutorial object comes from Boot (kept over scene loads).
