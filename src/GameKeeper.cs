@@ -38,14 +38,15 @@ public class GameKeeper : MonoBehaviour
 	public float AspectCorrectionOffset = 0.0f;
 
 	/// <summary>
-	/// One undoable move: the cards it moved as they were before, the score before it, and the locks
-	/// and keys it took off.
+	/// One undoable move: the cards it moved as they were before, the score before it, the wildcard
+	/// it used, and the locks and keys it took off.
 	/// </summary>
 	private class UndoState
 	{
 		public List<Card.StateSnapshot> Cards = new List<Card.StateSnapshot>();
 		public Score.StateSnapshot Score;
 		public bool FromStock;
+		public EPowerup Wildcard = EPowerup.None;
 		public List<KeyValuePair<Card, Card.LockInfo>> Locks = new List<KeyValuePair<Card, Card.LockInfo>>();
 	}
 
@@ -355,7 +356,10 @@ public class GameKeeper : MonoBehaviour
 
 		if (SelectedWildcard != EPowerup.None)
 		{
-			_takeWithWildcard(card);
+			if (_wildcardTakes(card))
+			{
+				_takeWithWildcard(card);
+			}
 			return;
 		}
 
@@ -426,18 +430,28 @@ public class GameKeeper : MonoBehaviour
 	}
 
 	/// <summary>
-	/// A wildcard or the joker takes any open card off the table.
+	/// A wildcard takes an open card of its rank off the table, the joker any open card.
 	/// </summary>
 	private void _takeWithWildcard(Card card)
 	{
 		DeselectCard();
 		_beginMove(card);
+		currentMove.Wildcard = SelectedWildcard;
 		_removeFromPlay(card);
 		card.Paired(0.0f);
 		Hud.FloatingWildcard.UseWildcard();
 		Hud.FloatingWildcard.Hide();
 		Tutorial.Instance.StepDone();
 		_endMove();
+	}
+
+	/// <summary>
+	/// Wildcard2..WildcardK stand for Two..King, WildcardA for the Ace.
+	/// </summary>
+	private bool _wildcardTakes(Card card)
+	{
+		int rank = SelectedWildcard - EPowerup.Wildcard2 + (int)Card.ERank.Two;
+		return SelectedWildcard == EPowerup.Joker || (int)card.Rank == (rank > (int)Card.ERank.King ? (int)Card.ERank.Ace : rank);
 	}
 
 	/// <summary>
@@ -650,6 +664,10 @@ public class GameKeeper : MonoBehaviour
 			opened.Key.CheckAndFlip();
 		}
 
+		if (state.Wildcard != EPowerup.None)
+		{
+			Inventory.Instance.AddItem(state.Wildcard, 1);
+		}
 		Score.RestoreState(state.Score);
 		CheckMoves();
 	}
@@ -695,8 +713,8 @@ public class GameKeeper : MonoBehaviour
 	#region table state
 
 	/// <summary>
-	/// The table is stuck when no pair, stock card, padlock key or picked wildcard is left. It is
-	/// still Continuable while the holders hold cards a deck restore could bring back.
+	/// The table is stuck when no pair, stock card, padlock key or card for the picked wildcard is
+	/// left. It is still Continuable while the holders hold cards a deck restore could bring back.
 	/// </summary>
 	public void CheckMoves()
 	{
@@ -714,7 +732,7 @@ public class GameKeeper : MonoBehaviour
 			}
 		}
 
-		bool hasMoves = SelectedWildcard != EPowerup.None || Deck.Holder.Count > 0 || pairsCheck.IsMoveAvailable(open)
+		bool hasMoves = (SelectedWildcard != EPowerup.None && open.Exists(_wildcardTakes)) || Deck.Holder.Count > 0 || pairsCheck.IsMoveAvailable(open)
 			|| open.Exists(c => c.IsKey && c.Lock.Type == LockType.SingleKey);
 		TableState = hasMoves || CountCardsInHolders() > 0 ? ETableState.Continuable : ETableState.NoMoreMoves;
 

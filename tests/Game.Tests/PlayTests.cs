@@ -196,20 +196,18 @@ namespace Game.Tests
 		[Fact]
 		public void AFinishedPackPaysItsStarInCoinsAndUnlocksTheNextPack()
 		{
-			// first-steps-2 is dealt at random: the twelve wildcards of a new profile take it, front row to back
-			string[] wildcards = { "3/card_Wildcard2", "3/card_Wildcard3", "3/card_Wildcard4", "3/card_Wildcard5", "2/card_Wildcard6",
-				"2/card_Wildcard7", "2/card_Wildcard8", "2/card_Wildcard9", "2/card_Wildcard10", "1/card_WildcardJ", "1/card_WildcardQ", "1/card_WildcardA" };
+			// first-steps-2 is dealt at random: twelve jokers take it, front row to back
 			string[] places = { "-3 -0.35", "-1.5 -0.35", "0 -0.35", "1.5 -0.35", "3 -0.35", "-2.25 0.6", "-0.75 0.6", "0.75 0.6", "2.25 0.6",
 				"-1.5 1.55", "0 1.55", "1.5 1.55" };
 			var takes = new List<string>();
 			for (int i = 0; i < 12; i++)
-				takes.AddRange(new[] { "tap 7.2 -4", "wait 1", "click HUD/canvas/wildcard_box/cards_row_" + wildcards[i], "wait 1", "tap " + places[i], "wait 1" });
+				takes.AddRange(new[] { "tap 7.2 -4", "wait 1", "click HUD/canvas/wildcard_box/card_Joker", "wait 1", "tap " + places[i], "wait 1" });
 			var selector = new List<string>();
 			for (int i = 0; i < 8; i++) selector.AddRange(new[] { "wait 0.5", "scene", "tree Canvas/HUD/CoinsButton" });
 			using (var game = new GameHost())
 			{
 				// the first table was cleared with a gold result before
-				Profile(game, ("lvlPacks/first-steps", "currentLvl", 1), ("lvlPacks/first-steps", "scoreGained", new[] { 3, 0 }));
+				Profile(game, ("lvlPacks/first-steps", "currentLvl", 1), ("lvlPacks/first-steps", "scoreGained", new[] { 3, 0 }), ("inventory", "Joker", 12));
 				string output = game.Play(null, Script("wait 1", FirstSteps, "wait 4", takes, "wait 12", "scene", "tree", "tap 0 0", "wait 1",
 					selector, "tree Canvas/Pager/HorizontalLayoutPanel/GridLayoutNamed(Clone)#0/GridLayout/Holder(Clone)#1"));
 				string[] s = Screens(output);

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using Xunit;
 
 namespace Game.Tests
@@ -12,9 +13,12 @@ namespace Game.Tests
 		const string Box = "HUD/canvas/wildcard_box/";
 		const string OpenBox = "click HUD/wildcards/wildcards_area";
 		const string BuyK = "click " + Box + "ui_slots/slot_WildcardK_ui/slot_ui/buy_button";
+		// the stock's sixth card, the King of Clubs, is dealt onto the second holder
+		static readonly string[] DealToKing = Enumerable.Repeat(new[] { "tap -0.98 -4.49", "wait 0.5" }, 6).SelectMany(c => c).ToArray();
+		const string TapKing = "tap 3.748 -4.49";
 
 		[Fact]
-		public void ABoughtWildcardTakesAnOpenCardOfAnyRank()
+		public void ABoughtWildcardTakesAnOpenCardOfItsRankAndUndoGivesItBack()
 		{
 			using (var game = new GameHost())
 			{
@@ -26,12 +30,14 @@ namespace Game.Tests
 				Assert.Equal(500, game.ReadSave().ToJSON("inventory").ToInt("coins"));
 				Assert.Equal(1, game.ReadSave().ToJSON("inventory").ToInt("WildcardK"));
 
-				string played = PlayFirstTable(game, OpenBox, "wait 2", "click " + Box + "cards_row_1/card_WildcardK", "wait 2",
-					"tree HUD/floating_wildcard", "tap 3.3 -0.6", "wait 2", "tree");
-				Assert.Contains("floating_wildcard [wildcard_K] (8.69 -4.26)", played);
-				Assert.Contains("[Seven_of_Spades] (10 10)", played);
-				Assert.Contains("[Seven_of_Hearts] (-3.3 -0.6)", played);
-				Assert.Equal(0, game.ReadSave().ToJSON("inventory").ToInt("WildcardK"));
+				string[] s = PlayFirstTable(game, DealToKing.Concat(new[] { OpenBox, "wait 2", "click " + Box + "cards_row_1/card_WildcardK", "wait 2",
+					"tap 3.3 -0.6", "wait 2", "tree", TapKing, "wait 2", "tree", "click HUD/undo", "wait 1", "tree" }).ToArray()).Split("floating_wildcard [");
+				// a Seven stays, the wildcard stays picked; the King goes; undo brings the King and the wildcard back
+				Assert.Contains("[Seven_of_Spades] (3.3 -0.6)", s[1]);
+				Assert.StartsWith("wildcard_K] (8.69 -4.26)", s[1]);
+				Assert.Contains("[King_of_Clubs] (10 10)", s[2]);
+				Assert.Contains("[King_of_Clubs] (3.75 -4.49)", s[3]);
+				Assert.Equal(1, game.ReadSave().ToJSON("inventory").ToInt("WildcardK"));
 			}
 		}
 
@@ -41,12 +47,12 @@ namespace Game.Tests
 			using (var game = new GameHost())
 			{
 				NewProfile(game, 2400, 0);
-				string output = PlayFirstTable(game, OpenBox, "wait 2", "tree " + Box + "interface/buy_missing_label",
+				string output = PlayFirstTable(game, DealToKing.Concat(new[] { OpenBox, "wait 2", "tree " + Box + "interface/buy_missing_label",
 					"click " + Box + "matrix_Joker/add_button", "wait 2", "tree " + Box + "ui_slots/slot_Joker_ui/slot_ui/price_tag",
 					"click " + Box + "matrix_WildcardK/add_button", "wait 2", BuyK, "wait 2",
-					"click " + Box + "cards_row_1/card_WildcardK", "wait 2", "tap 3.3 -0.6", "wait 2",
+					"click " + Box + "cards_row_1/card_WildcardK", "wait 2", TapKing, "wait 2",
 					OpenBox, "wait 2", "click " + Box + "matrix_WildcardK/add_button", "wait 2",
-					"tree " + Box + "ui_slots/slot_WildcardK_ui/slot_ui/price_tag", BuyK, "wait 1", "tree Shop(Clone)/Title");
+					"tree " + Box + "ui_slots/slot_WildcardK_ui/slot_ui/price_tag", BuyK, "wait 1", "tree Shop(Clone)/Title" }).ToArray());
 				// two missing (K, A; the joker doesn't count) cost 450 each, the joker 1500, K again 4 x 500 > 1900 coins
 				Assert.Matches("price \"900\"(.|\n)*cost_label \"1500\"(.|\n)*cost_label \"2000\"(.|\n)*Title \"Shop\"", output);
 				WyrmTale.JSON inventory = game.ReadSave().ToJSON("inventory");
