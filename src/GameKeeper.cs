@@ -182,6 +182,19 @@ public class GameKeeper : MonoBehaviour
 		}
 	}
 
+	/// <summary>
+	/// A table left before its end is dealt again when the pack next opens.
+	/// </summary>
+	void OnDestroy()
+	{
+		LevelPack pack = SessionData.Instance.CurrentLevelPack;
+		if (IsPlaying && !SessionData.Instance.backToEditor && pack.CurrentLevel > 0)
+		{
+			pack.CurrentLevel--;
+			SessionData.Instance.SaveGameState();
+		}
+	}
+
 	#region dealing
 
 	/// <summary>
@@ -455,7 +468,8 @@ public class GameKeeper : MonoBehaviour
 	}
 
 	/// <summary>
-	/// A bonus card gives its powerup (a bonus fill fills the meter) and becomes a plain card.
+	/// A bonus card gives its powerup (a bonus fill fills the meter, a bonus holder adds a holder to
+	/// the table) and becomes a plain card.
 	/// </summary>
 	private void _pickPowerup(Card card)
 	{
@@ -466,6 +480,11 @@ public class GameKeeper : MonoBehaviour
 		if (powerup == EPowerup.BonusFill)
 		{
 			Score.BonusMeter = 1.0f;
+		}
+		else if (powerup == EPowerup.BonusHolder)
+		{
+			Hud.BonusHolder.SetActive(true);
+			CardHolders.Add(new CardHolder(CardHolders.Count + 1));
 		}
 		else
 		{
@@ -844,7 +863,7 @@ public class GameKeeper : MonoBehaviour
 
 	/// <summary>
 	/// Step "1" on the first pack's first table, the key steps on the first table of a pack that has
-	/// such locks, all only while the pack has never been finished.
+	/// such locks, all only while the pack has never been finished and the table never ended.
 	/// </summary>
 	private void _runTutorial()
 	{
@@ -855,7 +874,7 @@ public class GameKeeper : MonoBehaviour
 		UnlockCardsInput();
 
 		LevelPack pack = SessionData.Instance.CurrentLevelPack;
-		if (!SessionData.Instance.backToEditor && pack.BestScore == 0)
+		if (!SessionData.Instance.backToEditor && pack.BestScore == 0 && !pack.TableBestScore.ContainsKey(level.Uuid))
 		{
 			if (SessionData.Instance.LevelPacks.IndexOf(pack) == 0 && pack.CurrentLevel == 1)
 			{

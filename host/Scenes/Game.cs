@@ -13,7 +13,7 @@ namespace Host
 		/// - GameKeeper (GameKeeper): Hud, cardPrefab Card/CardPrefab, CardStylePrefab Card/CardStyle,
 		///   ScoreTextInSpawnPool Game/ScoreText, EndScreens = CongratulationScreen
 		/// - HUD (HudScript, GuiStyleScript; the children named as GuiStyleScript's elements carry HSBAdjustmentScript):
-		///   main_hud, cards_hud, deck_holder (at the stock), holder1, holder2, flare, bonus_meter, multiplier_canvas/
+		///   main_hud, cards_hud, deck_holder (at the stock), holder1, holder2, holder3 (BonusHolder, inactive), flare, bonus_meter, multiplier_canvas/
 		///   multiplier_text; the ButtonScript buttons pause, shuffle, undo, deck_restore (at the stock, behind its
 		///   cards), bank (each a collider; "add" child on shuffle, undo, deck_restore), coins_icon (coins fly there);
 		///   wildcards (the fan: one child per wildcard Wildcard2..WildcardA, Joker with shadow and hidden;
@@ -323,6 +323,9 @@ namespace Host
 					p.ContinueBtn = MenuButton("ContinueBtn", root, "gui_next_table", p.StartNextLevel).At(660f, -470f);
 					p.MenuBtn.GetComponent<Button>().interactable = false;
 					p.ContinueBtn.GetComponent<Button>().interactable = false;
+					// anchored at the panel's left edge, from which Init's slide counts
+					foreach (GameObject button in new[] { p.MenuBtn, p.ContinueBtn })
+						((RectTransform)button.transform).anchorMin = ((RectTransform)button.transform).anchorMax = new Vector2(0f, 0.5f);
 					p.Background = Build.Image("Background", root, "darken").Inactive().GetComponent<Image>();
 					p.Background.color = new Color(0f, 0f, 0f, 0f);
 					return root;
@@ -344,6 +347,7 @@ namespace Host
 				Styled("deck_holder", hudGo, "deck_holder").At(-0.98f, -4.49f, 4f);
 				Styled("holder1", hudGo, "holder1").At(2.267f, -4.49f, 4f);
 				Styled("holder2", hudGo, "holder2").At(3.748f, -4.49f, 4f);
+				hud.BonusHolder = Styled("holder3", hudGo, "holder3").At(5.229f, -4.49f, 4f).Inactive();
 				hud.bonusMeter = Build.SpriteObj("bonus_meter", hudGo, "bonus_meter").At(-8.3f, 0.2f, 1f).GetComponent<SpriteRenderer>();
 				hud.flareTransform = Styled("flare", hudGo, "flare").At(-8.3f, -2.15f, 0.9f).transform;
 				GameObject multiplier = WorldCanvas("multiplier_canvas", hudGo).At(-8.3f, -1.65f, 0.8f);

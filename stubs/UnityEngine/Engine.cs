@@ -308,7 +308,7 @@ namespace UnityEngine
 			Transform st = src.transform;
 			if (st is RectTransform) g.AddComponent<RectTransform>();
 			Transform t = g.transform;
-			if (st is RectTransform sr && t is RectTransform rt) { rt.pivot = sr.pivot; rt.sizeDelta = sr.sizeDelta; }
+			if (st is RectTransform sr && t is RectTransform rt) { rt.pivot = sr.pivot; rt.sizeDelta = sr.sizeDelta; rt.anchorMin = sr.anchorMin; rt.anchorMax = sr.anchorMax; }
 			t.localPosition = st.localPosition; t.localRotation = st.localRotation; t.localScale = st.localScale;
 			map[st] = t;
 			foreach (Component c in src.components)

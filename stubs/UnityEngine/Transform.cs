@@ -98,14 +98,18 @@ namespace UnityEngine
 	/// <summary>UI transform: pivot and size are held; anchoredPosition is the local position's x and y (the stand-in does no canvas layout).</summary>
 	public sealed class RectTransform : Transform
 	{
-		public Vector2 pivot = new Vector2(0.5f, 0.5f), sizeDelta = new Vector2(100, 100);
+		public Vector2 pivot = new Vector2(0.5f, 0.5f), sizeDelta = new Vector2(100, 100), anchorMin = new Vector2(0.5f, 0.5f), anchorMax = new Vector2(0.5f, 0.5f);
 		internal override void CopyFrom(Transform t)
 		{
 			base.CopyFrom(t);
-			if (t is RectTransform r) { pivot = r.pivot; sizeDelta = r.sizeDelta; }
+			if (t is RectTransform r) { pivot = r.pivot; sizeDelta = r.sizeDelta; anchorMin = r.anchorMin; anchorMax = r.anchorMax; }
 		}
-		public Vector2 anchoredPosition { get => localPosition; set => localPosition = new Vector3(value.x, value.y, localPosition.z); }
-		public Vector3 anchoredPosition3D { get => localPosition; set => localPosition = value; }
+		// the point of the parent's rect that the anchored position counts from (the anchors' point under the pivot)
+		Vector3 anchorPoint => parent is RectTransform p
+			? new Vector3(p.rect.x + p.rect.width * Mathf.Lerp(anchorMin.x, anchorMax.x, pivot.x), p.rect.y + p.rect.height * Mathf.Lerp(anchorMin.y, anchorMax.y, pivot.y), 0)
+			: Vector3.zero;
+		public Vector2 anchoredPosition { get => localPosition - anchorPoint; set => localPosition = new Vector3(value.x, value.y, localPosition.z) + anchorPoint; }
+		public Vector3 anchoredPosition3D { get => localPosition - anchorPoint; set => localPosition = value + anchorPoint; }
 		public Rect rect => new Rect(-pivot.x * sizeDelta.x, -pivot.y * sizeDelta.y, sizeDelta.x, sizeDelta.y);
 	}
 }

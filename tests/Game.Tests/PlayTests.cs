@@ -100,6 +100,20 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void ABonusHolderCardAddsAHolderThatTheStockDealsOnto()
+		{
+			using (var game = new GameHost())
+			{
+				// keys-and-locks-2: the bonus holder lies open at 0.75 -1.9; the third card dealt goes onto the new holder
+				Profile(game, NoTutorial, ("lvlPacks/first-steps", "stars", 1), ("lvlPacks/keys-and-locks", "best_score", 1), ("lvlPacks/keys-and-locks", "currentLvl", 1));
+				string[] s = Screens(game.Play(null, Script("wait 1", KeysAndLocks, "wait 5", Tap("0.75 -1.9", Stock, Stock, Stock), "scene", "tree")));
+				Assert.Contains("holder3 [holder3] (5.23 -4.49)", s[1]);
+				Assert.Matches(@"Card \[\w+_of_\w+\] \(5.23 -4.49\)", s[1]);
+				Assert.Equal(0, game.ReadSave().ToJSON("inventory").ToInt("BonusHolder"));
+			}
+		}
+
+		[Fact]
 		public void PowerupsUseOneFromStockAndTheBuyPanelSellsOrSendsToTheShop()
 		{
 			using (var game = new GameHost())
@@ -190,6 +204,22 @@ namespace Game.Tests
 				Assert.Contains("score_label \"0\"", s[4]);
 				Assert.EndsWith("LevelPack\n", output);
 				Assert.Equal(0, game.ReadSave().ToJSON("lvlPacks").ToJSON("first-steps").ToInt("currentLvl"));
+			}
+		}
+
+		[Fact]
+		public void AQuitTableIsDealtAgainWhenThePackOpens()
+		{
+			using (var game = new GameHost())
+			{
+				// the Fives and Sixes in a row pay coins, which saves the pack as it is
+				Profile(game, NoTutorial);
+				game.Play(null, Script("wait 1", FirstSteps, "wait 4", Tap(Tens), Tap(Stock, Stock, Stock, Holder1, "0 -0.35", Holder1, Holder2, Stock,
+					"0 0.6", Holder1, "-0.75 1.55", "0.75 1.55"), "key Escape", "click HUD/canvas/pause_menu/btn_quit",
+					"click HUD/canvas/quit_window/btn_yes", "wait 3"));
+				Assert.Equal(0, game.ReadSave().ToJSON("lvlPacks").ToJSON("first-steps").ToInt("currentLvl"));
+				string[] s = Screens(game.Play(null, "wait 1", FirstSteps, "wait 4", "scene", "tree HUD/canvas/intro_text"));
+				Assert.Contains("intro_text \"Table 1 of 2\"", s[1]);
 			}
 		}
 

@@ -103,6 +103,19 @@ namespace Game.Tests
 			}
 		}
 
+		[Fact]
+		public void ATableClearedOnceDoesNotRunTheTutorialAgain()
+		{
+			using (var game = new GameHost())
+			{
+				// the pack was restarted after its first table was cleared
+				game.Play(null, "wait 1");
+				SetPack(game, "first-steps", "tableScore", new WyrmTale.JSON { ["first-steps-1"] = 1650 });
+				string[] s = Screens(game.Play(null, "wait 1", FirstSteps, "wait 4", "scene", "tree Tutorial"));
+				Assert.DoesNotContain("TextBox", s[1]);
+			}
+		}
+
 		/// <summary>Each move: a command as it is, or a tap on the world point "x y"; half a second apart.</summary>
 		static IEnumerable<string> Moves(params string[] moves)
 		{
