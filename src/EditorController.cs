@@ -1271,7 +1271,9 @@ public class EditorController : MonoBehaviour {
 
     public void _clearFixedCardsBtnList() {
         for (int i = CardInDeckScrollRect.transform.childCount - 1; i >= 0; i--) {
-            Destroy(CardInDeckScrollRect.transform.GetChild(i).gameObject);
+            Transform child = CardInDeckScrollRect.transform.GetChild(i);
+            child.SetParent(null);
+            Destroy(child.gameObject);
         }
     }
 

@@ -53,7 +53,8 @@ namespace Game.Tests
 				"click UICanvas/CardInDeckMenu/CardSelect/Suits/Clubs", "click UICanvas/CardInDeckMenu/CardSelect/Ranks/Two",
 				"click UICanvas/CardInDeckMenu/CardSelect/SetCard", "click UICanvas/CardInDeckMenu/Close", "wait 0.1",
 				"type " + Down + "SaveInputField r1", "click " + Down + "Save", "click " + Down + "Clear", "wait 0.1",
-				"type " + Down + "LoadInputField r1", "click " + Down + "Load", "wait 0.1", "type " + Down + "SaveInputField r2", "click " + Down + "Save");
+				"type " + Down + "LoadInputField r1", "click " + Down + "Load", "wait 0.1", "click " + Down + "Load", "wait 0.1",
+				"type " + Down + "SaveInputField r2", "click " + Down + "Save");
 
 			Level level = Read("r1");
 			JSONCard key = level.CardsList[0], ace = level.CardsList[1], locked = level.CardsList[2];
