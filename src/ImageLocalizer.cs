@@ -2,8 +2,8 @@ using UnityEngine;
 using UnityEngine.UI;
 
 /// <summary>
-/// Picks a Polish or default sprite from the system language, and re-applies it when the language
-/// update event fires.
+/// Picks a Polish or default sprite from the language Language loaded, and re-applies it when the
+/// language update event fires.
 /// </summary>
 public class ImageLocalizer : MonoBehaviour
 {
@@ -32,8 +32,7 @@ public class ImageLocalizer : MonoBehaviour
     {
         Image imgComponent = gameObject.GetComponent<Image>();
 
-        // Reads the system language even when NextLanguage has switched the loaded text file.
-        SystemLanguage lang = Application.systemLanguage;
+        SystemLanguage lang = Language.loadedLanguage;
         switch(lang)
         {
             case SystemLanguage.Polish:

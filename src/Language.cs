@@ -16,6 +16,8 @@ public static class Language
 
     private static int langIndex = 0;
 
+    public static SystemLanguage loadedLanguage = Application.systemLanguage;
+
     public static string GetString(string key)
     {
         // Loads lazily on the first lookup, using the system language.
@@ -76,6 +78,7 @@ public static class Language
 
         newJsonString.serialized = newTextString.text;
         jsonString = newJsonString;
+        loadedLanguage = lang;
         
     }
     /// <summary>

@@ -121,10 +121,14 @@ namespace Game.Tests
 			using (var game = new GameHost())
 			{
 				string shown = game.Play(null, "wait 1", "type GameController/InputName OGCHTR", "wait 1", "key Escape",
-					"tree Canvas/QuitMenu/Question", "key L", "tree Canvas/QuitMenu/Question");
+					"tree Canvas/QuitMenu/Question", "key L", "tree Canvas/QuitMenu/Question", "click Canvas/QuitMenu/NoButton",
+					"click " + Pack, "wait 4", "key Escape", "tree pause_menu/title", "key L", "tree pause_menu/title", "key L",
+					"tree pause_menu/title");
 				int en = shown.IndexOf("Question \"" + english.ToString("gui_quit_question") + "\"");
 				int pl = shown.IndexOf("Question \"" + polish.ToString("gui_quit_question") + "\"");
 				Assert.True(en >= 0 && pl > en, shown);
+				string[] titles = shown.Split('\n').Where(line => line.StartsWith("title [")).Select(line => line.Split(' ')[1]).ToArray();
+				Assert.Equal(new[] { "[title_pause_pl]", "[title_pause]", "[title_pause_pl]" }, titles);
 			}
 		}
 	}
