@@ -18,7 +18,7 @@ public class ProfileSwitch : MonoBehaviour
     private float screenW = Screen.width;
     private float screenH = Screen.height;
 
-    public string profileToLoad;
+    public string profileToLoad = "save.txt";
     private string stringToEdit = "name";
 
     void Awake()
@@ -85,6 +85,8 @@ public class ProfileSwitch : MonoBehaviour
                 if(GUI.Button(new Rect(0,0+60*i,240,60), namesToDisplay[i])) {
                     FileInfo fileInfo = new FileInfo(filesPaths[i]);
                     profileToLoad = fileInfo.Name;
+                    // GameController reads and writes the file named by profileToLoad.
+                    SessionData.Instance.RestoreGameState();
                     // Kept across the scene change so the next scene can read profileToLoad.
                     DontDestroyOnLoad(gameObject);
                     Application.LoadLevel("LevelPack");
@@ -106,6 +108,7 @@ public class ProfileSwitch : MonoBehaviour
                 if(GUI.Button(new Rect(screenW/2,screenH/2-30,240,60), "Create")) {
                     showNewProfile = true;
                     profileToLoad = stringToEdit+".txt";                                        
+                    SessionData.Instance.RestoreGameState();
                     DontDestroyOnLoad(gameObject);
                     Application.LoadLevel("LevelPack");
                 }

@@ -25,8 +25,8 @@ namespace Garnodex
         // path for where the save file is stored
         public static string PLAYER_PATH;
 
-        // name of the save file
-        private string fileName = "/save.txt";
+        // name of the save file: the profile chosen in ProfileSwitch, beside it (save.txt until another is chosen)
+        private string fileName { get { return "/" + GetComponent<ProfileSwitch>().profileToLoad; } }
 
         // player password for decrypting the save file
         private static byte[] password = new byte[] {
@@ -367,6 +367,10 @@ namespace Garnodex
              * 1. initialize inventory with goods
              * 2. Setup player name
              */
+            // A profile made after another one was played starts without that one's goods and packs.
+            Inventory.Instance.Items.Clear();
+            SessionData.Instance.LoadedPacks.Clear();
+            SessionData.Instance.LevelPacks.Clear();
             Inventory.Instance.SuppressSaveOnStateChange = true;
             {
                 Inventory.Instance.AddItem(Item.COINS, 1000);

@@ -20,12 +20,21 @@ namespace UnityEngine
 		Mouse0 = 323, Mouse1, Mouse2
 	}
 
-	/// <summary>Immediate-mode GUI: nothing is drawn or clicked; `drawn` holds the texts of the last OnGUI pass, for the host to print.</summary>
+	/// <summary>Immediate-mode GUI: nothing is drawn; `drawn` holds the texts of the last OnGUI pass, for the host to print.
+	/// A button is clicked by the mouse going up inside its Rect (GUI coordinates: from the top left of the screen);
+	/// a text field takes the letter and digit keys going down, and Backspace.</summary>
 	public static class GUI
 	{
 		public static readonly System.Collections.Generic.List<string> drawn = new System.Collections.Generic.List<string>();
-		public static bool Button(Rect position, string text) { drawn.Add(text); return false; }
-		public static string TextField(Rect position, string text, int maxLength) { drawn.Add(text); return text; }
+		public static bool Button(Rect position, string text) { drawn.Add(text); return Input.GetMouseButtonUp(0) && position.Contains(new Vector2(Input.mousePosition.x, Screen.height - Input.mousePosition.y)); }
+		public static string TextField(Rect position, string text, int maxLength)
+		{
+			if (Input.GetKeyDown(KeyCode.Backspace) && text.Length > 0) text = text.Substring(0, text.Length - 1);
+			foreach (KeyCode k in Enum.GetValues(typeof(KeyCode)))
+				if (Input.GetKeyDown(k) && (k >= KeyCode.A && k <= KeyCode.Z || k >= KeyCode.Alpha0 && k <= KeyCode.Alpha9) && text.Length < maxLength) text += (char)k;
+			drawn.Add(text);
+			return text;
+		}
 	}
 
 	public static class Gizmos

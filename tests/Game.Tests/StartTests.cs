@@ -89,6 +89,31 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void TheDeveloperChoosesAProfileOnDiskOrMakesANewOne()
+		{
+			using (var game = new GameHost())
+			{
+				// the first start's profile becomes Bob's, with 7 coins; the next start lists it, then writes a new save.txt
+				game.Play(null, "wait 1");
+				WyrmTale.JSON bob = game.ReadSave();
+				bob.ToJSON("player")["name"] = "Bob";
+				bob.ToJSON("inventory")["coins"] = 7;
+				File.WriteAllText(Path.Combine(game.DataPath, "User/Player/bob.txt"), Garnodex.GameController.EncryptAndCompressData(bob.serialized));
+				File.Delete(game.SavePath);
+
+				// GUI rects from the top left of the 1920 x 1080 screen; 100 pixels a world unit in the selector:
+				// Bob at -8.4 5.1, New Profile at 0 0, Create at 1.2 0
+				string shown = game.Play(null, "wait 1", "type GameController/InputName OGCHTR", "wait 0.2", "tap -8.4 5.1", "wait 1", "tree Canvas/HUD",
+					"tap 0 0", "key Backspace", "key Backspace", "key Backspace", "key Backspace", "key C", "key A", "key T", "tap 1.2 0", "wait 1", "tree Canvas/HUD");
+				Assert.Matches("CoinsLabel \"7\"(.|\n)*CoinsLabel \"1000\"", shown);
+				Assert.Equal("OGCHTR", game.ReadSave().ToJSON("player").ToString("name"));
+				var cat = new WyrmTale.JSON();
+				cat.serialized = Garnodex.GameController.DecryptAndDecompressData(File.ReadAllText(Path.Combine(game.DataPath, "User/Player/cat.txt")));
+				Assert.Equal(1000, cat.ToJSON("inventory").ToInt("coins"));
+			}
+		}
+
+		[Fact]
 		public void SelectorShowsThePacksAndOnlyAnUnlockedOneOpens()
 		{
 			using (var game = new GameHost())
