@@ -6,7 +6,7 @@ using System.Threading.Tasks;
 using UnityEngine;
 
 /// <summary>
-/// Sends Ixrarex's stats posts. Lives on the scene object named "_http", which Ixrarex finds by
+/// Sends Ixrarex's stats posts. Lives on the object "_http" (kept over scene loads), which Ixrarex finds by
 /// name. Each post's Data goes form-encoded to its Url; the proxy settings of the environment
 /// (http_proxy) apply.
 /// </summary>
@@ -21,6 +21,11 @@ public class HttpScript : MonoBehaviour
 	/// still reports.
 	/// </summary>
 	private Action pendingFailure;
+
+	void Awake()
+	{
+		DontDestroyOnLoad(gameObject);
+	}
 
 	/// <summary>
 	/// Sends the queued posts in order, taking each one off the queue once the server accepted it.
@@ -80,7 +85,7 @@ public class HttpScript : MonoBehaviour
 
 	void OnDestroy()
 	{
-		// A send cut short (say by a scene switch) counts as failed, so the queue gets saved and
+		// A send cut short (say by quitting) counts as failed, so the queue gets saved and
 		// Ixrarex can send again later.
 		if (pendingFailure != null)
 		{

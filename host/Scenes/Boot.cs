@@ -13,7 +13,7 @@ namespace Host
 		/// - Tutorial (kept over scene loads) with its GUIHolder as first child; after GameController, as its
 		///   Awake reads the restored player; saving and every scene switch use it.
 		/// - SoundController (kept over scene loads; it adds its music and sound AudioSources).
-		/// - _http with HttpScript, the stats poster Ixrarex finds by that name.
+		/// - _http (kept over scene loads) with HttpScript, the stats poster Ixrarex finds by that name.
 		/// - MainCamera.
 		/// </summary>
 		static void RegisterBoot()

@@ -26,8 +26,8 @@ namespace Host
 		///   pause_menu (InGameMenuController, SoundMenu in options), restart_window, quit_window (its Yes loads
 		///   LevelPack).
 		/// - CongratulationScreen (PrefabLoader, inactive until a table ends): the end screens CongratulationScreen2/...
-		/// - _http (HttpScript), MainCamera; FontStyleManager, TextMeshStyleManager and the HUD's bitmap-font title (Styles.cs).
-		///   The Tutorial object comes from Boot (kept over scene loads).
+		/// - MainCamera; FontStyleManager, TextMeshStyleManager and the HUD's bitmap-font title (Styles.cs).
+		///   The Tutorial and _http objects come from Boot (kept over scene loads).
 		/// </summary>
 		static partial void RegisterGame()
 		{
@@ -469,7 +469,6 @@ namespace Host
 					k.EndScreens = end;
 				});
 
-				Build.Go("_http").Add<HttpScript>();
 				Build.Camera();
 			}
 

@@ -20,7 +20,7 @@ namespace Host
 		///   - LevelPackController (made after EffectsController, whose Awake its OnEnable needs)
 		/// - EffectsController: coins (prefab Effects/Coin) fly to CoinsButton
 		/// - DailyBonus (DailyBonusScript): Darken, PopupCatcher, PopupDialog (RewardLabel, GetRewardButton), inactive
-		/// - _http (HttpScript): Ixrarex's stats posts; MainCamera (size 5.4: the canvas is 1920 x 1080)
+		/// - MainCamera (size 5.4: the canvas is 1920 x 1080); _http comes from Boot (kept over scene loads)
 		/// Prefab Shop/Shop (ShopController) is registered here; the Game scene uses it too.
 		/// </summary>
 		static void RegisterLevelPack()
@@ -102,7 +102,6 @@ namespace Host
 					Build.Label("Text", get, "gui_daily_bonus_button");
 				});
 
-				Build.Go("_http").Add<HttpScript>();
 				Build.Camera(5.4f);
 			});
 		}

@@ -24,7 +24,7 @@ namespace Game.Tests
 			{
 				string session = Path.Combine(game.DataPath, "session.dat");
 				game.Play(null, "wait 1");
-				// the first table, its tutorial passed: a King wildcard bought, the Tens taken, the table restarted
+				// the first table, its tutorial passed: a King wildcard bought, the Tens taken, the table restarted; its post kept once the send fails
 				WyrmTale.JSON save = game.ReadSave();
 				var pack = new WyrmTale.JSON();
 				pack["best_score"] = 1;
@@ -38,20 +38,28 @@ namespace Game.Tests
 					"click HUD/wildcards/wildcards_area", "wait 2", "click " + Box + "matrix_WildcardK/add_button", "wait 2",
 					"click " + Box + "ui_slots/slot_WildcardK_ui/slot_ui/buy_button", "wait 2", "click " + Box + "close_button", "wait 1",
 					"tap -0.75 -1.3", "tap 0.75 -1.3", "wait 1", "tree HUD/canvas", "click HUD/pause", "wait 1",
-					"click HUD/canvas/pause_menu/btn_restart", "wait 1", "click HUD/canvas/restart_window/btn_yes", "wait 3");
+					"click HUD/canvas/pause_menu/btn_restart", "wait 1", "click HUD/canvas/restart_window/btn_yes", "wait 3",
+					new Func<bool>(() => { try { return Garnodex.GameController.DecryptAndDecompressData(File.ReadAllText(session)).Contains("first-steps-1"); }
+						catch (Exception) { return false; } }));
 				Assert.Contains("coins_label \"500\"", played);
 				Assert.Contains("score_label \"50\"", played);
 				string kept = Garnodex.GameController.DecryptAndDecompressData(File.ReadAllText(session));
 				Assert.Contains("\"level_uuid\":\"first-steps-1\"", kept);
 
-				// the next start with the server up sends what was kept; then the daily bonus posts a store transaction
+				// the next start with the server up sends what was kept; then the daily bonus posts a store transaction;
+				// then a table restarted right after its post is sent, and the selector's post for the restarted table: each once
 				var posts = new List<string>();
 				TcpListener server = Serve(posts);
 				try
 				{
 					game.Environment["http_proxy"] = "http://127.0.0.1:" + ((IPEndPoint)server.LocalEndpoint).Port;
 					game.Play(null, "wait 1", new Func<bool>(() => !File.Exists(session)),
-						"wait 3", "click DailyBonus/PopupDialog/GetRewardButton", new Func<bool>(() => posts.Count == 2));
+						"wait 3", "click DailyBonus/PopupDialog/GetRewardButton", new Func<bool>(() => posts.Count == 2),
+						Pack, "wait 4", "tap -0.75 -1.3", "tap 0.75 -1.3", "wait 1", "click HUD/pause", "wait 1",
+						"click HUD/canvas/pause_menu/btn_restart", "wait 1", "click HUD/canvas/restart_window/btn_yes", "wait 3",
+						new Func<bool>(() => posts.Count == 3), "click HUD/pause", "wait 1", "click HUD/canvas/pause_menu/btn_quit", "wait 1",
+						"click HUD/canvas/quit_window/btn_yes", "wait 3",
+						new Func<bool>(() => posts.Count > 3 && !posts[posts.Count - 1].Contains("[score_earned]")));
 				}
 				finally
 				{
@@ -63,6 +71,8 @@ namespace Game.Tests
 					Assert.Contains(field, posts[0]);
 				Assert.StartsWith("POST http://stats-server.example/api/v1/store_transactions ", posts[1]);
 				Assert.Contains("product_code=daily_bonus_1&", posts[1]);
+				Assert.Equal(4, posts.Count);
+				Assert.Contains("[score_earned]=50&", posts[2]);
 			}
 		}
 
@@ -88,7 +98,7 @@ namespace Game.Tests
 			}
 		}
 
-		/// <summary>A stats server for the test: each request as "request-line decoded-form", answered 200.</summary>
+		/// <summary>A stats server for the test: each request as "request-line decoded-form", recorded, then answered 200.</summary>
 		static TcpListener Serve(List<string> requests)
 		{
 			var listener = new TcpListener(IPAddress.Loopback, 0);
@@ -127,10 +137,10 @@ namespace Game.Tests
 						for (int read = 0, n; read < length; read += n)
 							if ((n = reader.Read(body, read, length - read)) == 0)
 								return;
-						byte[] answer = Encoding.ASCII.GetBytes("HTTP/1.1 200 OK\r\nContent-Length: 0\r\n\r\n");
-						client.GetStream().Write(answer, 0, answer.Length);
 						lock (requests)
 							requests.Add(request.Substring(0, request.LastIndexOf(' ') + 1) + WebUtility.UrlDecode(new string(body)) + "&");
+						byte[] answer = Encoding.ASCII.GetBytes("HTTP/1.1 200 OK\r\nContent-Length: 0\r\n\r\n");
+						client.GetStream().Write(answer, 0, answer.Length);
 					}
 				}
 				catch (IOException) { }
