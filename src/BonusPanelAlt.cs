@@ -141,6 +141,8 @@ public class BonusPanelAlt : MonoBehaviour, ILoadedPrefab {
 		// xz is how far DecorDown still is above the target of a step tween that may have been
 		// cancelled, so that distance is added to the final move.
 		float xz = decorDownPos.y-targetDecorDown;
+		// The end of this move is the new target, so a later skip finishes it rather than undoing it.
+		targetDecorDown = decorDownPos.y - elementDistance*objAdd-xz;
 		LeanTween.cancel (decorDown);
 		// Moves DecorDown down one element distance for each flushed line plus the leftover xz,
 		// e.g. two lines and xz 10 give 55*2+10 = 120.

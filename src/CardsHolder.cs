@@ -43,6 +43,8 @@ public class CardsHolder : MonoBehaviour
 
         for (int i = 0; i < diamonds.Length; i++) Resources.UnloadAsset(diamonds[i]);
 
+        for (int i = 0; i < wildcards.Length; i++) Resources.UnloadAsset(wildcards[i]);
+
         clubs = null;
         spades = null;
         hearts = null;

@@ -405,10 +405,10 @@ public class HudScript : MonoBehaviour
 		}
 		
 		// While paused, or when coins are spent, no pickup animation runs, so the label target
-		// jumps straight to the real inventory count.
-		if (GameKeeper.Instance.IsPaused || deltaCount < 0)
+		// moves straight by the change; coins still flying in add theirs when they land.
+		if (itemName == Item.COINS && (GameKeeper.Instance.IsPaused || deltaCount < 0))
 		{
-			acknowledgedCoins = Inventory.Instance.GetItemCount(Item.COINS);
+			acknowledgedCoins += deltaCount;
 		}
 		
 		int coinValue = 1;
@@ -575,9 +575,8 @@ public class HudScript : MonoBehaviour
 	{
 		var inventory = Inventory.Instance;
 		
-		// coinsScored here is the z-order counter, so this compares the label value against it
-		// rather than the coin total.
-		if (displayCoins != coinsScored)
+		// The label is written only when the value it shows has changed.
+		if (coinsLabel.text != ((int)(displayCoins)).ToString())
 		{
 			coinsLabel.text = ((int)(displayCoins)).ToString();
 		}

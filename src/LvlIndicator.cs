@@ -167,9 +167,9 @@ public class LvlIndicator : MonoBehaviour, ILoadedPrefab
             }
 
             // CurrentLevel is 1-based, so the dot for the table just finished is at CurrentLevel -
-            // 1.
+            // 1; it shows won or, for a lost table, red.
             dotsPanel.transform.GetChild(lvlPack.CurrentLevel - 1).gameObject.GetComponent<TableIndicatorDot>()
-                .SetCurrentLevelState(TableIndicatorDot.TableState.Win);
+                .SetCurrentLevelState(currentLevelCleared ? TableIndicatorDot.TableState.Win : TableIndicatorDot.TableState.Red);
         }
     }
 
@@ -236,11 +236,8 @@ public class LvlIndicator : MonoBehaviour, ILoadedPrefab
 
         lvlPack = pack;
 
-        // currentLevelCleared is only ever set to true, never back to false.
-        if(cardsOnTable == 0)
-        {
-            currentLevelCleared = true;
-        }
+        // currentLevelCleared is what ShowIndicators marks the current table's dot by.
+        currentLevelCleared = isCurrentLvlWon;
     }
 
     void _setPackTextSummary(int stars)

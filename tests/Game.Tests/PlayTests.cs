@@ -212,12 +212,13 @@ namespace Game.Tests
 		{
 			using (var game = new GameHost())
 			{
-				// the Fives and Sixes in a row pay coins, which saves the pack as it is
+				// the Fives and Sixes in a row pay coins, which saves the pack as it is; a shuffle while the coin flies in
 				Profile(game, NoTutorial);
-				game.Play(null, Script("wait 1", FirstSteps, "wait 4", Tap(Tens), Tap(Stock, Stock, Stock, Holder1, "0 -0.35", Holder1, Holder2, Stock,
-					"0 0.6", Holder1, "-0.75 1.55", "0.75 1.55"), "key Escape", "click HUD/canvas/pause_menu/btn_quit",
-					"click HUD/canvas/quit_window/btn_yes", "wait 3"));
+				string played = game.Play(null, Script("wait 1", FirstSteps, "wait 4", Tap(Tens), Tap(Stock, Stock, Stock, Holder1, "0 -0.35", Holder1, Holder2, Stock,
+					"0 0.6", Holder1, "-0.75 1.55", "0.75 1.55"), "click HUD/shuffle", "wait 3", "tree HUD/canvas/coins_label", "key Escape",
+					"click HUD/canvas/pause_menu/btn_quit", "click HUD/canvas/quit_window/btn_yes", "wait 3"));
 				Assert.Equal(0, game.ReadSave().ToJSON("lvlPacks").ToJSON("first-steps").ToInt("currentLvl"));
+				Assert.Contains("coins_label \"" + game.ReadSave().ToJSON("inventory").ToInt("coins") + "\"", played);
 				string[] s = Screens(game.Play(null, "wait 1", FirstSteps, "wait 4", "scene", "tree HUD/canvas/intro_text"));
 				Assert.Contains("intro_text \"Table 1 of 2\"", s[1]);
 			}
