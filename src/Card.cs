@@ -694,14 +694,13 @@ public class Card : MonoBehaviour
 	
 	public void HideSelection()
 	{
-		this.Selection.gameObject.SetActive( false );
 		LeanTween.cancel( this.Selection.gameObject );
 		LeanTween.value( this.Selection.gameObject, 1f, 0f, 0.350f ).setOnUpdate( ( float v ) =>
 			{
 				Color c = this.SelectionColor;
 				c.a = v;
 				this.Selection.color = c;
-			} );
+			} ).setOnComplete( () => this.Selection.gameObject.SetActive( false ) );
 	}
 
 	public void CollideWithCard( Card colliderCard )
@@ -721,7 +720,7 @@ public class Card : MonoBehaviour
                 this.cardsAbove.Add(colliderCard);
 			}
 		}
-		else if ( !IsInDeck && !this.cardsUnder.Contains( colliderCard ) )
+		else if ( !IsInDeck && !colliderCard.IsInDeck && !this.cardsUnder.Contains( colliderCard ) )
 		{
             this.cardsUnder.Add(colliderCard);
 		}

@@ -21,9 +21,9 @@ public class Deck
     /// </summary>
     public Deck(GameObject cardPref)
     {
-        // Clearing the shared static prefab makes GenerateDeck load it from Resources on every
-        // construction.
-        CardPrefab = null;
+        // The given prefab is shared by every deck; GenerateDeck loads it from Resources only
+        // when none is given.
+        CardPrefab = cardPref;
         Cards = GenerateDeck();
         Shuffle();
         Holder = new CardHolder(-1);
@@ -109,12 +109,15 @@ public class Deck
         return deck;
     }
     /// <summary>
-    /// Appends another full deck and reshuffles everything, cards not drawn yet included.
+    /// Appends another full deck and reshuffles the cards not drawn yet with it; drawn cards keep
+    /// their places before the draw index.
     /// </summary>
     public void GenerateNextDeck()
     {
         Cards.AddRange(GenerateDeck());
-        Shuffle();
+        List<Card> undrawn = Cards.GetRange(m_indexInDeck, Cards.Count - m_indexInDeck);
+        Cards.RemoveRange(m_indexInDeck, undrawn.Count);
+        Cards.AddRange(ShuffleList(undrawn));
     }
 
     public void Shuffle()

@@ -9,7 +9,7 @@ using UnityEngine;
 /// What the Game scene must give it (public fields):
 ///   Hud                   - the HUD object's HudScript; its child "top_bar" holds the no-more-moves
 ///                           button and is shown while the table is stuck.
-///   cardPrefab            - the "Card/CardPrefab" prefab (Deck loads that path itself): root tagged
+///   cardPrefab            - the "Card/CardPrefab" prefab (each Deck is built from it): root tagged
 ///                           "CardParent" with a Collider2D, child 0 holding Card and a SpriteRenderer.
 ///   CardStylePrefab       - an object with CardsHolder (the faces, backs, lock and bonus sprites); its
 ///                           back is replaced by one of the theme's ("Themes/theme/rev/CardsRev").

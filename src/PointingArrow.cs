@@ -30,6 +30,12 @@ public class PointingArrow : MonoBehaviour
         GameObject glowObject = null;
         float x, y;
 
+        // Tweens of an earlier call, the looping ones too, are stopped before new ones start.
+        LeanTween.cancel(image.gameObject);
+        LeanTween.cancel(glow.gameObject);
+        LeanTween.cancel(gameObject.transform.FindChild("Arrow").gameObject);
+        LeanTween.cancel(gameObject.transform.FindChild("Circle").gameObject);
+
         if (circle)
         {
             glowObject = gameObject.transform.FindChild("Circle").gameObject;
@@ -48,6 +54,9 @@ public class PointingArrow : MonoBehaviour
 
             _zeroAlpha(gameObject.transform.FindChild("Circle").transform.FindChild("Image").GetComponent<Image>());
             _zeroAlpha(gameObject.transform.FindChild("Circle").transform.FindChild("Glow").GetComponent<Image>());                                    
+
+            image = gameObject.transform.FindChild("Arrow").transform.FindChild("Image").GetComponent<Image>();
+            glow = gameObject.transform.FindChild("Arrow").transform.FindChild("Glow").GetComponent<Image>();
         }
 
         x = 0;

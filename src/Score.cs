@@ -135,9 +135,9 @@ public class Score
     public void RestoreState(StateSnapshot state)
     {
         Total = state.Total;
-        // Takes the snapshot's dictionary by reference, so restoring the same snapshot twice
-        // shares one dictionary.
-        eventScores = state.EventScores;
+        // Copies the snapshot's dictionary, so later scoring does not change the snapshot and it
+        // can be restored again.
+        eventScores = new Dictionary<string, int>(state.EventScores);
         previousRank = state.PreviousRank;
         sequenceCount = state.SequenceCount;
         currentSequence = state.CurrentSequence;
@@ -312,6 +312,13 @@ public class Score
         {
             _scoredSpeedBonus();
         }
+
+        // The bonus is shown at the powerup card and cleared, so the next pair does not show it.
+        for (int i = 0; i < bonusAward.Count; i++)
+        {
+            _showScoreText(bonusAward[i].text, bonusAward[i].score, _getNextScoreTextPosition(powerupCard.transform.position, true), true);
+        }
+        bonusAward.Clear();
     }
 
     public void FakeScore(Vector3 pos)
@@ -524,8 +531,9 @@ public class Score
             return true;
         }
 
-        // BreakSequence sets the count to 1, so the breaking card starts a new run.
+        // BreakSequence sets the count to 1, so the breaking card starts a new run with its rank.
         BreakSequence();
+        currentSequence = rank.ToString();
 
         return false;
     }

@@ -65,11 +65,12 @@ public class Tutorial : MonoBehaviour
 
     /// <summary>
     /// Locked cards belong to the previous scene's deck, so the list of cards left open for the
-    /// step is dropped on every scene load.
+    /// step, and the unlock owed after it, are dropped on every scene load.
     /// </summary>
     void OnLevelWasLoaded(int level)
     {
         unlockedCardsForStep.Clear();
+        unlockCardsAfterStep = false;
     }
     
 
@@ -732,9 +733,9 @@ public class Tutorial : MonoBehaviour
 
                     Vector3 scale = new Vector3(1f, 1f, 1f);
 
-                    // Shrinks from 0.01 to 0 over 0.2 s, the same delay used before destroying
-                    // them.
-                    LeanTween.value(child, 0.01f, 0f, 0.2f).setOnUpdate((float val) =>
+                    // Shrinks from full size to 0 over 0.2 s, the same delay used before
+                    // destroying them.
+                    LeanTween.value(child, 1f, 0f, 0.2f).setOnUpdate((float val) =>
                         {
                             scale.x = val;
                             scale.y = val;

@@ -80,16 +80,22 @@ namespace Game.Tests
 			{
 				game.Play(null, "wait 1");
 				SetPack(game, "first-steps", "best_score", 1);
-				var commands = new List<string> { "wait 1", FirstSteps };
+				SetPack(game, "keys-and-locks", "isLocked", false);
+				// the key step of keys-and-locks left unfinished for the selector first
+				var commands = new List<string> { "wait 1", KeysAndLocks, "wait 4", "key Escape", "click HUD/canvas/pause_menu/btn_quit",
+					"click HUD/canvas/quit_window/btn_yes", "wait 3", FirstSteps };
 				commands.AddRange(stuck);
-				// opening the wildcard box is one of the moves the steps ask for; then the table starts again
-				commands.AddRange(new[] { "tap 7.2 -4", "wait 1", "scene", "tree Tutorial", "click " + Box + "close_button", "wait 1", "key Escape",
+				// opening the wildcard box is one of the moves the steps ask for, and the Queen can then be taken with a wildcard;
+				// then the table starts again
+				commands.AddRange(new[] { "tap 7.2 -4", "wait 1", "scene", "tree Tutorial", "click " + Box + "cards_row_1/card_WildcardQ", "wait 1",
+					"tap 0 -0.35", "wait 1", "tree", "key Escape",
 					"click HUD/canvas/pause_menu/btn_restart", "click HUD/canvas/restart_window/btn_yes", "wait 1" });
 				commands.AddRange(stuck);
 				string[] s = Screens(game.Play(null, commands.ToArray()));
 				Assert.Contains("No more moves!", s[1]);
 				Assert.Contains("btnNoMoreMoves", s[1]);
 				Assert.DoesNotContain("TextBox", s[2]);
+				Assert.DoesNotMatch(@"Card \[Queen_of_Hearts\] \(-?0[.\d]* -0.35\)", s[2]);
 				Assert.Contains("btnNoMoreMoves", s[3]);
 				Assert.DoesNotContain("TextBox", s[3]);
 				Assert.Equal(new[] { "noMoreMoves", "noMoreMoves2", "noMoreMovesEnd" },
