@@ -80,10 +80,10 @@ public class Ixrarex {
             WyrmTale.JSON json = new WyrmTale.JSON();
             string encryptedData = System.IO.File.ReadAllText(filePath);
             try {
-                // If decryption throws FormatException, the saved file is deleted and nothing is
-                // restored, so one bad file cannot block later saves.
+                // If decryption throws (a file that is not Base64, or cut short), the saved file is
+                // deleted and nothing is restored, so one bad file cannot block later saves.
                 json.serialized = Garnodex.GameController.DecryptAndDecompressData(encryptedData);
-            } catch(System.FormatException) {
+            } catch(System.Exception) {
                 System.IO.File.Delete(filePath);
                 return;
             }
@@ -434,6 +434,8 @@ public class Ixrarex {
     bool _checkInternetConnection() {
         if(Application.internetReachability != NetworkReachability.NotReachable) {
             isConnectedToInternet = true;
+        } else {
+            isConnectedToInternet = false;
         }
 
         return isConnectedToInternet;

@@ -23,8 +23,8 @@ public class SessionData
     {
         LevelPacks = new List<LevelPack>();
         LoadedPacks = new Dictionary<string, object>();
-        // Looked up only once, at construction; if none is found then, SaveGameState and
-        // RestoreGameState do nothing.
+        // Looked up again by _getController while none is held or the held one was destroyed;
+        // with no GameController in the scene, SaveGameState and RestoreGameState do nothing.
         gameController = GameObject.Find("GameController");
     }
     
@@ -216,6 +216,10 @@ public class SessionData
 
     GameObject _getController()
     {
+        if (this.gameController == null)
+        {
+            this.gameController = GameObject.Find("GameController");
+        }
         return this.gameController;
     }
 

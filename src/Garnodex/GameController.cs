@@ -45,7 +45,7 @@ namespace Garnodex
         // use this for initialization
         private void Awake()
         {
-            // Every logged exception is written to crashlog.txt before _crash is called.
+            // Every logged exception is written to crashlog.txt before _crash quits the game.
             Application.logMessageReceived += LogCallback;
 
             // Set before the singleton check so every copy sees the same path.
@@ -89,7 +89,7 @@ namespace Garnodex
 
         private void _crash()
         {
-            _crash();
+            Application.Quit();
         }
 
         // initialize all the needed settings for the game
@@ -230,9 +230,9 @@ namespace Garnodex
             save["player"] = player;
 
             // save the data
-            _checkedWriteFile(PLAYER_PATH + fileName, EncryptAndCompressData(save.serialized), true);
-            // Cleared only after writing, so calls made during the write are dropped.
+            // Cleared before writing, so a write that throws does not drop every later save.
             saveRequest = false;
+            _checkedWriteFile(PLAYER_PATH + fileName, EncryptAndCompressData(save.serialized), true);
         }
 
         // restores the game with the given save string
@@ -241,7 +241,7 @@ namespace Garnodex
             string playerFilePath = PLAYER_PATH + fileName;
             if(File.Exists(playerFilePath))
             {
-                // Stays 8 if reading fails before the version is read, so no migration runs.
+                // Stays 8 if reading fails, so no migration runs.
                 int loadedVersion = 8;
                 JSON save = new JSON();
                 try
@@ -267,12 +267,12 @@ namespace Garnodex
                 catch(Exception)
                 {
                     // Any failure in reading, decoding or loading falls back to the backup or a
-                    // fresh profile.
+                    // fresh profile, which migrates (or needs no migration) on its own.
+                    loadedVersion = APP_VERSION;
                     _recreateProfileFile();
                 }
 
-                // Runs even after the fallback path, using the version read before the failure, if
-                // any.
+                // Runs only when this file loaded; the fallback path has set the version back.
                 if (loadedVersion != APP_VERSION)
                 {
                     _migrateLoadedData(loadedVersion);

@@ -48,6 +48,15 @@ namespace Game.Tests
 				File.Delete(game.SavePath + ".bak");
 				game.Play(null, "wait 1");
 				Assert.NotEqual(uuid, game.ReadSave().ToJSON("player").ToString("uuid"));
+
+				// a stats file cut short is dropped; a profile beside the save cut short throws: crashlog.txt, then the game quits
+				game.WorkingDirectory = game.DataPath;
+				File.WriteAllText(Path.Combine(game.DataPath, "session.dat"), "AAAA");
+				Assert.EndsWith("LevelPack", game.Play(null, "wait 1", "scene").Trim());
+				Assert.False(File.Exists(Path.Combine(game.DataPath, "crashlog.txt")));
+				File.WriteAllText(Path.Combine(game.DataPath, "User/Player/bob.txt"), "AAAA");
+				Assert.DoesNotContain("Stack overflow", game.Play(null, "wait 1", "scene"));
+				Assert.True(File.Exists(Path.Combine(game.DataPath, "crashlog.txt")));
 			}
 		}
 

@@ -5,9 +5,9 @@ namespace SRDebugger.Internal
     /// </summary>
     public static class SRDebugApi
     {
-        public const string Protocol = "http://";
+        public const string Protocol = "https://";
         /// <summary>
-        /// The endpoint is built on plain HTTP, so bug reports are sent unencrypted.
+        /// The endpoint is built on HTTPS, so bug reports are sent encrypted.
         /// </summary>
         public const string EndPoint = Protocol + "srdebugger.stompyrobot.uk";
         public const string BugReportEndPoint = EndPoint + "/report/submit";
