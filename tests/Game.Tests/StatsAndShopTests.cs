@@ -77,6 +77,40 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void APowerupFoundOnATableIsReportedForThatTableOnly()
+		{
+			using (var game = new GameHost())
+			{
+				// the second pack open; its first table's bonus card taken after the key, then the table restarted twice
+				game.Play(null, "wait 1");
+				WyrmTale.JSON save = game.ReadSave();
+				var pack = new WyrmTale.JSON();
+				pack["isLocked"] = false;
+				save.ToJSON("lvlPacks")["keys-and-locks"] = pack;
+				File.WriteAllText(game.SavePath, Garnodex.GameController.EncryptAndCompressData(save.serialized));
+				string[] restart = { "click HUD/pause", "wait 1", "click HUD/canvas/pause_menu/btn_restart", "wait 1", "click HUD/canvas/restart_window/btn_yes", "wait 3" };
+				var posts = new List<string>();
+				TcpListener server = Serve(posts);
+				try
+				{
+					game.Environment["http_proxy"] = "http://127.0.0.1:" + ((IPEndPoint)server.LocalEndpoint).Port;
+					var commands = new List<object> { "wait 1", Pack.Replace("Holder(Clone)#0", "Holder(Clone)#1"), "wait 4", "tap -3 -0.35", "wait 1", "tap -1.5 -0.35", "wait 1" };
+					commands.AddRange(restart);
+					commands.Add(new Func<bool>(() => posts.Count == 1));
+					commands.AddRange(restart);
+					commands.Add(new Func<bool>(() => posts.Count == 2));
+					game.Play(null, commands.ToArray());
+				}
+				finally
+				{
+					server.Stop();
+				}
+				Assert.Contains("[found_powerups]=Shuffle&", posts[0]);
+				Assert.DoesNotContain("found_powerups", posts[1]);
+			}
+		}
+
+		[Fact]
 		public void BankAndCoinButtonsOpenTheShopAndAnUnpaidPurchaseAddsNothing()
 		{
 			using (var game = new GameHost())
