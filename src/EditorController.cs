@@ -569,8 +569,8 @@ public class EditorController : MonoBehaviour {
         Vector3 p2 = startDragPosition;
 
         for (int i = 0; i < cardsPileToCreate.Count; i++) {
-            // Assumes at least two cards; with one card this divides 0 by 0.
-            float t = i / (cardsPileToCreate.Count - 1.0f);
+            // A single card sits at t = 0.
+            float t = i / Mathf.Max(cardsPileToCreate.Count - 1.0f, 1.0f);
 
             // (1 - t) * (1 - t) * p0 + 2 * (1 - t) * t * p1 + t * t * p2
             Vector3 cp = ((1 - t) * (1 - t) * p0) + (2.0f * (1 - t) * t * p1) + (t * t * p2);
@@ -699,10 +699,6 @@ public class EditorController : MonoBehaviour {
     /// table as it was.
     /// </summary>
     public void LoadTable(string def = "") {
-        zCardPosition = 0f;
-        fixedCardsInDeck.Clear();
-        _clearFixedCardsBtnList();
-
         string value = (_search(UICanvas.transform, "LoadInputField")).GetComponent <InputField>().text;
         value = value.Replace(".txt", string.Empty);
         value = value.Replace("\\", "/");
@@ -719,6 +715,9 @@ public class EditorController : MonoBehaviour {
             lvlLoaded = false;
             return;
         }
+        zCardPosition = 0f;
+        fixedCardsInDeck.Clear();
+        _clearFixedCardsBtnList();
         loadedLevelUuid = toLoad.Uuid;
 
         editorTheme.ClearAll();
@@ -1324,9 +1323,9 @@ public class EditorController : MonoBehaviour {
             }
 
             int tempIndex = 0;
-            // Reindexes only the buttons that existed before growth and are not flagged ToDestroy,
-            // giving them consecutive indices from 0.
-            for (int i = 0; i < currLen; i++) {
+            // Reindexes every button not flagged ToDestroy, new ones included, giving them
+            // consecutive indices from 0.
+            for (int i = 0; i < CardInDeckScrollRect.transform.childCount; i++) {
                 SetCardInDeckBtn temp = CardInDeckScrollRect.transform.GetChild(i).gameObject.GetComponent<SetCardInDeckBtn>();
                 if (!temp.ToDestroy) {
                     CardInDeckScrollRect.transform.GetChild(i).gameObject.GetComponent<SetCardInDeckBtn>().FixIndex(tempIndex);

@@ -290,8 +290,8 @@ public static class LayoutFeatures
             }
             selectionDragBox.transform.localScale = Vector3.zero;
             selectionBoxDragging = false;
-            Object.Destroy(selectionDragBox);
         }
+        Object.Destroy(selectionDragBox);
     }
 
     /// <summary>
@@ -327,6 +327,7 @@ public static class LayoutFeatures
                 item.Key.transform.position = new Vector3(item.Key.transform.position.x, item.Key.transform.position.y + distance * 0.1f * scaleFactor , item.Key.transform.position.z);
             }
         }
+        Object.Destroy(findMyCenter);
     }
 
     public static bool IsCardHidden(GameObject card)

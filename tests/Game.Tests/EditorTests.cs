@@ -52,11 +52,11 @@ namespace Game.Tests
 				"key Keypad0", "click UICanvas/CardInDeckMenu/ScrollView/Content/EditorCardButton(Clone)#2",
 				"click UICanvas/CardInDeckMenu/CardSelect/Suits/Clubs", "click UICanvas/CardInDeckMenu/CardSelect/Ranks/Two",
 				"click UICanvas/CardInDeckMenu/CardSelect/SetCard", "click UICanvas/CardInDeckMenu/Close", "wait 0.1",
-				"type " + Down + "SaveInputField r1", "click " + Down + "Save", "click " + Down + "Clear", "wait 0.1",
-				"type " + Down + "LoadInputField r1", "click " + Down + "Load", "wait 0.1", "click " + Down + "Load", "wait 0.1",
-				"type " + Down + "SaveInputField r2", "click " + Down + "Save");
+				"type " + Down + "SaveInputField r/1", "click " + Down + "Save", "click " + Down + "Clear", "wait 0.1",
+				"type " + Down + "LoadInputField r/1", "click " + Down + "Load", "wait 0.1", "click " + Down + "Load", "wait 0.1",
+				"click " + Down + "Next", "wait 0.1", "type " + Down + "SaveInputField r/2", "click " + Down + "Save");
 
-			Level level = Read("r1");
+			Level level = Read("r/1");
 			JSONCard key = level.CardsList[0], ace = level.CardsList[1], locked = level.CardsList[2];
 			Assert.Equal("-2.95 1", Pos(key.position.x, key.position.y));
 			Assert.Equal(45f, key.rotation.eulerAngles.z, 2);
@@ -67,7 +67,17 @@ namespace Game.Tests
 			Assert.Equal(EPowerup.None, key.Powerup);
 			Assert.Equal((3, 3, false, false, 20), (level.DeckTurnCount, level.HoldersCount, level.PowerupsAvailable, level.FullDeck, level.CardsInDeck));
 			Assert.Equal(new[] { "Clubs,Two,2" }, level.FixedCardsInDeck);
-			Assert.Equal(File.ReadAllText(LevelFile("r1")), File.ReadAllText(LevelFile("r2")));
+			// r/2 did not exist at Next, so the table, its fixed deck cards included, stayed as loaded
+			Assert.Equal(File.ReadAllText(LevelFile("r/1")), File.ReadAllText(LevelFile("r/2")));
+		}
+
+		[Fact]
+		public void APlainClickLeavesNoSelectionBoxAndTheNextDragSelectsItsOwnArea()
+		{
+			string output = Editor("wait 0.5", "tap -3 1", "tap 3 1", "hold LeftControl", "hold LeftShift", "tap 4 -1",
+				"press -4.5 2.5", "release -1.5 -0.5", "unhold LeftShift", "key RightArrow", "unhold LeftControl", "tree");
+			Assert.Equal(new[] { "-2.95 1", "3 1" }, Cards(output));
+			Assert.DoesNotContain("SelectionBox", output);
 		}
 
 		[Fact]
