@@ -682,13 +682,13 @@ public class EditorController : MonoBehaviour {
         }
         text += num;
 
-        LayoutFeatures.ClearLists();
         (_search(UICanvas.transform, "ThemeToggle")).GetComponent<Toggle>().isOn = false;
 
         LoadTable(text);
-        // The load field only takes the new path if that level exists, so a failed step keeps the
-        // old name.
+        // The load field and the cleared selection and hidden lists only follow if that level
+        // exists, so a failed step keeps the old name and table.
         if (lvlLoaded) {
+            LayoutFeatures.ClearLists();
             (_search(UICanvas.transform, "LoadInputField")).GetComponent <InputField>().text = text;
         }
     }

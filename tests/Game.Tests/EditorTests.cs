@@ -86,13 +86,17 @@ namespace Game.Tests
 			string output = Editor("wait 0.5", "tap -3 1", "type " + Down + "SaveInputField lv/1", "click " + Down + "Save", "click " + Down + "Clear",
 				"tap 3 1", "tap 3 -2", "type " + Down + "SaveInputField lv/2", "click " + Down + "Save", "type " + Down + "LoadInputField lv/1",
 				"click " + Down + "Load", "click " + Down + "Next", "wait 0.1", "tap 0 -2", "click " + Down + "Previous", "wait 0.1", "tree",
-				"scene", "click UICanvas/WarningWindow/Answers/Discard", "wait 0.1", "tree");
+				"scene", "click UICanvas/WarningWindow/Answers/Discard", "wait 0.1", "tree",
+				// a card hidden before stepping back to the missing lv/0 can still be shown again and removed
+				"hold LeftControl", "tap -3 1", "hold LeftShift", "key H", "unhold LeftControl", "click " + Down + "Previous", "wait 0.1",
+				"hold LeftControl", "key DownArrow", "unhold LeftShift", "unhold LeftControl", "press -3 1 right", "release -3 1 right", "scene", "tree");
 			string[] parts = output.Split(new[] { "\nEditor\n" }, StringSplitOptions.None);
 			Assert.Contains("Message \"Unsaved changes.\"", parts[0]);
 			Assert.Equal(new[] { "0 -2", "3 -2", "3 1" }, Cards(parts[0]));
 			Assert.DoesNotContain("WarningWindow", parts[1]);
 			Assert.Equal(new[] { "-3 1" }, Cards(parts[1]));
 			Assert.Contains("LoadInputField [input_field] input \"lv/1\"", parts[1]);
+			Assert.Empty(Cards(parts[2]));
 		}
 
 		/// <summary>Runs the host at Editor in the temp folder.</summary>
