@@ -142,13 +142,13 @@ public class BitmapFont : MonoBehaviour
 			// 0.005 world units per font pixel.
 			scale = 1.0f / ((float)FontSize / (FontPixelSize / (100f)));
 			
-			List<LetterInfo> letters = GetLettersInfo(text, BoxSize);
+			List<LetterInfo> letters = GetLettersInfo(text ?? string.Empty, BoxSize);
 			Vector3[] verticesList = CreateVerticles(letters, scale, lineHeight);
 			Vector2[] uvList = CreateUVs(letters);
 			List<int>[] triangles = CreateTriangles(uvList.Length / 4, letters);
 			Color[] color = SetColor(FontColor, verticesList.Length);
 			
-			mesh = new Mesh();
+			Destroy(mesh);
 			mesh = CreateMesh(verticesList, uvList, triangles, color);
 			GetComponent<MeshFilter>().sharedMesh = mesh;
 			
@@ -307,24 +307,30 @@ public class BitmapFont : MonoBehaviour
 							else
 							{
 								Debug.Log("<color=yellow><b>BMFont Debug: </b></color><color=red><b>Error in Text markup!</b></color>");
+								markup = false;
+								stringBase = new StringBuilder();
 							}
 						}
 						else
 						{
 							string[] splitMarkup = stringBase.ToString().Split('=');
+							int hexColor;
 							
-							if(splitMarkup[0] == "color")
+							if(splitMarkup[0] == "color" && splitMarkup.Length > 1 && int.TryParse(splitMarkup[1], System.Globalization.NumberStyles.HexNumber, null, out hexColor))
 							{
 								// The tag value is read as hex digits, e.g. "color=ff8000" gives r
 								// 1, g 0.5, b 0.
-								color = HexToRGB(int.Parse(splitMarkup[1], System.Globalization.NumberStyles.HexNumber));
+								color = HexToRGB(hexColor);
 								colorMarkup = true;
 								markup = false;							
 								stringBase = new StringBuilder();
 							}
 							else
 							{
+								// Any other tag, or a colour that is not hex digits, is dropped.
 								Debug.Log("<color=yellow><b>BMFont Debug: </b></color><color=red><b>Error in Text markup!</b></color>");
+								markup = false;
+								stringBase = new StringBuilder();
 							}
 						}
 					}

@@ -177,7 +177,7 @@ public class LevelPack
 
 	public string GetLevelUuid(int i)
 	{
-		var lvl = Resources.Load<TextAsset>(SessionData.Instance.CurrentLevelPack.GetLevelPath(i));
+		var lvl = Resources.Load<TextAsset>(GetLevelPath(i));
 		JSON j = new JSON();
 		j.serialized = lvl.ToString();
 		return j.ToString("uuid");

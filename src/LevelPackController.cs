@@ -117,7 +117,8 @@ public class LevelPackController : MonoBehaviour
 				if (lvl.ChapterId != 1) // only if new pack is from different chapter, first one - no need for that
 					Invoke ("_moveToNewPackScreen", toShowRewardDelay + 0.1f);
 				for (int i = 0; i < blockers.Count; i++) { // adding a little time for each blockade
-					if (blockers [i].Active && blockers [i].BlockType == LockScreen.STARS_LOCK &&
+					// Active is set only in Start, so the blockers _sortPacks will show are those not yet completed.
+					if (!Player.RestoredChaptersBlockadeCompleted.Contains (blockers [i].Id) && blockers [i].BlockType == LockScreen.STARS_LOCK &&
 						blockers [i].Amount <= _countCollectedStars ()) {
 						unlockDelay += 1.5f;
 					}
@@ -249,10 +250,10 @@ public class LevelPackController : MonoBehaviour
 		// screens left.
 		ScrollBar.GetComponent<MyScrollBar> ().SetScrollBar (HorizontalLayoutPanel.transform.childCount);
 		HorizontalLayoutPanel.transform.parent.GetComponent<DragSnapper> ().RefreshView (lastScreen);
-		// Chapter indexes become plain chapter order again, dropping the offsets added for
-		// blocking screens.
+		// Chapter indexes become chapter order again plus one for each blocking screen left
+		// before them.
 		for (int i = 0; i < chapters.Count; i++) {
-			chapters [i].IndexInLvlPackSelector = i;
+			chapters [i].IndexInLvlPackSelector = i + blockers.FindAll (b => b.Active && b.BlockAfterChapter <= i).Count;
 		}
 	}
 	/// <summary>

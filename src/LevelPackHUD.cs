@@ -37,9 +37,10 @@ public class LevelPackHUD : MonoBehaviour
 	private void OnItemsChanged (string itemName, int deltaCount, int newValue)
 	{
 		if (itemName == Item.COINS) {
-			// Any coin change resets the label to the real count, dropping offsets made by
-			// AddCoins and RemoveCoins.
-			coinsLabel.text = Inventory.Instance.GetItemCount(Item.COINS).ToString ();
+			// The shown count moves by the same change, so coins still flying to the label
+			// (AddCoins) land on top of it.
+			coinsToShow += deltaCount;
+			coinsLabel.text = coinsToShow.ToString ();
 		}
 	}
 	

@@ -26,6 +26,8 @@ public class LevelSelectorArrow : MonoBehaviour
 		// tween.
 		if (image.color.a < 1f) {
 			gameObject.GetComponent<Button>().enabled = true;
+			// Stops a running hide fade and the last bob, so neither fights the new ones.
+			LeanTween.cancel (gameObject);
 			_setAlpha(0f, 1f, 0.25f);
 			_indicate ();
 		}

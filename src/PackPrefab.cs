@@ -88,17 +88,17 @@ public class PackPrefab : MonoBehaviour
                 return;
             }
 
-            // Each update adds val to the current x, so the shake moves relative to wherever the
-            // card already is.
+            // Each update sets x to the card's place plus val, and the card goes back to its place
+            // at the end.
+            Vector3 trans = transform.localPosition;
             LeanTween.value(gameObject, -1.5f, 1.5f, .1f).setLoopPingPong(4).setEase(LeanTweenType.easeInCubic).setOnUpdate((float val) =>
             {
                 // Skips movement while the game is paused, as LeanTween keeps updating.
                 if (Time.timeScale > 0)
                 {
-                    Vector3 trans = transform.localPosition;
                     transform.localPosition = new Vector3(trans.x + val, trans.y, trans.z);
                 }
-            });
+            }).setOnComplete(() => transform.localPosition = trans);
         }
 	}
 

@@ -18,7 +18,7 @@ public class TextMeshManager : MonoBehaviour
 		// Read before the material is replaced, since assigning font.material would lose it.
 		Shader shader = meshRenderer.material.shader;
 		
-		// Needs TextMeshStyleManager to have run Awake first, or paths will be empty.
+		// Instance sets the scene's TextMeshStyleManager up if its Awake has not run yet.
 		Font font = TextMeshStyleManager.Instance.GetFont(fontStyle);
 		textMesh.font = font;
 		meshRenderer.material = font.material;

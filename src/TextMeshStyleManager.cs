@@ -55,7 +55,8 @@ public class TextMeshStyleManager : MonoBehaviour
 		{
 			if(instance == null)
 			{
-				DontDestroyOnLoad(instance.gameObject);
+				// Read before the manager's own Awake ran: the scene's manager sets itself up now.
+				FindObjectOfType<TextMeshStyleManager>().Awake();
 			}
 			
 			return instance;

@@ -252,6 +252,20 @@ namespace Game.Tests
 			}
 		}
 
+		[Fact]
+		public void AStarGateThatIsMetIsRemovedAndThePageDotsKeepTheirEnds()
+		{
+			using (var game = new GameHost())
+			{
+				Profile(game, ("lvlPacks/first-steps", "stars", 2));
+				string output = game.Play(null, "wait 6", "tree Canvas");
+				Assert.DoesNotContain("LockScreen", output);
+				Assert.Equal(2, Regex.Matches(output, @"Link\(Clone\)").Count);
+				Assert.Contains("DecorLeft [dots_decor_left] (-0.9 -4.9)", output);
+				Assert.Contains("DecorRight [dots_decor_right] (0.9 -4.9)", output);
+			}
+		}
+
 		/// <summary>Makes a new profile, then sets saved values ("node/node", key, value) as earlier play would have left them.</summary>
 		static void Profile(GameHost game, params (string path, string key, object value)[] values)
 		{

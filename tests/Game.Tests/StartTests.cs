@@ -1,4 +1,6 @@
+using System;
 using System.IO;
+using Host;
 using Xunit;
 
 namespace Game.Tests
@@ -119,13 +121,48 @@ namespace Game.Tests
 			using (var game = new GameHost())
 			{
 				string output = game.Play(null, "wait 1", "tree Canvas",
-					"click " + Packs + "Holder(Clone)#1/LevelPackPrefab(Clone)", "wait 1", "scene");
+					"click " + Packs + "Holder(Clone)#1/LevelPackPrefab(Clone)", "wait 1", "tree " + Packs + "Holder(Clone)#1", "scene");
 				Assert.Contains("ChapterName \"First steps\"", output);
 				Assert.Contains("LevelsCount \"2\"", output);
 				Assert.Contains("Locked [pack_locked]", output);
 				Assert.Contains("Counter \"0/2\"", output);
 				Assert.Contains("StarsLabel \"0\"", output);
+				// the locked pack shook and is back in its place
+				Assert.Contains("Holder(Clone) (0 0)\n  LevelPackPrefab(Clone) [s_1] (0 -0.15)", output);
 				Assert.EndsWith("LevelPack", output.Trim());
+			}
+		}
+
+		[Fact]
+		public void CoinsBoughtWhileTheDailyBonusCoinsFlyAreCountedOnTheLabel()
+		{
+			string oldData = Environment.GetEnvironmentVariable("GAME_DATA_PATH");
+			string oldAssets = Environment.GetEnvironmentVariable("GAME_ASSETS_PATH");
+			using (var game = new GameHost())
+			{
+				try
+				{
+					game.Play(null, "wait 1");
+					Environment.SetEnvironmentVariable("GAME_DATA_PATH", game.DataPath);
+					Environment.SetEnvironmentVariable("GAME_ASSETS_PATH", Path.Combine(GameHost.Root, "Assets"));
+					Shell.Start();
+					Shell.Run("wait 3");
+					Shell.Run("click DailyBonus/PopupDialog/GetRewardButton");
+					Shell.Run("wait 1");
+					AppStore.Paid = true;
+					Shell.Run("click Canvas/HUD/CoinsButton");
+					Shell.Run("click Shop(Clone)/coins_1000");
+					AppStore.Paid = false;
+					Shell.Run("click Shop(Clone)/CloseButton");
+					Shell.Run("wait 5");
+					Assert.Contains("CoinsLabel \"2200\"", Shell.Run("tree Canvas/HUD/CoinsButton"));
+				}
+				finally
+				{
+					AppStore.Paid = false;
+					Environment.SetEnvironmentVariable("GAME_DATA_PATH", oldData);
+					Environment.SetEnvironmentVariable("GAME_ASSETS_PATH", oldAssets);
+				}
 			}
 		}
 

@@ -75,6 +75,8 @@ namespace Game.Tests
 			// a box too narrow for both words: "Pairs" above "Solitaire", each line centred
 			title.BoxSize = new Vector2(3.2f, 3f);
 			title.Text = "Pairs Solitaire";
+			Engine.Frame();
+			Assert.True(mesh == null); // the mesh of the last text is destroyed
 			Vector3[] v = title.GetComponent<MeshFilter>().sharedMesh.vertices;
 			Vector3[] pairs = v.Take(5 * 4).ToArray(), solitaire = v.Skip(5 * 4).ToArray();
 			Assert.Equal(14 * 4, v.Length);
@@ -82,6 +84,10 @@ namespace Game.Tests
 			Assert.Equal(0f, pairs.Min(p => p.x) + pairs.Max(p => p.x), 2);
 			Assert.Equal(0f, solitaire.Min(p => p.x) + solitaire.Max(p => p.x), 2);
 			Assert.True(solitaire.Max(p => p.x) - solitaire.Min(p => p.x) > pairs.Max(p => p.x) - pairs.Min(p => p.x) + 1f);
+
+			// a colour name is no hex colour: the tag is dropped and the word shows in the label's colour
+			title.Text = "<color=red>Pairs</color>";
+			Assert.Equal(5 * 4, title.GetComponent<MeshFilter>().sharedMesh.colors.Count(c => c == Color.white));
 		}
 
 		[Fact]
@@ -92,6 +98,22 @@ namespace Game.Tests
 			Assert.NotEmpty(texts);
 			Assert.All(texts, t => Assert.Equal("bold", t.font.name));
 			Assert.Contains(texts, t => t.gameObject.activeInHierarchy && t.text == "+50");
+
+			// a new start, in the selector (no manager yet): a label whose Awake runs before its manager's still gets the font
+			Shell.Start();
+			Run("wait 1");
+			var labels = new GameObject("Labels");
+			labels.SetActive(false);
+			var label = new GameObject("Label");
+			label.transform.SetParent(labels.transform);
+			label.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("GUI/Text Shader"));
+			label.AddComponent<TextMesh>();
+			label.AddComponent<TextMeshManager>().fontStyle = TextMeshStyleManager.TextMeshStyle.GUI;
+			var manager = new GameObject("TextMeshStyleManager");
+			manager.transform.SetParent(labels.transform);
+			manager.AddComponent<TextMeshStyleManager>().PathGUI = "Fonts/bold";
+			labels.SetActive(true);
+			Assert.Equal("bold", label.GetComponent<TextMesh>().font.name);
 		}
 
 		[Fact]
