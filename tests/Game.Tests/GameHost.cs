@@ -33,6 +33,24 @@ namespace Game.Tests
 			return save;
 		}
 
+		/// <summary>Makes a new profile, then sets saved values ("node/node", key, value) as earlier play would have left them.</summary>
+		public void Profile(params (string path, string key, object value)[] values)
+		{
+			Play(null, "wait 1");
+			WyrmTale.JSON save = ReadSave();
+			foreach (var (path, key, value) in values)
+			{
+				WyrmTale.JSON node = save;
+				foreach (string name in path.Split('/'))
+				{
+					if (!(node[name] is WyrmTale.JSON)) node[name] = new WyrmTale.JSON();
+					node = (WyrmTale.JSON)node[name];
+				}
+				node[key] = value;
+			}
+			File.WriteAllText(SavePath, Garnodex.GameController.EncryptAndCompressData(save.serialized));
+		}
+
 		/// <summary>
 		/// Starts the host at the scene (Boot when null), types the commands, returns all it printed. A Func&lt;bool&gt;
 		/// among the commands is a condition met in real time (posts travel while no game time runs): "wait 0.1" is

@@ -53,7 +53,7 @@ namespace Game.Tests
 		{
 			using (var game = new GameHost())
 			{
-				Profile(game, NoTutorial);
+				game.Profile(NoTutorial);
 				string[] s = Screens(game.Play(null, Script("wait 1", FirstSteps, "wait 4", Tap(Tens[0], "-3.3 -0.6", "0 -0.35"), "scene", "tree",
 					Tap(Tens), Tap(Stock, Stock, Stock, Holder1, Holder2), "wait 1", "scene", "tree")));
 				// a Ten and a Seven stay, the Seven selected; the covered Queen stays face down
@@ -74,7 +74,7 @@ namespace Game.Tests
 		{
 			using (var game = new GameHost())
 			{
-				Profile(game, NoTutorial, ("lvlPacks/first-steps", "stars", 1), ("lvlPacks/keys-and-locks", "best_score", 1),
+				game.Profile(NoTutorial, ("lvlPacks/first-steps", "stars", 1), ("lvlPacks/keys-and-locks", "best_score", 1),
 					("lvlPacks/keys-and-locks", "stars", 1), ("lvlPacks/frozen-lake", "best_score", 1));
 				// frozen-lake-1: two open Flood locks; the Aces hold their keys
 				string[] s = Screens(game.Play(null, Script("wait 1", FrozenLake, "wait 5", Tap("-3.75 1.9"), "scene", "tree",
@@ -105,7 +105,7 @@ namespace Game.Tests
 			using (var game = new GameHost())
 			{
 				// keys-and-locks-2: the bonus holder lies open at 0.75 -1.9; the third card dealt goes onto the new holder
-				Profile(game, NoTutorial, ("lvlPacks/first-steps", "stars", 1), ("lvlPacks/keys-and-locks", "best_score", 1), ("lvlPacks/keys-and-locks", "currentLvl", 1));
+				game.Profile(NoTutorial, ("lvlPacks/first-steps", "stars", 1), ("lvlPacks/keys-and-locks", "best_score", 1), ("lvlPacks/keys-and-locks", "currentLvl", 1));
 				string[] s = Screens(game.Play(null, Script("wait 1", KeysAndLocks, "wait 5", Tap("0.75 -1.9", Stock, Stock, Stock), "scene", "tree")));
 				Assert.Contains("holder3 [holder3] (5.23 -4.49)", s[1]);
 				Assert.Matches(@"Card \[\w+_of_\w+\] \(5.23 -4.49\)", s[1]);
@@ -118,7 +118,7 @@ namespace Game.Tests
 		{
 			using (var game = new GameHost())
 			{
-				Profile(game, NoTutorial, ("inventory", "Undo", 1));
+				game.Profile(NoTutorial, ("inventory", "Undo", 1));
 				string[] s = Screens(game.Play(null, Script("wait 1", FirstSteps, "wait 4", Tap(Tens), "click HUD/undo", "wait 1", "scene", "tree",
 					"click HUD/undo", "wait 1", "scene", "tree HUD/buy_panel", "click HUD/buy_panel/canvas/buy_button", "wait 1", Tap(Stock), "scene", "tree",
 					"click HUD/undo", "wait 1", "scene", "tree", "click HUD/undo", "wait 1", "tree HUD/buy_panel", "click HUD/buy_panel/canvas/buy_button",
@@ -152,7 +152,7 @@ namespace Game.Tests
 			using (var game = new GameHost())
 			{
 				// the Queen is left open with no Queen to come; the holders' last cards pair now and then, so those are tried
-				Profile(game, NoTutorial);
+				game.Profile(NoTutorial);
 				string[] s = Screens(game.Play(null, Script("wait 1", FirstSteps, "wait 4", Tap(Tens), Tap(SidePiles), "scene", "tree", DealAll,
 					Tap(Holder1, Holder2, Holder1, Holder2, Holder1, Holder2, Holder1, Holder2), "wait 1", "scene", "tree", "click HUD/top_bar/btnNoMoreMoves", "wait 8", "scene", "tree")));
 				Assert.DoesNotContain("btnNoMoreMoves", s[1]);
@@ -169,7 +169,7 @@ namespace Game.Tests
 		{
 			using (var game = new GameHost())
 			{
-				Profile(game, NoTutorial);
+				game.Profile(NoTutorial);
 				string[] s = Screens(game.Play(null, Script("wait 1", FirstSteps, "wait 4", Tap(Tens), Tap(Stock, Stock, Stock, Holder1, "0 -0.35",
 					Holder1, Holder2, Stock, "0 0.6", Holder1, "-0.75 1.55", "0.75 1.55"), Tap(SidePiles), Tap(Stock, Stock, "0 2.5", Holder2),
 					"wait 8", "scene", "tree CongratulationScreen", "tap 0 0", "wait 4", "scene", "tree HUD/canvas")));
@@ -190,7 +190,7 @@ namespace Game.Tests
 		{
 			using (var game = new GameHost())
 			{
-				Profile(game, NoTutorial);
+				game.Profile(NoTutorial);
 				string output = game.Play(null, Script("wait 1", FirstSteps, "wait 4", Tap(Tens), "click HUD/pause", "wait 0.5", "scene",
 					"tree", "wait 1", "scene", "tree ScoreText(Clone)", "click HUD/canvas/pause_menu/btn_resume", "wait 0.5", "scene", "tree ScoreText(Clone)",
 					"key Escape", "click HUD/canvas/pause_menu/btn_restart", "click HUD/canvas/restart_window/btn_yes", "wait 5", "scene", "tree",
@@ -213,7 +213,7 @@ namespace Game.Tests
 			using (var game = new GameHost())
 			{
 				// the Fives and Sixes in a row pay coins, which saves the pack as it is; a shuffle while the coin flies in
-				Profile(game, NoTutorial);
+				game.Profile(NoTutorial);
 				string played = game.Play(null, Script("wait 1", FirstSteps, "wait 4", Tap(Tens), Tap(Stock, Stock, Stock, Holder1, "0 -0.35", Holder1, Holder2, Stock,
 					"0 0.6", Holder1, "-0.75 1.55", "0.75 1.55"), "click HUD/shuffle", "wait 3", "tree HUD/canvas/coins_label", "key Escape",
 					"click HUD/canvas/pause_menu/btn_quit", "click HUD/canvas/quit_window/btn_yes", "wait 3"));
@@ -238,7 +238,7 @@ namespace Game.Tests
 			using (var game = new GameHost())
 			{
 				// the first table was cleared with a gold result before
-				Profile(game, ("lvlPacks/first-steps", "currentLvl", 1), ("lvlPacks/first-steps", "scoreGained", new[] { 3, 0 }), ("inventory", "Joker", 12));
+				game.Profile(("lvlPacks/first-steps", "currentLvl", 1), ("lvlPacks/first-steps", "scoreGained", new[] { 3, 0 }), ("inventory", "Joker", 12));
 				string output = game.Play(null, Script("wait 1", FirstSteps, "wait 4", takes, "wait 12", "scene", "tree", "tap 0 0", "wait 1",
 					selector, "tree Canvas/Pager/HorizontalLayoutPanel/GridLayoutNamed(Clone)#0/GridLayout/Holder(Clone)#1"));
 				string[] s = Screens(output);
@@ -258,31 +258,13 @@ namespace Game.Tests
 		{
 			using (var game = new GameHost())
 			{
-				Profile(game, ("lvlPacks/first-steps", "stars", 2));
+				game.Profile(("lvlPacks/first-steps", "stars", 2));
 				string output = game.Play(null, "wait 6", "tree Canvas");
 				Assert.DoesNotContain("LockScreen", output);
 				Assert.Equal(2, Regex.Matches(output, @"Link\(Clone\)").Count);
 				Assert.Contains("DecorLeft [dots_decor_left] (-0.9 -4.9)", output);
 				Assert.Contains("DecorRight [dots_decor_right] (0.9 -4.9)", output);
 			}
-		}
-
-		/// <summary>Makes a new profile, then sets saved values ("node/node", key, value) as earlier play would have left them.</summary>
-		static void Profile(GameHost game, params (string path, string key, object value)[] values)
-		{
-			game.Play(null, "wait 1");
-			WyrmTale.JSON save = game.ReadSave();
-			foreach (var (path, key, value) in values)
-			{
-				WyrmTale.JSON node = save;
-				foreach (string name in path.Split('/'))
-				{
-					if (!(node[name] is WyrmTale.JSON)) node[name] = new WyrmTale.JSON();
-					node = (WyrmTale.JSON)node[name];
-				}
-				node[key] = value;
-			}
-			File.WriteAllText(game.SavePath, Garnodex.GameController.EncryptAndCompressData(save.serialized));
 		}
 
 		/// <summary>The whole stock of first-steps-1 dealt onto the holders.</summary>

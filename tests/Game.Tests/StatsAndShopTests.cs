@@ -23,13 +23,8 @@ namespace Game.Tests
 			using (var game = new GameHost())
 			{
 				string session = Path.Combine(game.DataPath, "session.dat");
-				game.Play(null, "wait 1");
 				// the first table, its tutorial passed: a King wildcard bought, the Tens taken, the table restarted; its post kept once the send fails
-				WyrmTale.JSON save = game.ReadSave();
-				var pack = new WyrmTale.JSON();
-				pack["best_score"] = 1;
-				save.ToJSON("lvlPacks")["first-steps"] = pack;
-				File.WriteAllText(game.SavePath, Garnodex.GameController.EncryptAndCompressData(save.serialized));
+				game.Profile(("lvlPacks/first-steps", "best_score", 1));
 				var closed = new TcpListener(IPAddress.Loopback, 0);
 				closed.Start();
 				closed.Stop();
@@ -82,12 +77,7 @@ namespace Game.Tests
 			using (var game = new GameHost())
 			{
 				// the second pack open; its first table's bonus card taken after the key, then the table restarted twice
-				game.Play(null, "wait 1");
-				WyrmTale.JSON save = game.ReadSave();
-				var pack = new WyrmTale.JSON();
-				pack["isLocked"] = false;
-				save.ToJSON("lvlPacks")["keys-and-locks"] = pack;
-				File.WriteAllText(game.SavePath, Garnodex.GameController.EncryptAndCompressData(save.serialized));
+				game.Profile(("lvlPacks/keys-and-locks", "isLocked", false));
 				string[] restart = { "click HUD/pause", "wait 1", "click HUD/canvas/pause_menu/btn_restart", "wait 1", "click HUD/canvas/restart_window/btn_yes", "wait 3" };
 				var posts = new List<string>();
 				TcpListener server = Serve(posts);
