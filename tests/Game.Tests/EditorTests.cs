@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-	/// <summary>J18: the level editor; it writes C:/HWF2P/Levels under its working folder, here a temp folder.</summary>
+	/// <summary>The level editor; it writes C:/HWF2P/Levels under its working folder, here a temp folder.</summary>
 	public class EditorTests : IDisposable
 	{
 		const string Down = "UICanvas/DownPanel/";

@@ -6,7 +6,7 @@ using Xunit;
 namespace Game.Tests
 {
 	/// <summary>
-	/// J6 play a table, J7 powerups, J9 end of a table, J10 pause menu, J4 rewards back in the selector; and the rules
+	/// Playing a table, powerups, the end of a table, the pause menu, rewards back in the selector; and the rules
 	/// they rest on: pairs by rank of open cards only, cover, keys and locks, undo, a stuck table.
 	/// Taps are world points of first-steps-1, keys-and-locks-1 and frozen-lake-1 (Assets/Resources/Levels).
 	/// </summary>

@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-	/// <summary>J11 sound settings, J12 daily bonus, J14 languages.</summary>
+	/// <summary>Sound settings, the daily bonus, languages.</summary>
 	public class SettingsTests
 	{
 		const string Pack = "Canvas/Pager/HorizontalLayoutPanel/GridLayoutNamed(Clone)/GridLayout/Holder(Clone)/LevelPackPrefab(Clone)";

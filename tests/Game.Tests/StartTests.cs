@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-	/// <summary>J1, J2, J3, J5, J17: the start, the profile, the selector and the scene switches.</summary>
+	/// <summary>The start, the profile, the selector and the scene switches.</summary>
 	public class StartTests
 	{
 		const string Packs = "Canvas/Pager/HorizontalLayoutPanel/GridLayoutNamed(Clone)#0/GridLayout/";

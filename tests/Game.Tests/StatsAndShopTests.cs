@@ -11,7 +11,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-	/// <summary>J15: stats posts to the stats server, kept in session.dat while it can't be reached; J16: the shop.</summary>
+	/// <summary>Stats posts to the stats server, kept in session.dat while it can't be reached; the shop.</summary>
 	public class StatsAndShopTests
 	{
 		const string Pack = "click Canvas/Pager/HorizontalLayoutPanel/GridLayoutNamed(Clone)#0/GridLayout/Holder(Clone)#0/LevelPackPrefab(Clone)";

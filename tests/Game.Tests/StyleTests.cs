@@ -9,7 +9,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-	/// <summary>J19-J22 in-process through the host's Shell: GUI colour styles, bitmap-font text, TextMesh styles,
+	/// <summary>In-process through the host's Shell: GUI colour styles, bitmap-font text, TextMesh styles,
 	/// the end screens' timed prefabs and their background.</summary>
 	public class StyleTests : IDisposable
 	{

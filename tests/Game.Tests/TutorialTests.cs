@@ -7,7 +7,7 @@ using Xunit;
 namespace Game.Tests
 {
 	/// <summary>
-	/// J13 the tutorial: the guided steps of the first table, the key steps, the no-more-moves steps, and the rules
+	/// The tutorial: the guided steps of the first table, the key steps, the no-more-moves steps, and the rules
 	/// that skip a step already done or restored. Taps are world points of first-steps-1 and keys-and-locks-1.
 	/// </summary>
 	public class TutorialTests

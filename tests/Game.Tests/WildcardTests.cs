@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-	/// <summary>J8: the wildcard box, its prices, buying, picking and playing a wildcard.</summary>
+	/// <summary>The wildcard box, its prices, buying, picking and playing a wildcard.</summary>
 	public class WildcardTests
 	{
 		const string Pack = "click Canvas/Pager/HorizontalLayoutPanel/GridLayoutNamed(Clone)#0/GridLayout/Holder(Clone)#0/LevelPackPrefab(Clone)";
