@@ -165,7 +165,7 @@ namespace Garnodex
             string passwordIdx = new string(dst, 0, idx);
             int num;
             // If parsing fails, num stays 0 and decryption starts at key index 0.
-            bool rc = Int32.TryParse(passwordIdx, out num);
+            Int32.TryParse(passwordIdx, out num);
 
             // Two bytes per char, plus one char for the ';'.
             int headerSize = (passwordIdx.Length + 1) * 2;
@@ -241,8 +241,8 @@ namespace Garnodex
             string playerFilePath = PLAYER_PATH + fileName;
             if(File.Exists(playerFilePath))
             {
-                // Stays 8 if reading fails, so no migration runs.
-                int loadedVersion = 8;
+                // Stays APP_VERSION if reading fails, so no migration runs.
+                int loadedVersion = APP_VERSION;
                 JSON save = new JSON();
                 try
                 {
