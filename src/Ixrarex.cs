@@ -144,8 +144,7 @@ public class Ixrarex {
 
         //Writing
         using (System.IO.StreamWriter sw = new System.IO.StreamWriter(filePath, false, System.Text.Encoding.ASCII)){
-            string isolated_storage = json.serialized;
-            sw.Write(Garnodex.GameController.EncryptAndCompressData(isolated_storage));
+            sw.Write(Garnodex.GameController.EncryptAndCompressData(json.serialized));
             sw.Close();
         }
     }
@@ -170,9 +169,8 @@ public class Ixrarex {
         current = new Post();
         Ixrarex.Post post = current;
 
-        var currentPack = this.currentPack;
         post.Url = LEVEL_STATS_URL;
-        post.Data.Add("build_number", 8.ToString());
+        post.Data.Add("build_number", Garnodex.GameController.APP_VERSION.ToString());
 
         post.Data.Add("pack_uuid", currentPack.PackName);
         post.Data.Add("chapter", currentPack.ChapterId.ToString());
@@ -237,12 +235,12 @@ public class Ixrarex {
         current.Data.Add("level_stat[seconds_played]",duration.ToString());
 
         int nCardsOnTable = GameKeeper.Instance.CountCardsOnTable();
-        int nCardsOnHolders = GameKeeper.Instance.CountCardsInHolders();
-        int nCardsInDeck = nCardsOnHolders - GameKeeper.Instance.Deck.Holder.Count;
+        int nCardsOnHoldersAndStock = GameKeeper.Instance.CountCardsInHolders();
+        int nCardsOnHolders = nCardsOnHoldersAndStock - GameKeeper.Instance.Deck.Holder.Count;
         int nCardsOnStock = GameKeeper.Instance.Deck.Holder.Count;
 
         current.Data.Add("level_stat[cards_on_table]", nCardsOnTable.ToString());
-        current.Data.Add("level_stat[cards_on_holders]", nCardsInDeck.ToString());
+        current.Data.Add("level_stat[cards_on_holders]", nCardsOnHolders.ToString());
         current.Data.Add("level_stat[cards_in_deck]", nCardsOnStock.ToString());
 
         current.Data.Add("level_stat[coins_earned]", _getCoinsEarned().ToString());
