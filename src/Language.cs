@@ -10,7 +10,7 @@ public static class Language
 
     public static EventHandler toUpdateEvent;
   
-    private static JSON jsonString;
+    private static JSON languageTable;
 
     public static string MISSING_STRING = "MISSING_STRING";
 
@@ -21,43 +21,43 @@ public static class Language
     public static string GetString(string key)
     {
         // Loads lazily on the first lookup, using the system language.
-        if (jsonString == null)
+        if (languageTable == null)
         {
             LoadTextFile();
         }
       
         // An empty value counts as missing, so the key is shown in the text to make gaps visible.
-        if (jsonString.ToString(key) == string.Empty)
+        if (languageTable.ToString(key) == string.Empty)
         {
             return MISSING_STRING + " - " + key;
         }
                
-        return jsonString.ToString(key);
+        return languageTable.ToString(key);
     }
 
     public static string [] GetStringArray(string key)
     {
-        if (jsonString == null)
+        if (languageTable == null)
         {
             LoadTextFile();
         }
 
-        if (jsonString.ToString(key) == string.Empty)
+        if (languageTable.ToString(key) == string.Empty)
         {
             return new string [] {MISSING_STRING + " - " + key};
         }
         
-        return jsonString.ToArray<string>(key);
+        return languageTable.ToArray<string>(key);
     }
 
     public static bool IsStringAvailable(string key)
     {
-        if(jsonString == null)
+        if(languageTable == null)
         {
             LoadTextFile();
         }
 
-        if (jsonString.ToString(key) == string.Empty)
+        if (languageTable.ToString(key) == string.Empty)
         {
             return false;
         }
@@ -72,12 +72,12 @@ public static class Language
 
     public static void LoadTextFile(SystemLanguage lang)
     {
-        JSON newJsonString = new JSON();
+        JSON newLanguageTable = new JSON();
         // Any language other than Polish loads the English file.
-        TextAsset newTextString = Resources.Load("Lang/" + GetFileName(lang)) as TextAsset;
+        TextAsset languageFile = Resources.Load("Lang/" + GetFileName(lang)) as TextAsset;
 
-        newJsonString.serialized = newTextString.text;
-        jsonString = newJsonString;
+        newLanguageTable.serialized = languageFile.text;
+        languageTable = newLanguageTable;
         loadedLanguage = lang;
         
     }
