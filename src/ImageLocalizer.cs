@@ -32,8 +32,7 @@ public class ImageLocalizer : MonoBehaviour
     {
         Image imgComponent = gameObject.GetComponent<Image>();
 
-        SystemLanguage lang = Language.loadedLanguage;
-        switch(lang)
+        switch(Language.loadedLanguage)
         {
             case SystemLanguage.Polish:
                 imgComponent.sprite = pl;

@@ -29,7 +29,6 @@ public class Localizer : MonoBehaviour
 	void Localize()
 	{
         Text textComponent = gameObject.GetComponent<Text>();
-        RectTransform rectTransform = gameObject.GetComponent<RectTransform>();
         
         // Missing keys show as "MISSING_STRING - key" instead of being left blank.
         textComponent.text = Language.GetString(LocalizationKey);

@@ -147,7 +147,7 @@ public class Player
         {
             // Picks uniform values in [65, 91) and floors them, giving one of 26 consecutive
             // character codes per position.
-            ch = Convert.ToChar(Convert.ToInt32(Math.Floor((Convert.ToDouble(26) * random.NextDouble() + 65))));
+            ch = Convert.ToChar(Convert.ToInt32(Math.Floor(26 * random.NextDouble() + 65)));
             builder.Append(ch);
         }
         return builder.ToString();

@@ -18,8 +18,6 @@ public static class UIHelper
 
 		buttonTransform.localScale = buttonScale;
 
-		buttonBase.transform.localScale = buttonScale;
-
 		Vector3 pushed = Vector3.Scale(buttonScale, pushedScale);
 
 		// Ping-pongs between the given scale and the pressed scale, then snaps back to the exact
