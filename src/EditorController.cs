@@ -46,7 +46,7 @@ public class EditorController : MonoBehaviour {
     private float curveValueX;
     private float touchTime;
 
-    private int cardsDraggingCount = 8;
+    private int cardsDraggingCount = EditorConfig.CARDS_TO_DRAG;
 
     private float cursorFrameRotation;
     private float dragRotation;
@@ -94,7 +94,7 @@ public class EditorController : MonoBehaviour {
 	/// return early, so card placement only runs outside them.
 	/// </summary>
 	void Update () {
-        cursorFrameRotation += Input.GetAxis("Mouse ScrollWheel") * 9f * 10.0f;
+        cursorFrameRotation += Input.GetAxis("Mouse ScrollWheel") * EditorConfig.MOUSE_SCROLL_ROTATION_STEP * 10.0f;
 
         if (Input.GetKeyDown(KeyCode.F5)) {
             SaveTable(string.Empty);
@@ -247,7 +247,7 @@ public class EditorController : MonoBehaviour {
             if (Input.GetButtonUp("Fire1")) {
                 _addCardsInPileToTable();
                 cardsPileInEditMode = false;
-                cardsDraggingCount = 8;
+                cardsDraggingCount = EditorConfig.CARDS_TO_DRAG;
                 startDragRotion = 0;
                 stopDragRotation = 0;
                 _checkCardsCollision(cardsOnTable);
@@ -260,16 +260,16 @@ public class EditorController : MonoBehaviour {
                 touchTime += Time.deltaTime;
             }
         
-            if (touchTime > 0.25f && !dragging && !GameObject.Find("EventSystem").GetComponent<EventSystem>().IsPointerOverGameObject() && InputHelper.IsTouchedDeep(Input.mousePosition, tableCollider.GetComponent<Collider2D>())){
+            if (touchTime > EditorConfig.HOLD_TIME_UNTILL_DRAG && !dragging && !GameObject.Find("EventSystem").GetComponent<EventSystem>().IsPointerOverGameObject() && InputHelper.IsTouchedDeep(Input.mousePosition, tableCollider.GetComponent<Collider2D>())){
         
-                _createCards(8);
+                _createCards(EditorConfig.CARDS_TO_DRAG);
                 touchTime = 0.0f;
                 startDragPosition = _getMouseVector();
                 startDragRotion = cursorFrameRotation;
                 dragging = true;
             }
         
-            if (touchTime < 0.25f && !dragging && Input.GetButtonUp("Fire1") && !GameObject.Find("EventSystem").GetComponent<EventSystem>().IsPointerOverGameObject() && InputHelper.IsTouchedDeep(Input.mousePosition, tableCollider.GetComponent<Collider2D>())){
+            if (touchTime < EditorConfig.HOLD_TIME_UNTILL_DRAG && !dragging && Input.GetButtonUp("Fire1") && !GameObject.Find("EventSystem").GetComponent<EventSystem>().IsPointerOverGameObject() && InputHelper.IsTouchedDeep(Input.mousePosition, tableCollider.GetComponent<Collider2D>())){
                             
                 _createCards(1);
                 touchTime = 0.0f;
@@ -279,7 +279,7 @@ public class EditorController : MonoBehaviour {
             }
 
             if (dragging) {
-                dragRotation += Input.GetAxis("Mouse ScrollWheel") * 9f * 10.0f;
+                dragRotation += Input.GetAxis("Mouse ScrollWheel") * EditorConfig.MOUSE_SCROLL_ROTATION_STEP * 10.0f;
                 _dragCards();
         
                 if (Input.GetButtonUp("Fire1")) {
@@ -357,7 +357,7 @@ public class EditorController : MonoBehaviour {
             _setCardsPosition();
         }
 
-        if (cardsPileInEditMode && Input.GetKeyDown(KeyCode.KeypadPlus) && cardsDraggingCount < 20) {
+        if (cardsPileInEditMode && Input.GetKeyDown(KeyCode.KeypadPlus) && cardsDraggingCount < EditorConfig.MAX_CARDS_TO_DRAG) {
             cardsDraggingCount++;
             _clearAndRecreateCards(cardsDraggingCount);
             _setCardsPosition();
@@ -515,7 +515,7 @@ public class EditorController : MonoBehaviour {
         GameObject cardInstance = Instantiate(cardPrefab, pos, Quaternion.Euler(new Vector3(0, 0, cursorFrameRotation))) as GameObject;
         cardInstance.GetComponent<Collider2D>().enabled = false;
         cardInstance.transform.GetChild(0).transform.localScale = new Vector3(1, 1, 1);
-        cardInstance.transform.GetChild(0).GetComponent<Card>().SetCard((Card.ESuit)Random.Range(0, 4), (Card.ERank)Random.Range(1, 14), Random.Range(0, 10000));
+        cardInstance.transform.GetChild(0).GetComponent<Card>().SetCard((Card.ESuit)Random.Range(0, 4), (Card.ERank)Random.Range(1, 14), Random.Range(0, Card.MAX_ID));
         cardInstance.transform.GetChild(0).GetComponent<Card>().ShowCard(0f);
         zCardPosition -= 0.0005f;
         return cardInstance;
@@ -941,14 +941,14 @@ public class EditorController : MonoBehaviour {
 
         // An empty deck-turn field saves as 1 deck and an empty holders field as 2; non-numeric
         // text throws.
-        int decks = 1;
+        int decks = EditorConfig.DEFAULT_DECK_TURN_COUNT;
 
         string value = (_search(UICanvas.transform, "DeckTurnInputField")).GetComponent <InputField>().text;
         if (value != string.Empty) {
             decks = int.Parse(value);
         }
 
-        int deckHolders = 2;
+        int deckHolders = EditorConfig.DEFAULT_HOLDERS_COUNT;
         string value2 = (_search(UICanvas.transform, "HoldersInputField")).GetComponent<InputField>().text;
     
         if (value2 != string.Empty) {
@@ -1242,13 +1242,13 @@ public class EditorController : MonoBehaviour {
             Card card = go.transform.GetChild(0).GetComponent<Card>();
 
             if (!card.IsCardFixed) {
-                card.SetCard((Card.ESuit)Random.Range(0, 4), (Card.ERank)Random.Range(1, 14), Random.Range(0, 10000));
+                card.SetCard((Card.ESuit)Random.Range(0, 4), (Card.ERank)Random.Range(1, 14), Random.Range(0, Card.MAX_ID));
                 card.Powerup = card.Powerup;
                 card.CheckAndFlip();
                 continue;
             }
 
-            card.SetCard(card.Suit, card.Rank, Random.Range(0, 10000));
+            card.SetCard(card.Suit, card.Rank, Random.Range(0, Card.MAX_ID));
             card.Powerup = card.Powerup;
             Color col = card.CardSprite.color;
             col.b = 0.3f;

@@ -130,7 +130,7 @@ public static class LayoutFeatures
         {
             // The scroll delta is scaled by 45, so a 0.1 wheel notch turns 4.5 degrees around the
             // mouse point.
-            _rotateSelectedCards(pivot: new GameObject("pivot") { transform = { position = mouseVector } }, rotationDelta: Input.GetAxis("Mouse ScrollWheel") * 9 * 5);
+            _rotateSelectedCards(pivot: new GameObject("pivot") { transform = { position = mouseVector } }, rotationDelta: Input.GetAxis("Mouse ScrollWheel") * EditorConfig.MOUSE_SCROLL_ROTATION_STEP * 5);
         }
     }
 
