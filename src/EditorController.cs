@@ -51,7 +51,7 @@ public class EditorController : MonoBehaviour {
     private float cursorFrameRotation;
     private float dragRotation;
 
-    private float startDragRotion, stopDragRotation;
+    private float startDragRotation, stopDragRotation;
 
     private float zCardPosition;
 
@@ -248,7 +248,7 @@ public class EditorController : MonoBehaviour {
                 _addCardsInPileToTable();
                 cardsPileInEditMode = false;
                 cardsDraggingCount = EditorConfig.CARDS_TO_DRAG;
-                startDragRotion = 0;
+                startDragRotation = 0;
                 stopDragRotation = 0;
                 _checkCardsCollision(cardsOnTable);
             }
@@ -265,7 +265,7 @@ public class EditorController : MonoBehaviour {
                 _createCards(EditorConfig.CARDS_TO_DRAG);
                 touchTime = 0.0f;
                 startDragPosition = _getMouseVector();
-                startDragRotion = cursorFrameRotation;
+                startDragRotation = cursorFrameRotation;
                 dragging = true;
             }
         
@@ -593,7 +593,7 @@ public class EditorController : MonoBehaviour {
         for (int i = 0; i < cardsPileToCreate.Count; i++) {
             t -= 1.0f / (cardsDraggingCount - 1);
 
-            float rotationForCard = startDragRotion + stopDragRotation * r;
+            float rotationForCard = startDragRotation + stopDragRotation * r;
 
             if (i == 0) {
                 t = 1.0f;
@@ -601,7 +601,7 @@ public class EditorController : MonoBehaviour {
 
             if (i == cardsPileToCreate.Count - 1) {
                 t = 0.0f;
-                rotationForCard = startDragRotion;
+                rotationForCard = startDragRotation;
             }
 
             // Position is applied only when both offsets are non-zero, so a call from the curve
@@ -1158,7 +1158,7 @@ public class EditorController : MonoBehaviour {
     }
 
     public void PrintLevelsStats() {
-        StartCoroutine(_automat());
+        StartCoroutine(_collectLevelsStats());
     }
 
         public void _addUuid() {
@@ -1170,7 +1170,7 @@ public class EditorController : MonoBehaviour {
     /// order, loading each, duplicating it and queuing a stats line; the 0.2 s wait lets the 0.1 s
     /// Invoke of _printStats run before the next level replaces the table.
     /// </summary>
-    private IEnumerator _automat() {
+    private IEnumerator _collectLevelsStats() {
 
         string[] texts = Directory.GetFiles("Assets/Resources/Levels/" + (_search(UICanvas.transform, "LoadInputField")).GetComponent<InputField>().text, "*.txt", SearchOption.AllDirectories);
         System.Array.Sort(texts);
