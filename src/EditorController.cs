@@ -665,10 +665,10 @@ public class EditorController : MonoBehaviour {
             return;
         }
 
-        string value1 = (_search(UICanvas.transform, "LoadInputField")).GetComponent <InputField>().text;
-        value1 = value1.Replace(".txt", string.Empty);
-        value1 = value1.Replace("\\", "/");
-        string[] array = value1.Split(new char[] { '/' });
+        string currentPath = (_search(UICanvas.transform, "LoadInputField")).GetComponent <InputField>().text;
+        currentPath = currentPath.Replace(".txt", string.Empty);
+        currentPath = currentPath.Replace("\\", "/");
+        string[] array = currentPath.Split(new char[] { '/' });
         int num = int.Parse(array[array.Length - 1].Trim());
         num += value;
         // A result of 0 or below leaves the array unchanged, but the path below is still built
@@ -676,20 +676,20 @@ public class EditorController : MonoBehaviour {
         if (num > 0) {
             array[array.Length - 1] = num.ToString();
         }
-        string text = string.Empty;
+        string nextPath = string.Empty;
         for (int i = 0; i < array.Length - 1; i++) {
-            text = text + array[i] + "/";
+            nextPath = nextPath + array[i] + "/";
         }
-        text += num;
+        nextPath += num;
 
         (_search(UICanvas.transform, "ThemeToggle")).GetComponent<Toggle>().isOn = false;
 
-        LoadTable(text);
+        LoadTable(nextPath);
         // The load field and the cleared selection and hidden lists only follow if that level
         // exists, so a failed step keeps the old name and table.
         if (lvlLoaded) {
             LayoutFeatures.ClearLists();
-            (_search(UICanvas.transform, "LoadInputField")).GetComponent <InputField>().text = text;
+            (_search(UICanvas.transform, "LoadInputField")).GetComponent <InputField>().text = nextPath;
         }
     }
 
@@ -737,13 +737,13 @@ public class EditorController : MonoBehaviour {
         }
 
         if(editorTheme.ChangeTheme (toLoad.Theme.ThemeName)) {
-            foreach (ThemeDetail th1 in toLoad.Theme.Details) {
-                GameObject gameObject = editorTheme.GetDetail(th1.Id);
-                gameObject.transform.rotation = th1.Rotation;
-                gameObject.transform.position = th1.Position;
-                gameObject.AddComponent <BoxCollider2D>();
+            foreach (ThemeDetail themeDetail in toLoad.Theme.Details) {
+                GameObject detailObject = editorTheme.GetDetail(themeDetail.Id);
+                detailObject.transform.rotation = themeDetail.Rotation;
+                detailObject.transform.position = themeDetail.Position;
+                detailObject.AddComponent <BoxCollider2D>();
 
-                editorTheme.AddDetailToTable(gameObject, true);
+                editorTheme.AddDetailToTable(detailObject, true);
             }
             (_search(UICanvas.transform, "ThemeInputField")).GetComponent <InputField>().text = toLoad.Theme.ThemeName;
             GameObject.FindGameObjectWithTag("CardsHolder").GetComponent<CardsHolder>().revers = editorTheme.GetCardRevers(toLoad.Theme.ThemeName);
@@ -825,8 +825,8 @@ public class EditorController : MonoBehaviour {
                     isKey = true;
                 }
 
-                Card.LockInfo gli = new Card.LockInfo(crd, jsonCrd.LockType, jsonCrd.LockKind, isKey);
-                crd.Lock = gli;
+                Card.LockInfo lockInfo = new Card.LockInfo(crd, jsonCrd.LockType, jsonCrd.LockKind, isKey);
+                crd.Lock = lockInfo;
                 crd.Lock.CardAverse();
             }
             crd.Powerup = jsonCrd.Powerup;
@@ -943,16 +943,16 @@ public class EditorController : MonoBehaviour {
         // text throws.
         int decks = EditorConfig.DEFAULT_DECK_TURN_COUNT;
 
-        string value = (_search(UICanvas.transform, "DeckTurnInputField")).GetComponent <InputField>().text;
-        if (value != string.Empty) {
-            decks = int.Parse(value);
+        string deckTurnText = (_search(UICanvas.transform, "DeckTurnInputField")).GetComponent <InputField>().text;
+        if (deckTurnText != string.Empty) {
+            decks = int.Parse(deckTurnText);
         }
 
         int deckHolders = EditorConfig.DEFAULT_HOLDERS_COUNT;
-        string value2 = (_search(UICanvas.transform, "HoldersInputField")).GetComponent<InputField>().text;
+        string holdersText = (_search(UICanvas.transform, "HoldersInputField")).GetComponent<InputField>().text;
     
-        if (value2 != string.Empty) {
-            deckHolders = int.Parse(value2);
+        if (holdersText != string.Empty) {
+            deckHolders = int.Parse(holdersText);
         }
 
         Theme theme = new Theme((_search(UICanvas.transform, "ThemeInputField")).GetComponent <InputField>().text, editorTheme.GetThemeDetails());
@@ -973,20 +973,20 @@ public class EditorController : MonoBehaviour {
             !DeckControllerMenu.transform.FindChild("FullDeck").GetComponent<Toggle>().isOn, int.Parse(DeckControllerMenu.transform.FindChild("CardsInDeck").GetComponent<InputField>().text));
 
         string platform = (_search(UICanvas.transform, "SavePlatformInputField")).GetComponent <InputField>().text;
-        string text3 = (_search(UICanvas.transform, "SaveInputField")).GetComponent<InputField>().text;
+        string savePath = (_search(UICanvas.transform, "SaveInputField")).GetComponent<InputField>().text;
 
-        if (text3 == string.Empty && def == string.Empty) {
+        if (savePath == string.Empty && def == string.Empty) {
             return;
         }
     
         if (def == string.Empty) {
-            text3 = platform + text3.Replace("temp", string.Empty);
+            savePath = platform + savePath.Replace("temp", string.Empty);
         }
         else {
-            text3 = def;
+            savePath = def;
         }
 
-        level.SaveLevel(text3);
+        level.SaveLevel(savePath);
         lvlChanged = false;
     }
 
@@ -1062,7 +1062,7 @@ public class EditorController : MonoBehaviour {
     /// duplicatedLevel for the delayed layer count.
     /// </summary>
     private List<GameObject> _duplicate_level(List<GameObject> cardsOnTable) {
-        List<GameObject> tcards = new List<GameObject>();
+        List<GameObject> copiedCards = new List<GameObject>();
         Deck deck = new Deck(cardPrefab);
         while (deck.Cards.Count < cardsOnTable.Count) {
             deck.GenerateNextDeck();
@@ -1081,7 +1081,7 @@ public class EditorController : MonoBehaviour {
             p.transform.position = new Vector3(go.transform.position.x + 50, go.transform.position.y + 50, go.transform.position.z);
             p.transform.rotation = go.transform.rotation;
 
-            tcards.Add(p.gameObject);
+            copiedCards.Add(p.gameObject);
             duplicatedLevel.Add(p.gameObject);
 
             deckIndex++;
@@ -1095,7 +1095,7 @@ public class EditorController : MonoBehaviour {
             leftCard.CardOnDeck();
             Destroy(leftCard.gameObject.transform.parent.gameObject);
         }
-        return tcards;
+        return copiedCards;
     }
 
     //BOTTOM
@@ -1345,13 +1345,13 @@ public class EditorController : MonoBehaviour {
     }
 
     private SetCardInDeckBtn _createFixedDeckCardButton(int index) {
-        GameObject currentScore = Instantiate(Resources.Load("EditorCardButton")) as GameObject;
-        SetCardInDeckBtn setCardInDeckBtn = currentScore.GetComponent<SetCardInDeckBtn>();
+        GameObject buttonObject = Instantiate(Resources.Load("EditorCardButton")) as GameObject;
+        SetCardInDeckBtn setCardInDeckBtn = buttonObject.GetComponent<SetCardInDeckBtn>();
         setCardInDeckBtn.nameLabel.text = "Set Fixed Card";
         setCardInDeckBtn.SetButton(CardInDeckMenu.transform.FindChild("CardSelect").gameObject, this, index);
-        currentScore.transform.SetParent(CardInDeckScrollRect.transform);
+        buttonObject.transform.SetParent(CardInDeckScrollRect.transform);
         // New buttons go first among siblings, so the newest button is at child index 0.
-        currentScore.transform.SetAsFirstSibling();
+        buttonObject.transform.SetAsFirstSibling();
         return setCardInDeckBtn;
     }
 
