@@ -24,7 +24,7 @@ public class EditorCamera : MonoBehaviour {
         {
             if (aspectRect.activeSelf)
             {
-                float aspect = (float)Screen.width / (float)Screen.height;
+                float aspect = (float)Screen.width / Screen.height;
                 // Keeps the 1920 px native width in view: at 16:9 this gives 1920 / 1.778 / 100 /
                 // 2 = 5.4.
                 Camera.main.orthographicSize = (NATIVE_WIDTH / aspect) / PIXEL_TO_UNITS / 2f;

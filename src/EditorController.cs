@@ -343,8 +343,8 @@ public class EditorController : MonoBehaviour {
         Vector3 mp = _getMouseVector();
         mp.z = -1.0f;
 
-        cursorFrame = Instantiate(framePrefab, mp, Quaternion.Euler(new Vector3(0, 0, cursorFrameRotation))) as GameObject;
-        selectedCardFrame = Instantiate(framePrefab, new Vector3(10.0f, 10.0f, 0.0f), new Quaternion()) as GameObject;
+        cursorFrame = Instantiate(framePrefab, mp, Quaternion.Euler(new Vector3(0, 0, cursorFrameRotation)));
+        selectedCardFrame = Instantiate(framePrefab, new Vector3(10.0f, 10.0f, 0.0f), new Quaternion());
     }
 
     /// <summary>
@@ -512,7 +512,7 @@ public class EditorController : MonoBehaviour {
     /// z by 0.0005 so later cards are drawn on top.
     /// </summary>
     private GameObject _createSingleCard(Vector3 pos) {
-        GameObject cardInstance = Instantiate(cardPrefab, pos, Quaternion.Euler(new Vector3(0, 0, cursorFrameRotation))) as GameObject;
+        GameObject cardInstance = Instantiate(cardPrefab, pos, Quaternion.Euler(new Vector3(0, 0, cursorFrameRotation)));
         cardInstance.GetComponent<Collider2D>().enabled = false;
         cardInstance.transform.GetChild(0).transform.localScale = new Vector3(1, 1, 1);
         cardInstance.transform.GetChild(0).GetComponent<Card>().SetCard((Card.ESuit)Random.Range(0, 4), (Card.ERank)Random.Range(1, 14), Random.Range(0, Card.MAX_ID));
@@ -709,8 +709,7 @@ public class EditorController : MonoBehaviour {
             SessionData.Instance.backToEditor = false;
         }
 
-        Level toLoad = null;
-        toLoad = Level.Load("Levels/" + value, false);
+        Level toLoad = Level.Load("Levels/" + value, false);
         if (toLoad == null) {
             lvlLoaded = false;
             return;
@@ -962,8 +961,7 @@ public class EditorController : MonoBehaviour {
 
         // A loaded level keeps its uuid; only a new or cleared table gets a fresh Guid.
         if (loadedLevelUuid == string.Empty) {
-            System.Guid guid = System.Guid.NewGuid();
-            uuid = guid.ToString();
+            uuid = System.Guid.NewGuid().ToString();
         }
         else {
             uuid = loadedLevelUuid;
@@ -1308,8 +1306,7 @@ public class EditorController : MonoBehaviour {
             if (CardInDeckScrollRect.transform.childCount > numberToCreate) { //if there's more than currect buttons given deck size:
                 for (int i = currLen - numberToCreate - 1; i >= 0; i--) {
                     CardInDeckScrollRect.transform.GetChild(i).gameObject.GetComponent<SetCardInDeckBtn>().Clear();
-                    GameObject go = CardInDeckScrollRect.transform.GetChild(i).gameObject;
-                    Destroy(go);
+                    Destroy(CardInDeckScrollRect.transform.GetChild(i).gameObject);
                 }
             }
             if (CardInDeckScrollRect.transform.childCount < numberToCreate) { //if there's less than currect buttons given deck size:

@@ -225,7 +225,7 @@ public class EditorThemeLoader
             background = new GameObject("Background");
 			background.AddComponent<SpriteRenderer>().sprite = sprite;
 			// Background z of 110 lies behind the details, which start at z 100 and go downward.
-			background.transform.position = new Vector3(0, 0, 110.0f); ;
+			background.transform.position = new Vector3(0, 0, 110.0f);
 			background.transform.SetParent(parentObject.transform);
 
 			
