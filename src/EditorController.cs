@@ -46,12 +46,12 @@ public class EditorController : MonoBehaviour {
     private float curveValueX;
     private float touchTime;
 
-    private int cardsDraggingCount = 8;
+    private int cardsDraggingCount = EditorConfig.CARDS_TO_DRAG;
 
     private float cursorFrameRotation;
     private float dragRotation;
 
-    private float startDragRotion, stopDragRotation;
+    private float startDragRotation, stopDragRotation;
 
     private float zCardPosition;
 
@@ -94,7 +94,7 @@ public class EditorController : MonoBehaviour {
 	/// return early, so card placement only runs outside them.
 	/// </summary>
 	void Update () {
-        cursorFrameRotation += Input.GetAxis("Mouse ScrollWheel") * 9f * 10.0f;
+        cursorFrameRotation += Input.GetAxis("Mouse ScrollWheel") * EditorConfig.MOUSE_SCROLL_ROTATION_STEP * 10.0f;
 
         if (Input.GetKeyDown(KeyCode.F5)) {
             SaveTable(string.Empty);
@@ -247,8 +247,8 @@ public class EditorController : MonoBehaviour {
             if (Input.GetButtonUp("Fire1")) {
                 _addCardsInPileToTable();
                 cardsPileInEditMode = false;
-                cardsDraggingCount = 8;
-                startDragRotion = 0;
+                cardsDraggingCount = EditorConfig.CARDS_TO_DRAG;
+                startDragRotation = 0;
                 stopDragRotation = 0;
                 _checkCardsCollision(cardsOnTable);
             }
@@ -260,16 +260,16 @@ public class EditorController : MonoBehaviour {
                 touchTime += Time.deltaTime;
             }
         
-            if (touchTime > 0.25f && !dragging && !GameObject.Find("EventSystem").GetComponent<EventSystem>().IsPointerOverGameObject() && InputHelper.IsTouchedDeep(Input.mousePosition, tableCollider.GetComponent<Collider2D>())){
+            if (touchTime > EditorConfig.HOLD_TIME_UNTILL_DRAG && !dragging && !GameObject.Find("EventSystem").GetComponent<EventSystem>().IsPointerOverGameObject() && InputHelper.IsTouchedDeep(Input.mousePosition, tableCollider.GetComponent<Collider2D>())){
         
-                _createCards(8);
+                _createCards(EditorConfig.CARDS_TO_DRAG);
                 touchTime = 0.0f;
                 startDragPosition = _getMouseVector();
-                startDragRotion = cursorFrameRotation;
+                startDragRotation = cursorFrameRotation;
                 dragging = true;
             }
         
-            if (touchTime < 0.25f && !dragging && Input.GetButtonUp("Fire1") && !GameObject.Find("EventSystem").GetComponent<EventSystem>().IsPointerOverGameObject() && InputHelper.IsTouchedDeep(Input.mousePosition, tableCollider.GetComponent<Collider2D>())){
+            if (touchTime < EditorConfig.HOLD_TIME_UNTILL_DRAG && !dragging && Input.GetButtonUp("Fire1") && !GameObject.Find("EventSystem").GetComponent<EventSystem>().IsPointerOverGameObject() && InputHelper.IsTouchedDeep(Input.mousePosition, tableCollider.GetComponent<Collider2D>())){
                             
                 _createCards(1);
                 touchTime = 0.0f;
@@ -279,7 +279,7 @@ public class EditorController : MonoBehaviour {
             }
 
             if (dragging) {
-                dragRotation += Input.GetAxis("Mouse ScrollWheel") * 9f * 10.0f;
+                dragRotation += Input.GetAxis("Mouse ScrollWheel") * EditorConfig.MOUSE_SCROLL_ROTATION_STEP * 10.0f;
                 _dragCards();
         
                 if (Input.GetButtonUp("Fire1")) {
@@ -343,8 +343,8 @@ public class EditorController : MonoBehaviour {
         Vector3 mp = _getMouseVector();
         mp.z = -1.0f;
 
-        cursorFrame = Instantiate(framePrefab, mp, Quaternion.Euler(new Vector3(0, 0, cursorFrameRotation))) as GameObject;
-        selectedCardFrame = Instantiate(framePrefab, new Vector3(10.0f, 10.0f, 0.0f), new Quaternion()) as GameObject;
+        cursorFrame = Instantiate(framePrefab, mp, Quaternion.Euler(new Vector3(0, 0, cursorFrameRotation)));
+        selectedCardFrame = Instantiate(framePrefab, new Vector3(10.0f, 10.0f, 0.0f), new Quaternion());
     }
 
     /// <summary>
@@ -357,7 +357,7 @@ public class EditorController : MonoBehaviour {
             _setCardsPosition();
         }
 
-        if (cardsPileInEditMode && Input.GetKeyDown(KeyCode.KeypadPlus) && cardsDraggingCount < 20) {
+        if (cardsPileInEditMode && Input.GetKeyDown(KeyCode.KeypadPlus) && cardsDraggingCount < EditorConfig.MAX_CARDS_TO_DRAG) {
             cardsDraggingCount++;
             _clearAndRecreateCards(cardsDraggingCount);
             _setCardsPosition();
@@ -512,10 +512,10 @@ public class EditorController : MonoBehaviour {
     /// z by 0.0005 so later cards are drawn on top.
     /// </summary>
     private GameObject _createSingleCard(Vector3 pos) {
-        GameObject cardInstance = Instantiate(cardPrefab, pos, Quaternion.Euler(new Vector3(0, 0, cursorFrameRotation))) as GameObject;
+        GameObject cardInstance = Instantiate(cardPrefab, pos, Quaternion.Euler(new Vector3(0, 0, cursorFrameRotation)));
         cardInstance.GetComponent<Collider2D>().enabled = false;
         cardInstance.transform.GetChild(0).transform.localScale = new Vector3(1, 1, 1);
-        cardInstance.transform.GetChild(0).GetComponent<Card>().SetCard((Card.ESuit)Random.Range(0, 4), (Card.ERank)Random.Range(1, 14), Random.Range(0, 10000));
+        cardInstance.transform.GetChild(0).GetComponent<Card>().SetCard((Card.ESuit)Random.Range(0, 4), (Card.ERank)Random.Range(1, 14), Random.Range(0, Card.MAX_ID));
         cardInstance.transform.GetChild(0).GetComponent<Card>().ShowCard(0f);
         zCardPosition -= 0.0005f;
         return cardInstance;
@@ -593,7 +593,7 @@ public class EditorController : MonoBehaviour {
         for (int i = 0; i < cardsPileToCreate.Count; i++) {
             t -= 1.0f / (cardsDraggingCount - 1);
 
-            float rotationForCard = startDragRotion + stopDragRotation * r;
+            float rotationForCard = startDragRotation + stopDragRotation * r;
 
             if (i == 0) {
                 t = 1.0f;
@@ -601,7 +601,7 @@ public class EditorController : MonoBehaviour {
 
             if (i == cardsPileToCreate.Count - 1) {
                 t = 0.0f;
-                rotationForCard = startDragRotion;
+                rotationForCard = startDragRotation;
             }
 
             // Position is applied only when both offsets are non-zero, so a call from the curve
@@ -665,10 +665,10 @@ public class EditorController : MonoBehaviour {
             return;
         }
 
-        string value1 = (_search(UICanvas.transform, "LoadInputField")).GetComponent <InputField>().text;
-        value1 = value1.Replace(".txt", string.Empty);
-        value1 = value1.Replace("\\", "/");
-        string[] array = value1.Split(new char[] { '/' });
+        string currentPath = (_search(UICanvas.transform, "LoadInputField")).GetComponent <InputField>().text;
+        currentPath = currentPath.Replace(".txt", string.Empty);
+        currentPath = currentPath.Replace("\\", "/");
+        string[] array = currentPath.Split(new char[] { '/' });
         int num = int.Parse(array[array.Length - 1].Trim());
         num += value;
         // A result of 0 or below leaves the array unchanged, but the path below is still built
@@ -676,20 +676,20 @@ public class EditorController : MonoBehaviour {
         if (num > 0) {
             array[array.Length - 1] = num.ToString();
         }
-        string text = string.Empty;
+        string nextPath = string.Empty;
         for (int i = 0; i < array.Length - 1; i++) {
-            text = text + array[i] + "/";
+            nextPath = nextPath + array[i] + "/";
         }
-        text += num;
+        nextPath += num;
 
         (_search(UICanvas.transform, "ThemeToggle")).GetComponent<Toggle>().isOn = false;
 
-        LoadTable(text);
+        LoadTable(nextPath);
         // The load field and the cleared selection and hidden lists only follow if that level
         // exists, so a failed step keeps the old name and table.
         if (lvlLoaded) {
             LayoutFeatures.ClearLists();
-            (_search(UICanvas.transform, "LoadInputField")).GetComponent <InputField>().text = text;
+            (_search(UICanvas.transform, "LoadInputField")).GetComponent <InputField>().text = nextPath;
         }
     }
 
@@ -709,8 +709,7 @@ public class EditorController : MonoBehaviour {
             SessionData.Instance.backToEditor = false;
         }
 
-        Level toLoad = null;
-        toLoad = Level.Load("Levels/" + value, false);
+        Level toLoad = Level.Load("Levels/" + value, false);
         if (toLoad == null) {
             lvlLoaded = false;
             return;
@@ -737,13 +736,13 @@ public class EditorController : MonoBehaviour {
         }
 
         if(editorTheme.ChangeTheme (toLoad.Theme.ThemeName)) {
-            foreach (ThemeDetail th1 in toLoad.Theme.Details) {
-                GameObject gameObject = editorTheme.GetDetail(th1.Id);
-                gameObject.transform.rotation = th1.Rotation;
-                gameObject.transform.position = th1.Position;
-                gameObject.AddComponent <BoxCollider2D>();
+            foreach (ThemeDetail themeDetail in toLoad.Theme.Details) {
+                GameObject detailObject = editorTheme.GetDetail(themeDetail.Id);
+                detailObject.transform.rotation = themeDetail.Rotation;
+                detailObject.transform.position = themeDetail.Position;
+                detailObject.AddComponent <BoxCollider2D>();
 
-                editorTheme.AddDetailToTable(gameObject, true);
+                editorTheme.AddDetailToTable(detailObject, true);
             }
             (_search(UICanvas.transform, "ThemeInputField")).GetComponent <InputField>().text = toLoad.Theme.ThemeName;
             GameObject.FindGameObjectWithTag("CardsHolder").GetComponent<CardsHolder>().revers = editorTheme.GetCardRevers(toLoad.Theme.ThemeName);
@@ -825,8 +824,8 @@ public class EditorController : MonoBehaviour {
                     isKey = true;
                 }
 
-                Card.LockInfo gli = new Card.LockInfo(crd, jsonCrd.LockType, jsonCrd.LockKind, isKey);
-                crd.Lock = gli;
+                Card.LockInfo lockInfo = new Card.LockInfo(crd, jsonCrd.LockType, jsonCrd.LockKind, isKey);
+                crd.Lock = lockInfo;
                 crd.Lock.CardAverse();
             }
             crd.Powerup = jsonCrd.Powerup;
@@ -941,18 +940,18 @@ public class EditorController : MonoBehaviour {
 
         // An empty deck-turn field saves as 1 deck and an empty holders field as 2; non-numeric
         // text throws.
-        int decks = 1;
+        int decks = EditorConfig.DEFAULT_DECK_TURN_COUNT;
 
-        string value = (_search(UICanvas.transform, "DeckTurnInputField")).GetComponent <InputField>().text;
-        if (value != string.Empty) {
-            decks = int.Parse(value);
+        string deckTurnText = (_search(UICanvas.transform, "DeckTurnInputField")).GetComponent <InputField>().text;
+        if (deckTurnText != string.Empty) {
+            decks = int.Parse(deckTurnText);
         }
 
-        int deckHolders = 2;
-        string value2 = (_search(UICanvas.transform, "HoldersInputField")).GetComponent<InputField>().text;
+        int deckHolders = EditorConfig.DEFAULT_HOLDERS_COUNT;
+        string holdersText = (_search(UICanvas.transform, "HoldersInputField")).GetComponent<InputField>().text;
     
-        if (value2 != string.Empty) {
-            deckHolders = int.Parse(value2);
+        if (holdersText != string.Empty) {
+            deckHolders = int.Parse(holdersText);
         }
 
         Theme theme = new Theme((_search(UICanvas.transform, "ThemeInputField")).GetComponent <InputField>().text, editorTheme.GetThemeDetails());
@@ -962,8 +961,7 @@ public class EditorController : MonoBehaviour {
 
         // A loaded level keeps its uuid; only a new or cleared table gets a fresh Guid.
         if (loadedLevelUuid == string.Empty) {
-            System.Guid guid = System.Guid.NewGuid();
-            uuid = guid.ToString();
+            uuid = System.Guid.NewGuid().ToString();
         }
         else {
             uuid = loadedLevelUuid;
@@ -973,20 +971,20 @@ public class EditorController : MonoBehaviour {
             !DeckControllerMenu.transform.FindChild("FullDeck").GetComponent<Toggle>().isOn, int.Parse(DeckControllerMenu.transform.FindChild("CardsInDeck").GetComponent<InputField>().text));
 
         string platform = (_search(UICanvas.transform, "SavePlatformInputField")).GetComponent <InputField>().text;
-        string text3 = (_search(UICanvas.transform, "SaveInputField")).GetComponent<InputField>().text;
+        string savePath = (_search(UICanvas.transform, "SaveInputField")).GetComponent<InputField>().text;
 
-        if (text3 == string.Empty && def == string.Empty) {
+        if (savePath == string.Empty && def == string.Empty) {
             return;
         }
     
         if (def == string.Empty) {
-            text3 = platform + text3.Replace("temp", string.Empty);
+            savePath = platform + savePath.Replace("temp", string.Empty);
         }
         else {
-            text3 = def;
+            savePath = def;
         }
 
-        level.SaveLevel(text3);
+        level.SaveLevel(savePath);
         lvlChanged = false;
     }
 
@@ -1062,7 +1060,7 @@ public class EditorController : MonoBehaviour {
     /// duplicatedLevel for the delayed layer count.
     /// </summary>
     private List<GameObject> _duplicate_level(List<GameObject> cardsOnTable) {
-        List<GameObject> tcards = new List<GameObject>();
+        List<GameObject> copiedCards = new List<GameObject>();
         Deck deck = new Deck(cardPrefab);
         while (deck.Cards.Count < cardsOnTable.Count) {
             deck.GenerateNextDeck();
@@ -1081,7 +1079,7 @@ public class EditorController : MonoBehaviour {
             p.transform.position = new Vector3(go.transform.position.x + 50, go.transform.position.y + 50, go.transform.position.z);
             p.transform.rotation = go.transform.rotation;
 
-            tcards.Add(p.gameObject);
+            copiedCards.Add(p.gameObject);
             duplicatedLevel.Add(p.gameObject);
 
             deckIndex++;
@@ -1095,7 +1093,7 @@ public class EditorController : MonoBehaviour {
             leftCard.CardOnDeck();
             Destroy(leftCard.gameObject.transform.parent.gameObject);
         }
-        return tcards;
+        return copiedCards;
     }
 
     //BOTTOM
@@ -1158,7 +1156,7 @@ public class EditorController : MonoBehaviour {
     }
 
     public void PrintLevelsStats() {
-        StartCoroutine(_automat());
+        StartCoroutine(_collectLevelsStats());
     }
 
         public void _addUuid() {
@@ -1170,7 +1168,7 @@ public class EditorController : MonoBehaviour {
     /// order, loading each, duplicating it and queuing a stats line; the 0.2 s wait lets the 0.1 s
     /// Invoke of _printStats run before the next level replaces the table.
     /// </summary>
-    private IEnumerator _automat() {
+    private IEnumerator _collectLevelsStats() {
 
         string[] texts = Directory.GetFiles("Assets/Resources/Levels/" + (_search(UICanvas.transform, "LoadInputField")).GetComponent<InputField>().text, "*.txt", SearchOption.AllDirectories);
         System.Array.Sort(texts);
@@ -1242,13 +1240,13 @@ public class EditorController : MonoBehaviour {
             Card card = go.transform.GetChild(0).GetComponent<Card>();
 
             if (!card.IsCardFixed) {
-                card.SetCard((Card.ESuit)Random.Range(0, 4), (Card.ERank)Random.Range(1, 14), Random.Range(0, 10000));
+                card.SetCard((Card.ESuit)Random.Range(0, 4), (Card.ERank)Random.Range(1, 14), Random.Range(0, Card.MAX_ID));
                 card.Powerup = card.Powerup;
                 card.CheckAndFlip();
                 continue;
             }
 
-            card.SetCard(card.Suit, card.Rank, Random.Range(0, 10000));
+            card.SetCard(card.Suit, card.Rank, Random.Range(0, Card.MAX_ID));
             card.Powerup = card.Powerup;
             Color col = card.CardSprite.color;
             col.b = 0.3f;
@@ -1308,8 +1306,7 @@ public class EditorController : MonoBehaviour {
             if (CardInDeckScrollRect.transform.childCount > numberToCreate) { //if there's more than currect buttons given deck size:
                 for (int i = currLen - numberToCreate - 1; i >= 0; i--) {
                     CardInDeckScrollRect.transform.GetChild(i).gameObject.GetComponent<SetCardInDeckBtn>().Clear();
-                    GameObject go = CardInDeckScrollRect.transform.GetChild(i).gameObject;
-                    Destroy(go);
+                    Destroy(CardInDeckScrollRect.transform.GetChild(i).gameObject);
                 }
             }
             if (CardInDeckScrollRect.transform.childCount < numberToCreate) { //if there's less than currect buttons given deck size:
@@ -1345,13 +1342,13 @@ public class EditorController : MonoBehaviour {
     }
 
     private SetCardInDeckBtn _createFixedDeckCardButton(int index) {
-        GameObject currentScore = Instantiate(Resources.Load("EditorCardButton")) as GameObject;
-        SetCardInDeckBtn setCardInDeckBtn = currentScore.GetComponent<SetCardInDeckBtn>();
+        GameObject buttonObject = Instantiate(Resources.Load("EditorCardButton")) as GameObject;
+        SetCardInDeckBtn setCardInDeckBtn = buttonObject.GetComponent<SetCardInDeckBtn>();
         setCardInDeckBtn.nameLabel.text = "Set Fixed Card";
         setCardInDeckBtn.SetButton(CardInDeckMenu.transform.FindChild("CardSelect").gameObject, this, index);
-        currentScore.transform.SetParent(CardInDeckScrollRect.transform);
+        buttonObject.transform.SetParent(CardInDeckScrollRect.transform);
         // New buttons go first among siblings, so the newest button is at child index 0.
-        currentScore.transform.SetAsFirstSibling();
+        buttonObject.transform.SetAsFirstSibling();
         return setCardInDeckBtn;
     }
 
