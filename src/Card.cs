@@ -233,7 +233,7 @@ public class Card : MonoBehaviour
 	public void Reset()
 	{
         transform.localScale = new Vector3( 1.0f, 1.0f, 1.0f );
-        ((Transform) this.transform.parent).transform.rotation = Quaternion.Euler( new Vector3( 0.0f, 0.0f, 0.0f ) ); // NOTE: Must be reset beacuse we are spinning parent gameObject.
+        this.transform.parent.transform.rotation = Quaternion.Euler( new Vector3( 0.0f, 0.0f, 0.0f ) ); // NOTE: Must be reset beacuse we are spinning parent gameObject.
 		this.shadow.transform.localPosition = new Vector3( 0.070f, -0.070f, 0.001f );
 
 		ShowCardInstant();
@@ -315,8 +315,6 @@ public class Card : MonoBehaviour
 			Dbg.LogError( "Failed to remove card from deck stack by MoveFromDeckToHolder on card that was in deck", null );
 		}
 
-		Transform holderTransform = gameObject.transform;
-
 		MoveHorizontaly( holder.WorldPosition.x );
 		// The parent collider stays off for the whole move and is switched on again in the
 		// MoveHorizontaly completion.
@@ -343,7 +341,7 @@ public class Card : MonoBehaviour
                 transform.parent = null;
                 tempParent.position = transform.position;
                 transform.parent = tempParent;
-                ((Collider2D)transform.parent.GetComponent<Collider2D>()).enabled = true;
+                transform.parent.GetComponent<Collider2D>().enabled = true;
             } ); // NOTE: Copy position from child card to parent gameObject
 	}
 
@@ -400,7 +398,7 @@ public class Card : MonoBehaviour
 
 	private void _spinCardAnimation( float delay )
 	{
-		Vector3 euler = new Vector3( this.transform.parent.transform.rotation.eulerAngles.x, this.transform.parent.transform.rotation.eulerAngles.y, this.transform.parent.transform.rotation.eulerAngles.z );
+		Vector3 euler = this.transform.parent.transform.rotation.eulerAngles;
         _rotX(euler, delay);
 	}
 
@@ -683,7 +681,7 @@ public class Card : MonoBehaviour
 	{
 		Selection.gameObject.SetActive( true );
 		LeanTween.cancel( Selection.gameObject );
-		LeanTween.value( Selection.gameObject, 0.0f, 1.0f, MISSED_CARD_MOVEMENT_SPAN ).setOnUpdate( ( float v ) =>
+		LeanTween.value( Selection.gameObject, 0.0f, 1.0f, 0.05f ).setOnUpdate( ( float v ) =>
 			{
 				Color c = this.SelectionColor;
 				c.a = v;
@@ -868,13 +866,12 @@ public class Card : MonoBehaviour
 	/// </summary>
 	public static bool ShapesOverlap( GameObject shape1, GameObject shape2 )
 	{
-		float xMin, yMin, xMax, yMax, xTheta, mTheta, relativeX, relativeY, shape1Left, shape1Right, shape1Top, shape1Bottom, cornerOneX, cornerOneY, cornerTwoX, cornerTwoY;
+		float yMin, yMax, xTheta, relativeX, relativeY, shape1Left, shape1Right, shape1Top, shape1Bottom, cornerOneX, cornerOneY, cornerTwoX, cornerTwoY;
 
 		float shape2Theta = shape2.transform.rotation.eulerAngles.z;
 		float relativeTheta = shape1.transform.rotation.eulerAngles.z - shape2Theta;
-		// 0.017453292 is pi/180, converting the Unity euler degrees to radians for Mathf.Cos/Sin.
-		float cosRelativeTheta = Mathf.Cos( 0.017453292f * relativeTheta );
-		float sinRelativeTheta = Mathf.Sin( 0.017453292f * relativeTheta );
+		float cosRelativeTheta = Mathf.Cos( Mathf.Deg2Rad * relativeTheta );
+		float sinRelativeTheta = Mathf.Sin( Mathf.Deg2Rad * relativeTheta );
 
 		float shape1X = CardSize.x / 2.0f;
 		float shape1Y = CardSize.y / 2.0f;
@@ -886,8 +883,8 @@ public class Card : MonoBehaviour
 		relativeX = shape2.transform.position.x - shape1.transform.position.x;
 		relativeY = shape2.transform.position.y - shape1.transform.position.y;
 
-		float cosShape2ThetaR = Mathf.Cos( 0.017453292f * ( -shape2Theta ) );
-		float sinShape2ThetaR = Mathf.Sin( 0.017453292f * ( -shape2Theta ) );
+		float cosShape2ThetaR = Mathf.Cos( Mathf.Deg2Rad * ( -shape2Theta ) );
+		float sinShape2ThetaR = Mathf.Sin( Mathf.Deg2Rad * ( -shape2Theta ) );
 
 		float relativeRotatedX = relativeX * cosShape2ThetaR - relativeY * sinShape2ThetaR;
 		float relativeRotatedY = relativeX * sinShape2ThetaR + relativeY * cosShape2ThetaR;
