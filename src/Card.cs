@@ -454,7 +454,7 @@ public class Card : MonoBehaviour
 		}
 		// Each card below drops this one from its cardsAbove list and may flip face up if nothing
 		// else covers it.
-		cardsUnder.ForEach( ( Card c ) => { c.RemoveFromUnder( Id ); } );
+		cardsUnder.ForEach( ( Card c ) => { c.RemoveCardAbove( Id ); } );
 	}
 
 	/// <summary>
@@ -580,10 +580,9 @@ public class Card : MonoBehaviour
 		LeanTween.scaleX( gameObject, transform.localScale.x * -1f , FLIP_TIME ).setLoopOnce();
 	}
 
-	public void RemoveFromUnder( int id )
+	public void RemoveCardAbove( int id )
 	{
-		// Despite the name, this removes the given id from cardsAbove, the list that decides
-		// IsOnTop.
+		// Removes the given id from cardsAbove, the list that decides IsOnTop.
 		cardsAbove.RemoveAll( card => card.Id == id );
 		CheckAndFlip();
 	}

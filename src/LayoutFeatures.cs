@@ -203,7 +203,7 @@ public static class LayoutFeatures
 		{
 			// Detaches the hidden card from the cardsAbove-style links of the cards below, so they
 			// stop treating it as covering them.
-			cardsUnder[i].RemoveFromUnder(toHide.transform.GetChild(0).GetComponent<Card>().Id);
+			cardsUnder[i].RemoveCardAbove(toHide.transform.GetChild(0).GetComponent<Card>().Id);
 		}
 
         newColour = toHide.transform.GetChild(0).FindChild("shadow").GetComponent<SpriteRenderer>().color;
