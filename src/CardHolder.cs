@@ -55,8 +55,7 @@ public class CardHolder
 
     public bool TryRemove( Card card )
     {
-        bool didRemove =  cards.Remove( card );
-        return didRemove;
+        return cards.Remove( card );
     }
 
     public void Clear()

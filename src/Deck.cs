@@ -28,7 +28,6 @@ public class Deck
         Shuffle();
         Holder = new CardHolder(-1);
         removedCards = new CardHolder(0);
-        GameObject cardPrefab = cardPref;
         if (GameKeeper.Instance != null)
         {
             WorldPosition = new Vector3(-0.98f, -4.49f + GameKeeper.Instance.AspectCorrectionOffset, 0);

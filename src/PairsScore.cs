@@ -208,10 +208,9 @@ public class PairsScore : _Score
 	{
 		// Saved so GetLastRank can report the rank from before this pair.
 		lastRankToUndo = lastRank;
-		Card left = first;
 
 		//3 4 - 
-		if (lastRank + 1 == (int)left.Rank)
+		if (lastRank + 1 == (int)first.Rank)
 		{
 			lastBonus += 100;
 			SetLastRank(first, next);
@@ -221,9 +220,9 @@ public class PairsScore : _Score
 		}
 
 		// Wrap around the ends of the rank order.
-		if (lastRank + (int)left.Rank == 14)
+		if (lastRank + (int)first.Rank == 14)
 		{
-			if (lastRank == 1 || left.Rank == Card.ERank.Ace)
+			if (lastRank == 1 || first.Rank == Card.ERank.Ace)
 			{
 				lastBonus += 100;
 				SetLastRank(first, next);
