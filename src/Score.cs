@@ -285,10 +285,8 @@ public class Score
 
             Vector3 screenPos = Camera.main.ScreenToWorldPoint(new Vector3(mx, my, 10.0f));
 
-            float newMX = mx + dx;
-            float newMY = my - dy;
-            mx = newMX;
-            my = newMY;
+            mx = mx + dx;
+            my = my - dy;
 
             return screenPos;
         }
@@ -323,11 +321,11 @@ public class Score
 
     public void FakeScore(Vector3 pos)
     {
-        _showScoreText("+", 50, _getNextScoreTextPosition(pos, false));
-        _showScoreText(Language.GetString("bonus_perfect_match") + "!", 200, _getNextScoreTextPosition(pos, true), true);
-        _showScoreText(Language.GetString("bonus_speed") + "!", 250, _getNextScoreTextPosition(pos, true), true);
-        _showScoreText(Language.GetString("bonus_full_sequence") + "!", 1000, _getNextScoreTextPosition(pos, true), true);
-        _showScoreText(Language.GetString("bonus_table_clear") + "!", 1000, _getNextScoreTextPosition(pos, true), true);
+        _showScoreText("+", Event.Pair, _getNextScoreTextPosition(pos, false));
+        _showScoreText(Language.GetString("bonus_perfect_match") + "!", Event.PerfectMatch, _getNextScoreTextPosition(pos, true), true);
+        _showScoreText(Language.GetString("bonus_speed") + "!", Event.SpeedBonus, _getNextScoreTextPosition(pos, true), true);
+        _showScoreText(Language.GetString("bonus_full_sequence") + "!", Event.FullSequence, _getNextScoreTextPosition(pos, true), true);
+        _showScoreText(Language.GetString("bonus_table_clear") + "!", Event.TableClear, _getNextScoreTextPosition(pos, true), true);
     }
 
     public void OnPair(Card first, Card second)
