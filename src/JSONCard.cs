@@ -79,14 +79,11 @@ public class JSONCard
 
 	public static implicit operator JSON(JSONCard value)
 	{
-		Vector3 position = value.position;
-		Quaternion rotation = value.rotation;
-
-		JSON jasonValue = new JSON();
+		JSON jsonValue = new JSON();
 		JSON t = new JSON();
-		jasonValue["transform"] = t;
-		t["position"] = (JSON) position;
-		t["rotation"] = (JSON) rotation;
+		jsonValue["transform"] = t;
+		t["position"] = (JSON) value.position;
+		t["rotation"] = (JSON) value.rotation;
 		t["wildcard"] = value.Powerup.ToString();
 
 		// Always written as "None"; the reader ignores this field and sets cardInDeck to false.
@@ -114,7 +111,7 @@ public class JSONCard
 		{
 			t["keyLock"] = string.Empty;
 		}
-		return jasonValue;
+		return jsonValue;
 	}
 
 	public static explicit operator JSONCard(JSON value)

@@ -22,8 +22,7 @@ public class JSONLevelParser : LayoutParser
 			details.Add (array[i]);
 		}
 
-		bool bonusPowerupsAvailable = false;
-        bonusPowerupsAvailable = json.ToBoolean("powerupsAvailable");
+		bool bonusPowerupsAvailable = json.ToBoolean("powerupsAvailable");
 
 		JSONCard[] cards = JSONCard.Array(json.ToArray<JSON>("cardArray"));
 
