@@ -74,7 +74,6 @@ public class EffectsController : MonoBehaviour
         }
 
         Vector3 realPos;
-        Vector3 pos = startPos;
         Vector3 targetPos = coinTarget.transform.position;
 
         float localSize = coinPrefab.transform.localScale.x;
@@ -82,7 +81,7 @@ public class EffectsController : MonoBehaviour
 
         for ( int i = 0; i < coinsCount; i++ )
         {
-            _getRandomizedPosition( pos, out realPos );
+            _getRandomizedPosition( startPos, out realPos );
 
             GameObject coin = SpawnPool.GetNextObject( coinPrefab, true );
             coin.transform.localRotation = Quaternion.identity;

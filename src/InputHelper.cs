@@ -150,8 +150,7 @@ public static class InputHelper
 		
 	static public Collider2D ColliderTouched(Vector3 pos, Camera cam)
 	{
-		Vector3 wp = Vector3.zero;
-		wp = cam.ScreenToWorldPoint(pos);
+		Vector3 wp = cam.ScreenToWorldPoint(pos);
 		Vector2 touchPos = new Vector2(wp.x, wp.y);
 		
 		return Physics2D.OverlapPoint(touchPos);
@@ -159,9 +158,7 @@ public static class InputHelper
 	
 	static public Collider2D ColliderTouched(Vector3 pos)
 	{
-		Vector3 wp = Vector3.zero;
-		
-		wp = Camera.main.ScreenToWorldPoint(pos);
+		Vector3 wp = Camera.main.ScreenToWorldPoint(pos);
         Vector2 touchPos = new Vector2(wp.x, wp.y);
 		
 		return Physics2D.OverlapPoint(touchPos);
@@ -170,9 +167,7 @@ public static class InputHelper
 	//Returns all colliders the point was found
 	static public Collider2D[] WhatITouched(Vector3 pos)
 	{
-		Vector3 wp = Vector3.zero;
-		
-		wp = Camera.main.ScreenToWorldPoint(pos);
+		Vector3 wp = Camera.main.ScreenToWorldPoint(pos);
         Vector2 touchPos = new Vector2(wp.x, wp.y);
 		
 		return Physics2D.OverlapPointAll(touchPos);
@@ -253,12 +248,10 @@ public static class InputHelper
 			{
 				if(cam == null)
 				{
-					lastTouchElement = null;
 					lastTouchElement = ColliderTouched(Input.mousePosition);
 				}
 				else
 				{
-					lastTouchElementCam = null;
 					lastTouchElementCam = ColliderTouched(Input.mousePosition, cam);
 				}
 			}

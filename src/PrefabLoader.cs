@@ -73,7 +73,7 @@ public class PrefabLoader : MonoBehaviour
     private void _load(PrefabLoaderData data)
     {
         GameObject prefab = Resources.Load<GameObject>(data.prefabToLoad);
-        GameObject created = Instantiate(prefab) as GameObject;
+        GameObject created = Instantiate(prefab);
         created.transform.SetParent(transform, false);
         created.SetActive(true);
         data.createdPrefab = created;
