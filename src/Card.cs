@@ -680,7 +680,7 @@ public class Card : MonoBehaviour
 	{
 		Selection.gameObject.SetActive( true );
 		LeanTween.cancel( Selection.gameObject );
-		LeanTween.value( Selection.gameObject, 0.0f, 1.0f, 0.05f ).setOnUpdate( ( float v ) =>
+		LeanTween.value( Selection.gameObject, 0.0f, 1.0f, MISSED_CARD_MOVEMENT_SPAN ).setOnUpdate( ( float v ) =>
 			{
 				Color c = this.SelectionColor;
 				c.a = v;
