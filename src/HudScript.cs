@@ -112,7 +112,7 @@ public class HudScript : MonoBehaviour
 		}
 		else if (GameKeeper.Instance.Theme == "malachite")
 		{
-			multiplierTextColor = new Color(1f, 172/255f, 0f, 1);;
+			multiplierTextColor = new Color(1f, 172/255f, 0f, 1);
 		}
 		Shadow textShadow = BonusFillMultiplierText.GetComponent<Shadow>();
 		Outline textOutline = BonusFillMultiplierText.GetComponent<Outline>();
@@ -183,7 +183,7 @@ public class HudScript : MonoBehaviour
 		noMoreMovesButton = btn;
 
 		GameObject.Find ("top_bar").SetActive (false);
-		(Tutorial.Instance).SetTutorialLayerActive (false);
+		Tutorial.Instance.SetTutorialLayerActive (false);
 	}
 
 	private void OnBankButtonClicked()
@@ -435,7 +435,7 @@ public class HudScript : MonoBehaviour
 			Vector3 pos;
 			var origin = CoinsAnimationOriginPosition;
 			var destination = coinDestination.transform.position;
-			var intialScale = coinPrefab.transform.localScale.x;
+			var coinScale = coinPrefab.transform.localScale.x;
 			float delay = 0;
 			
 			for (var i = 0; i < coinCount; ++i)
@@ -452,7 +452,7 @@ public class HudScript : MonoBehaviour
 				destination.z = pos.z;
 				
 				var trans = go.transform;
-				LeanTween.value(go, 0f, intialScale, 0.25f).setDelay(delay).setEase(LeanTweenType.easeInCubic).setOnUpdate((float value) =>
+				LeanTween.value(go, 0f, coinScale, 0.25f).setDelay(delay).setEase(LeanTweenType.easeInCubic).setOnUpdate((float value) =>
 				{
 					trans.localScale = Vector3.one * value;
 				});
@@ -573,8 +573,6 @@ public class HudScript : MonoBehaviour
 
 	private void _updateTexts()
 	{
-		var inventory = Inventory.Instance;
-		
 		// The label is written only when the value it shows has changed.
 		if (coinsLabel.text != ((int)(displayCoins)).ToString())
 		{
@@ -585,16 +583,16 @@ public class HudScript : MonoBehaviour
 		// Eases the shown score toward the real total at a rate of 5 per second, so the score
 		// rolls up instead of jumping.
 		showedScore += (controller.Score.Total - showedScore) * 5 * Time.deltaTime;
-		int aaa = (int)(Mathf.Round(showedScore));
+		int roundedScore = (int)Mathf.Round(showedScore);
 		// While the score is changing, the rolling value is shown. Once it matches displayedScore,
 		// only the cache updates.
 		if (controller.Score.Total != displayedScore)
 		{
-			scoreLabel.text = aaa.ToString();
+			scoreLabel.text = roundedScore.ToString();
 		}
 		else
 		{
-			displayedScore = aaa;
+			displayedScore = roundedScore;
 		}
 	}
 
@@ -657,9 +655,9 @@ public class HudScript : MonoBehaviour
 		var textColor = BonusFillMultiplierText.color;
 		var alpha = textColor.a;
 		alpha += (bonusMeterTextDesiredAlpha - alpha) * Time.deltaTime * 8.0f;
-		var newBomusTextColor = Color.white;
-		newBomusTextColor.a = alpha;
-		BonusFillMultiplierText.color = newBomusTextColor;
+		var newBonusTextColor = Color.white;
+		newBonusTextColor.a = alpha;
+		BonusFillMultiplierText.color = newBonusTextColor;
 		
 		newFlareScale.x = newFlareScale.y = 1.0f;
 		// Below 0.1 the flare also shrinks toward zero. The cube-root curve makes it grow quickly
@@ -671,8 +669,8 @@ public class HudScript : MonoBehaviour
 				visualMeter = 0.0f;
 			}
 			// visualMeter is clamped at 0 first so Pow never gets a negative base.
-			var alpha2 = Mathf.Pow(visualMeter / 0.1f, 0.33f);
-			newFlareScale.x = newFlareScale.y = alpha2;
+			var smallMeterScale = Mathf.Pow(visualMeter / 0.1f, 0.33f);
+			newFlareScale.x = newFlareScale.y = smallMeterScale;
 		}
 		flareTransform.localScale = newFlareScale;
 	}
@@ -739,7 +737,6 @@ public class HudScript : MonoBehaviour
 		{
 			glow.SetActive(false);
 		});
-		var t = glow.transform;
 	}
 
 	public void HighlightWildcards()
@@ -757,7 +754,6 @@ public class HudScript : MonoBehaviour
 		glow.GetComponent<SpriteRenderer>().color = colr;
 		LeanTween.alpha(glow, 1f, 0.45f).setEase(LeanTweenType.easeInCubic);
 
-		var t = glow.transform;
         isWildcardAnimActive = true;
 	}
 
@@ -853,12 +849,11 @@ public class HudScript : MonoBehaviour
 	{
 		introText.text = string.Format(Language.GetString("gui_intro_text"), SessionData.Instance.CurrentLevelPack.CurrentLevel, SessionData.Instance.CurrentLevelPack.LevelsCount);
 		introText.gameObject.SetActive(true);
-		var image = introText.GetComponent<Text>();
-		var introTextColor = image.color;
+		var introTextColor = introText.color;
 		LeanTween.value(introText.gameObject, 0, 1, 1f).setOnUpdate((float val) =>
 		{
 			introTextColor.a = val;
-			image.color = introTextColor;
+			introText.color = introTextColor;
 		});
 		var pos = introText.transform.position;
 		LeanTween.value(introText.gameObject, pos.y, pos.y + 0.2f, 3.5f).setOnUpdate((float val) =>
@@ -869,8 +864,8 @@ public class HudScript : MonoBehaviour
 		LeanTween.value(introText.gameObject, 1, 0, 1f).setOnUpdate((float val) =>
 		{
 			introTextColor.a = val;
-			image.color = introTextColor;
-		}).setDelay(flareMax).setOnComplete(_disableIntroText);
+			introText.color = introTextColor;
+		}).setDelay(2.5f).setOnComplete(_disableIntroText);
 	}
 
 	private void _disableIntroText()
