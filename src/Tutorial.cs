@@ -213,7 +213,7 @@ public class Tutorial : MonoBehaviour
                 Card card1 = null, card2 = null;
                 // The pair is searched against the current deck top card, deck included, so one of
                 // the pair may be the deck card pointed at by the fixed arrow.
-                bool isSequence = gkRef.FindPair(gkRef.Deck.Holder.TopCard.Rank, true, out card1, out card2);
+                gkRef.FindPair(gkRef.Deck.Holder.TopCard.Rank, true, out card1, out card2);
                 _indicateCardWithAnArrow(card1);
                 // Step 6 assumes FindPair found both cards; a null card2 throws here.
                 card2.Missed(); // show, but no arrow
@@ -286,14 +286,14 @@ public class Tutorial : MonoBehaviour
             case "10":
                 // The deck top rank is stored so steps 11 to 14 can continue the sequence from it:
                 // for example a Five here leads to Six, Seven, Eight, then Seven again.
-                isSequence = gkRef.FindPair((sequenceRank = gkRef.Deck.Holder.TopCard.Rank), true, out card1,
+                gkRef.FindPair((sequenceRank = gkRef.Deck.Holder.TopCard.Rank), true, out card1,
                                             out card2);
                 _indicateCardWithAnArrow(card1);
                 card2.Missed();
                 ShowPointingArrow(gkRef.CardHolders[0].WorldPosition, -45f);
                 _lockCardsExceptPair(card1, card2);
                 ShowText(EFrameType.Normal, Language.GetString("tutorial_text_7"),
-                         _setTextBoxPosition(card1.transform.position, card2.transform.position), false);
+                         _getTextBoxPosition(card1.transform.position, card2.transform.position), false);
 
                 nextStepRequestId = "11";
                 break;
@@ -441,8 +441,6 @@ public class Tutorial : MonoBehaviour
             #region wildcards 4
 
             case "wild_4":
-                GameObject wildcardBox4 = gkRef.Hud.wildcardBox;
-
                 _setWildcardBuyMissingEnabled(false);
 
                 _showWildcardK();
@@ -464,7 +462,7 @@ public class Tutorial : MonoBehaviour
                 Card Kcard =
                     gkRef.Deck.Cards.Find(c => !c.IsInDeck && !c.IsLock && c.IsOnTop() && c.Rank == Card.ERank.King);
 
-                GameObject arrow4 = ShowPointingArrow(Kcard.transform.position,-45f);
+                ShowPointingArrow(Kcard.transform.position,-45f);
 
                 gkRef.Hud.LockHUD(buttonsActive:false);
                 gkRef.UnlockCardsInput();
@@ -789,11 +787,11 @@ public class Tutorial : MonoBehaviour
             return;
         }
 
-        string skipStep = currentActiveStep;
+        string doneStep = currentActiveStep;
 
         if (id != string.Empty)
         {
-            skipStep = id;
+            doneStep = id;
         }
 
         if (unlockCardsAfterStep)
@@ -804,9 +802,9 @@ public class Tutorial : MonoBehaviour
 
         // Step 4 is requested again as step 7's pattern, so it is never recorded and can run each
         // time.
-        if (!IsStepCompleted(skipStep) && skipStep != "4") // step 4 cannot be marked as completed, because it will need to re-occur 
+        if (!IsStepCompleted(doneStep) && doneStep != "4") // step 4 cannot be marked as completed, because it will need to re-occur 
         {
-            completedSteps.Add(skipStep);
+            completedSteps.Add(doneStep);
         }
 
         currentActiveStep = string.Empty;
@@ -1041,7 +1039,7 @@ public class Tutorial : MonoBehaviour
         GameKeeper gkRef = GameKeeper.Instance;
 
         Card card1, card2;
-        bool foundPair = gkRef.FindPair(rank, includeDeckInSearch, out card1, out card2);
+        gkRef.FindPair(rank, includeDeckInSearch, out card1, out card2);
                 
         _indicateCardWithAnArrow(card1);
         _indicateCardWithAnArrow(card2);
@@ -1261,7 +1259,7 @@ public class Tutorial : MonoBehaviour
     /// <returns>The text box position.</returns>
     /// <param name="pos">Position.</param>
     /// <param name="pos2">Position 2.</param>
-    Vector3 _setTextBoxPosition(Vector3 pos, Vector3 pos2)
+    Vector3 _getTextBoxPosition(Vector3 pos, Vector3 pos2)
     {
         // The midpoint of the pair is moved 6 units toward the screen centre and 3 units up; for
         // example a midpoint of (2, 1) gives (-4, 4).
