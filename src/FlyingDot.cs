@@ -12,7 +12,7 @@ public class FlyingDot : MonoBehaviour {
 		this.skipAnim = skipAnim;
 		scaleUp (0.75f);
 		_dotMove (target, index, 0.0f);
-		_starRotation (index, 0.0f);
+		_dotRotation (index, 0.0f);
 	}
 
 	public void ShowDot( TableIndicatorDot.TableState state, float delay = 0.0f) {
@@ -45,7 +45,7 @@ public class FlyingDot : MonoBehaviour {
 		}).setLoopPingPong (1).setDelay (delay).setOnComplete(_playSound);
 	}
 
-	private void _starRotation ( int index, float delay ) {
+	private void _dotRotation ( int index, float delay ) {
 
 		float angle = 360.0f;
 		// Even indexes spin clockwise and odd ones counterclockwise, so neighbouring dots turn in
@@ -61,21 +61,21 @@ public class FlyingDot : MonoBehaviour {
 
 	private void _dotMove( Vector3 target, int index, float delay ) {
 
-		Vector3 distance = gameObject.transform.GetChild (0).GetComponent<RectTransform>().position - target;
-		distance.z = 0.0f;
-		distance.Normalize ();
+		Vector3 direction = gameObject.transform.GetChild (0).GetComponent<RectTransform>().position - target;
+		direction.z = 0.0f;
+		direction.Normalize ();
 
 		// The outer spline points are control points that bend the path: one within ±35° of the
 		// direction back from target, one turned a further 90 to 120°.
-		Vector3 distPunctRS = Quaternion.Euler ( 0.0f, 0.0f, Random.Range( -35, 35 ) ) * distance;
-		Vector3 distPunctRD = Quaternion.Euler ( 0.0f, 0.0f, Random.Range( -90, -120 ) ) * distance;
+		Vector3 startControlDir = Quaternion.Euler ( 0.0f, 0.0f, Random.Range( -35, 35 ) ) * direction;
+		Vector3 endControlDir = Quaternion.Euler ( 0.0f, 0.0f, Random.Range( -90, -120 ) ) * direction;
 		Vector3[] arrayPosition = new Vector3[4];
-		arrayPosition [0] = distPunctRS*15.0f;
+		arrayPosition [0] = startControlDir*15.0f;
 		// The path runs from the dot's current position to the target; points 0 and 3 only shape
 		// the curve.
 		arrayPosition [1] = gameObject.transform.GetChild (0).GetComponent<RectTransform>().position;
 		arrayPosition [2] = target;
-		arrayPosition [3] = distPunctRD*5.0f;
+		arrayPosition [3] = endControlDir*5.0f;
 
 		LeanTween.moveSpline (gameObject.transform.GetChild (0).gameObject, arrayPosition, 1.0f).setDelay (delay);
 		// Fired at 0.7 s, before the one-second flight lands, so the score update overlaps the end

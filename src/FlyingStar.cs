@@ -99,17 +99,17 @@ public class FlyingStar : MonoBehaviour
         float randAngle1 = UnityEngine.Random.Range(-35,35);
         float randAngle2 = UnityEngine.Random.Range(-90,-120);
 
-        Vector3 finalDir2 = Quaternion.Euler(0, 0, randAngle1) * finalDir;
-        Vector3 finalDir3 = Quaternion.Euler(0, 0, randAngle2) * finalDir;
+        Vector3 startControlDir = Quaternion.Euler(0, 0, randAngle1) * finalDir;
+        Vector3 endControlDir = Quaternion.Euler(0, 0, randAngle2) * finalDir;
 
         // Catmull-Rom splines need the first and last points only as control points, so the star
         // travels from its current position to the target.
         Vector3[] pos = new[]
                         {
-                        finalDir2 * 15F,
+                        startControlDir * 15F,
                         this.gameObject.transform.GetChild(0).GetComponent<RectTransform>().position,
                         target,
-                        finalDir3 * 15F
+                        endControlDir * 15F
                     };
 
         LeanTween.moveSpline(this.gameObject.transform.GetChild(0).gameObject, pos, 1).setDelay(delay);
