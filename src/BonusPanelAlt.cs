@@ -138,15 +138,15 @@ public class BonusPanelAlt : MonoBehaviour, ILoadedPrefab {
 
 		RectTransform t = decorDown.GetComponent<RectTransform>();
 		Vector3 decorDownPos = t.anchoredPosition3D;
-		// xz is how far DecorDown still is above the target of a step tween that may have been
+		// leftover is how far DecorDown still is above the target of a step tween that may have been
 		// cancelled, so that distance is added to the final move.
-		float xz = decorDownPos.y-targetDecorDown;
+		float leftover = decorDownPos.y-targetDecorDown;
 		// The end of this move is the new target, so a later skip finishes it rather than undoing it.
-		targetDecorDown = decorDownPos.y - elementDistance*objAdd-xz;
+		targetDecorDown = decorDownPos.y - elementDistance*objAdd-leftover;
 		LeanTween.cancel (decorDown);
-		// Moves DecorDown down one element distance for each flushed line plus the leftover xz,
-		// e.g. two lines and xz 10 give 55*2+10 = 120.
-		LeanTween.value (decorDown, decorDownPos.y, decorDownPos.y - elementDistance*objAdd-xz, 0.5f).setOnUpdate( (float val)=>{
+		// Moves DecorDown down one element distance for each flushed line plus the leftover,
+		// e.g. two lines and leftover 10 give 55*2+10 = 120.
+		LeanTween.value (decorDown, decorDownPos.y, decorDownPos.y - elementDistance*objAdd-leftover, 0.5f).setOnUpdate( (float val)=>{
 				decorDownPos.y = val;
 				t.anchoredPosition3D = decorDownPos;
 		}).setEase(LeanTweenType.easeInExpo);

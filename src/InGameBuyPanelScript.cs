@@ -46,9 +46,9 @@ public class InGameBuyPanelScript : MonoBehaviour
 
 		_setupPanel();
 
-		Vector3 transform = this.transform.localPosition;
-		transform.y = closeY;
-		this.transform.localPosition = transform;
+		Vector3 position = this.transform.localPosition;
+		position.y = closeY;
+		this.transform.localPosition = position;
 		LeanTween.moveLocalY(gameObject, openY, 0.3f).setEase(LeanTweenType.easeOutCubic);
 	}
 	

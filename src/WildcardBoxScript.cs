@@ -403,7 +403,7 @@ public class WildcardBoxScript : MonoBehaviour
     {
         int price = LevelPackConfig.WILDCARD_COST;
         int priceIncrease = 4;
-        string rank = slotUI.parent.gameObject.name;
+        string slotName = slotUI.parent.gameObject.name;
 
         bool bought = false;
         if (slotUI.parent.gameObject.name == "slot_Joker_ui")
@@ -416,7 +416,7 @@ public class WildcardBoxScript : MonoBehaviour
         // compound. A wildcard costs WILDCARD_COST × 4 from the second buy on, and a joker costs
         // WILDCARD_JOKER_COST × 2. The session is the life of this component, since the dictionary
         // lives in a field.
-        if (sessionBuyList.TryGetValue(rank, out bought))
+        if (sessionBuyList.TryGetValue(slotName, out bought))
         {
             price *= priceIncrease;
         }

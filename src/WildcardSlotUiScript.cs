@@ -57,7 +57,7 @@ public class WildcardSlotUiScript : MonoBehaviour {
 
         if (IgnoreClicks) return;
 
-        _ixraRexelSound();
+        _playSoundDelayed();
         // A new click cancels the current slide so two slides never fight over MatrixBase.
         if (SlideAnim != null)
         {
@@ -123,7 +123,7 @@ public class WildcardSlotUiScript : MonoBehaviour {
         
     }
 
-    void _ixraRexelSound()
+    void _playSoundDelayed()
     {
         // The label sound is held back 0.5s to match the price tag's delayed pop.
         Invoke("_playSoundInstant", .5f);
