@@ -27,7 +27,7 @@ public class PointingArrow : MonoBehaviour
 
     public void Point(Vector3 position, float rotation, bool circle = false, float scaleValue = 1f)
     {
-        GameObject glowObject = null;
+        GameObject pointerObject = null;
         float x, y;
 
         // Tweens of an earlier call, the looping ones too, are stopped before new ones start.
@@ -38,7 +38,7 @@ public class PointingArrow : MonoBehaviour
 
         if (circle)
         {
-            glowObject = gameObject.transform.FindChild("Circle").gameObject;
+            pointerObject = gameObject.transform.FindChild("Circle").gameObject;
 
             _zeroAlpha(gameObject.transform.FindChild("Arrow").transform.FindChild("Image").GetComponent<Image>());
             // This assignment points image at the arrow glow; it is replaced right after for the
@@ -50,7 +50,7 @@ public class PointingArrow : MonoBehaviour
         }
         else
         {
-            glowObject = gameObject.transform.FindChild("Arrow").gameObject;
+            pointerObject = gameObject.transform.FindChild("Arrow").gameObject;
 
             _zeroAlpha(gameObject.transform.FindChild("Circle").transform.FindChild("Image").GetComponent<Image>());
             _zeroAlpha(gameObject.transform.FindChild("Circle").transform.FindChild("Glow").GetComponent<Image>());                                    
@@ -82,14 +82,14 @@ public class PointingArrow : MonoBehaviour
         gameObject.transform.rotation = Quaternion.Euler(new Vector3(0f,0f,rotation));
 
         // The same scale vector is shared by the later pulse tweens, which overwrite its x and y.
-        Vector3 scale = glowObject.transform.localScale;
+        Vector3 scale = pointerObject.transform.localScale;
 
-        LeanTween.value(glowObject, 0f, scaleValue, .5f).setOnUpdate((float val) =>
+        LeanTween.value(pointerObject, 0f, scaleValue, .5f).setOnUpdate((float val) =>
         {
             scale.x = val;
             scale.y = val;
 
-            glowObject.transform.localScale = scale;
+            pointerObject.transform.localScale = scale;
         }).setEase(LeanTweenType.easeOutQuint);
 
         Color toColor = image.color;
@@ -124,20 +124,20 @@ public class PointingArrow : MonoBehaviour
             Vector3 rot = Vector3.zero;
 
             // Circle spins one full turn every 15 s; the arrow only wobbles 1 degree either side.
-            LeanTween.value(glowObject, 0f, 360f, 15f).setOnUpdate((float val) =>
+            LeanTween.value(pointerObject, 0f, 360f, 15f).setOnUpdate((float val) =>
             {
                 rot.z = val;
-                glowObject.transform.rotation = Quaternion.Euler(rot);
+                pointerObject.transform.rotation = Quaternion.Euler(rot);
             }).setLoopType(LeanTweenType.linear);
         }
         else
         {
             Vector3 rot = Vector3.zero;
 
-            LeanTween.value(glowObject, glowObject.transform.rotation.eulerAngles.z - 1, glowObject.transform.rotation.eulerAngles.z + 1f, 3f).setOnUpdate((float val) =>
+            LeanTween.value(pointerObject, pointerObject.transform.rotation.eulerAngles.z - 1, pointerObject.transform.rotation.eulerAngles.z + 1f, 3f).setOnUpdate((float val) =>
             {
                 rot.z = val;
-                glowObject.transform.rotation = Quaternion.Euler(rot);
+                pointerObject.transform.rotation = Quaternion.Euler(rot);
             }).setLoopPingPong();
         }
     }
