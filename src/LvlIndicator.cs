@@ -283,7 +283,7 @@ public class LvlIndicator : MonoBehaviour, ILoadedPrefab
         // extra dots.
         while (dotsPanel.transform.childCount < pack.LevelsCount)
         {
-            GameObject dot = Instantiate(Resources.Load<GameObject>("CongratulationScreen/Dot")) as GameObject;
+            GameObject dot = Instantiate(Resources.Load<GameObject>("CongratulationScreen/Dot"));
 
             dot.transform.SetParent(dotsPanel.transform);
             dot.gameObject.SetActive(true);

@@ -77,7 +77,7 @@ public class StarsPack : MonoBehaviour
 
     GameObject _loadStar(Vector3 pos)
     {
-        GameObject star =  Instantiate(Resources.Load<GameObject>("CongratulationScreen/FullStar"), pos, new Quaternion()) as GameObject;
+        GameObject star =  Instantiate(Resources.Load<GameObject>("CongratulationScreen/FullStar"), pos, new Quaternion());
 
         // Only the inner visual is rescaled and moved to the start position; the root object is
         // already placed at pos.

@@ -73,8 +73,7 @@ public class StarsPack2 : MonoBehaviour {
 
 	void _getStars() {_getStars (false);}
 	void _getStars(bool skipAnim = false) {
-		List<Vector3> starsPositions = new List<Vector3> ();
-		starsPositions = SessionData.Instance.CurrentLevelPack.GetStarsForLevels (scoreBar.GetStarsPos ());
+		List<Vector3> starsPositions = SessionData.Instance.CurrentLevelPack.GetStarsForLevels (scoreBar.GetStarsPos ());
 		// The animator would otherwise keep driving the bar and override the scale tween below.
 		scoreBar.gameObject.GetComponent<Animator> ().enabled = false;
 		
@@ -122,7 +121,7 @@ public class StarsPack2 : MonoBehaviour {
 
 	private GameObject _loadStar (Vector3 pos)
 	{
-		GameObject go = Instantiate (Resources.Load<GameObject> ("CongratulationScreen/FullStar"), pos, new Quaternion ())as GameObject;
+		GameObject go = Instantiate (Resources.Load<GameObject> ("CongratulationScreen/FullStar"), pos, new Quaternion ());
 		go.GetComponent<Canvas>().worldCamera = Camera.main;
 		go.transform.GetChild (0).transform.localScale = new Vector3 (0, 0, 1);
 		go.transform.GetChild (0).gameObject.transform.position = pos;

@@ -574,7 +574,7 @@ public class WildcardBoxScript : MonoBehaviour
     // Create a card matrix holding cards ranked from "matrixRank" down to 2.
     private void _createCardMatrix(float x, float y, EPowerup matrixRank, int delta)
     {
-        GameObject panel = Instantiate(cardMatrixPrefab, new Vector3(x,y,0), Quaternion.identity) as GameObject;
+        GameObject panel = Instantiate(cardMatrixPrefab, new Vector3(x,y,0), Quaternion.identity);
         panel.name = "matrix_" + matrixRank.ToString();
 
         CardMatrixScript script = panel.GetComponent<CardMatrixScript>();
