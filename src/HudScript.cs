@@ -865,7 +865,7 @@ public class HudScript : MonoBehaviour
 		{
 			introTextColor.a = val;
 			introText.color = introTextColor;
-		}).setDelay(2.5f).setOnComplete(_disableIntroText);
+		}).setDelay(flareMax).setOnComplete(_disableIntroText);
 	}
 
 	private void _disableIntroText()
