@@ -50,7 +50,7 @@ public class LevelPackController : MonoBehaviour
 	
 	void Start ()
 	{
-		_sortPacks (3, GridLayoutGroup.Constraint.FixedColumnCount);
+		_sortPacks (LevelPackConfig.COLUMNS_ON_PAGE, GridLayoutGroup.Constraint.FixedColumnCount);
 		hud.SetStars (_countCollectedStars ());
 		_lockChapters ();
 
@@ -272,7 +272,7 @@ public class LevelPackController : MonoBehaviour
 	{
 		// Runs from Awake, so chapters and blockers exist before Start lays out the pages.
 		List<Chapter> list = new List<Chapter> ();
-		TextAsset chaptersFile = Resources.Load<TextAsset> ("Levels/Chapters");
+		TextAsset chaptersFile = Resources.Load<TextAsset> (LevelPackConfig.AVAILABLE_CHAPTERS);
 		
 		JSON json = new JSON ();
 		json.serialized = chaptersFile.ToString ();
@@ -307,15 +307,15 @@ public class LevelPackController : MonoBehaviour
 		}
 
 		// fill list of blockers, that can 'block' chapter to be available/visiable in Level selector screen
-		JSON[] blockers = json.ToArray<JSON> ("blockers");
-		for (int i = 0; i < blockers.Length; i++) {
+		JSON[] blockersJson = json.ToArray<JSON> ("blockers");
+		for (int i = 0; i < blockersJson.Length; i++) {
 			Blocker bl = new Blocker () {
-				Id = blockers [i].ToInt ("id"),
-				BlockAfterChapter = blockers [i].ToInt ("block_after"),
-				BlockType = blockers [i].ToString ("block_type"),
-				Amount = blockers [i].ToInt ("amount")
+				Id = blockersJson [i].ToInt ("id"),
+				BlockAfterChapter = blockersJson [i].ToInt ("block_after"),
+				BlockType = blockersJson [i].ToString ("block_type"),
+				Amount = blockersJson [i].ToInt ("amount")
 			};
-			this.blockers.Add (bl);
+			blockers.Add (bl);
 		}
 		
 		return list;
@@ -329,14 +329,14 @@ public class LevelPackController : MonoBehaviour
 	List<JSON> _getAvailablePacks (string packs)
 	{
 		// Names are trimmed only to build the resource path; packPath keeps the untrimmed name.
-		string[] tmpPacks = packs.Split (',');
+		string[] packNames = packs.Split (',');
 		List<JSON> packsToLoad = new List<JSON> ();
 		
-		for (int i = 0; i < tmpPacks.Length; i++) {
-			string packPath = Resources.Load<TextAsset> (LevelPackConfig.PACKS_PATH + tmpPacks [i].Trim () + "/info").text;
+		for (int i = 0; i < packNames.Length; i++) {
+			string packInfo = Resources.Load<TextAsset> (LevelPackConfig.PACKS_PATH + packNames [i].Trim () + "/info").text;
 			JSON json = new JSON ();
-			json.serialized = packPath;
-			json ["packPath"] = tmpPacks [i];
+			json.serialized = packInfo;
+			json ["packPath"] = packNames [i];
 			
 			packsToLoad.Add (json);
 		}
@@ -391,7 +391,7 @@ public class LevelPackController : MonoBehaviour
 
 	GameObject _loadLevelPackPrefab ()
 	{
-		return Instantiate (Resources.Load<GameObject> ("LevelPacks/LevelPackPrefab")) as GameObject;
+		return Instantiate (Resources.Load<GameObject> (LevelPackConfig.LVL_PACK_PREFAB));
 	}
 
 	/// <summary>
@@ -464,8 +464,8 @@ public class LevelPackController : MonoBehaviour
 			int posInGrid = 0; // if we place packs in last 4 positions - we must rotate it to right direction for styles
 			int gridNum = 0; // what grid we are in
 			// for all packs in this chapter
-			List<LevelPack> lvlPack = new List<LevelPack> (lvlPacks.Keys).FindAll (lvl => lvl.ChapterId == chapters [i].Id);
-			foreach (var pack in lvlPack) {
+			List<LevelPack> chapterPacks = new List<LevelPack> (lvlPacks.Keys).FindAll (lvl => lvl.ChapterId == chapters [i].Id);
+			foreach (var pack in chapterPacks) {
 				// The 6 must equal 2 * elementsCount, or packs land on the wrong page or past
 				// PACKS_POS.
 				if (posInGrid >= 6) { // grid (screen) layout includes 6 packs (3x2)
