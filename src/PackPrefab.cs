@@ -104,13 +104,11 @@ public class PackPrefab : MonoBehaviour
 
     private void _showStars(int stars)
     {
-        GameObject starPanel = starsPanel.gameObject;
-
         // Turns on the first stars children; assumes stars never exceeds the number of children in
         // the panel.
         for(int i=0; i < stars; ++i)
         {
-            starPanel.transform.GetChild(i).gameObject.SetActive(true);
+            starsPanel.transform.GetChild(i).gameObject.SetActive(true);
         }
     }
 
@@ -168,9 +166,7 @@ public class PackPrefab : MonoBehaviour
 
     public void LockPack()
 	{	
-        var colorattrs = image.GetComponent<Image>();
-
-        colorattrs.sprite = null;
+        image.GetComponent<Image>().sprite = null;
         // The sprite was set to null just above, so this unload receives null, not the thumbnail.
         Resources.UnloadAsset(image.gameObject.GetComponent<Image>().sprite);
 		locked.gameObject.SetActive(true);
@@ -189,15 +185,13 @@ public class PackPrefab : MonoBehaviour
         head.SetActive(false);
 
 
-        GameObject stars = starsPanel.gameObject;
-
         // Clears the star sprites too, so a locked card keeps no star art referenced.
-        for (int i = 0; i < stars.transform.childCount; ++i )
+        for (int i = 0; i < starsPanel.transform.childCount; ++i )
         {
-            stars.transform.GetChild(i).gameObject.GetComponent<Image>().sprite = null;
+            starsPanel.transform.GetChild(i).gameObject.GetComponent<Image>().sprite = null;
         }
 
-		stars.gameObject.SetActive(false);
+		starsPanel.SetActive(false);
 	}
 
     /// <summary>
