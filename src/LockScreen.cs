@@ -27,7 +27,7 @@ public class LockScreen : MonoBehaviour
 			int collectedStars = SessionData.Instance.GetCollectedStars();
 			counter.text = collectedStars + "/" + neededAmount;
 			// Progress fraction. Example: 15 of 30 stars fills half the bar.
-			bar.fillAmount = (float)collectedStars / (float)neededAmount;
+			bar.fillAmount = (float)collectedStars / neededAmount;
 			textToShow.text = string.Format(Language.GetString("gui_lock_screen"), neededAmount, Language.GetString("gui_lock_screen_stars_text"));
 			imageToShow.sprite = star;
 			break;

@@ -49,9 +49,8 @@ public class MyScrollBar : MonoBehaviour
 	{
 		// Centres the items around the parent x at 60-unit spacing. Example: 4 items sit at -90,
 		// -30, 30 and 90; 5 items sit at -120 through 120.
-		float totalScreens = (float)list.Count;
+		float totalScreens = list.Count;
 		float x = parent.GetComponent<RectTransform> ().anchoredPosition3D.x;
-		float linkSpace = this.linkSpace;
 		if (totalScreens % 2 == 0) {
 			x += linkSpace / 2f;
 			x -= linkSpace * (totalScreens / 2f);
