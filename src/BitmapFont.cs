@@ -140,7 +140,7 @@ public class BitmapFont : MonoBehaviour
 		{
 			// Worked example: glyph height 50 at FontPixelSize 25 gives scale 1 / (50 / 0.25) =
 			// 0.005 world units per font pixel.
-			scale = 1.0f / ((float)FontSize / (FontPixelSize / (100f)));
+			scale = 1.0f / (FontSize / (FontPixelSize / (100f)));
 			
 			List<LetterInfo> letters = GetLettersInfo(text ?? string.Empty, BoxSize);
 			Vector3[] verticesList = CreateVerticles(letters, scale, lineHeight);
@@ -179,11 +179,11 @@ public class BitmapFont : MonoBehaviour
 		Color color = new Color();
 		bool colorMarkup = false;
 		
-		StringBuilder stringBase = new StringBuilder();
+		StringBuilder tagText = new StringBuilder();
 		
 		List<LetterInfo> lettersInLine = new List<LetterInfo>();
 		
-		List<LetterInfo> specialLetters = new List<LetterInfo>();
+		List<LetterInfo> wordLetters = new List<LetterInfo>();
 		
 		foreach (char c in text)
         {
@@ -220,21 +220,21 @@ public class BitmapFont : MonoBehaviour
 						
 						lettersInLine.Add(info);
 						
-						specialLetters.Add(info);
+						wordLetters.Add(info);
 						
 						if(colorMarkup)
 						{
 							info.AddColor(color);
 						}
 						
-						// specialLetters holds the word being built (cleared at every space,
+						// wordLetters holds the word being built (cleared at every space,
 						// newline or tag start); when the next letter would cross the box edge,
 						// the whole word moves down to a new line.
 						if(pointerX + (baseInfo.size.x*scale*2.0f)> boxSize.x)
 						{
 							//word to long and goes out of the sentence
 														
-							foreach(LetterInfo loop in specialLetters)
+							foreach(LetterInfo loop in wordLetters)
 							{
 								lettersInLine.Remove(loop);
 							}
@@ -245,7 +245,7 @@ public class BitmapFont : MonoBehaviour
 							processLetters.Add(lettersInLine);
 							lettersInLine = new List<LetterInfo>();
 							
-							foreach(LetterInfo loop in specialLetters)
+							foreach(LetterInfo loop in wordLetters)
 							{
 								loop.offsetX = pointerX;
 								loop.offsetY = pointerY;
@@ -280,40 +280,40 @@ public class BitmapFont : MonoBehaviour
 						
 						// Any non-glyph character ends the current word, so wrapping never carries
 						// letters across it.
-						specialLetters.Clear();
+						wordLetters.Clear();
 					}
 				}
 				else///markup colors
 				{
 					if(c != '>')
 					{
-						stringBase.Append(c);
+						tagText.Append(c);
 					}
 					else
 					{
 						//>
-						if(stringBase.ToString().StartsWith("/"))
+						if(tagText.ToString().StartsWith("/"))
 						{
 							//if color is close
-							if(stringBase.ToString() == "/color")
+							if(tagText.ToString() == "/color")
 							{
 								markup = false;
 								colorMarkup = false;
 								// Color.clear means "no tag colour": CreateVerticles marks only
 								// letters whose colour differs from it.
 								color = Color.clear;
-								stringBase = new StringBuilder();
+								tagText = new StringBuilder();
 							}
 							else
 							{
 								Debug.Log("<color=yellow><b>BMFont Debug: </b></color><color=red><b>Error in Text markup!</b></color>");
 								markup = false;
-								stringBase = new StringBuilder();
+								tagText = new StringBuilder();
 							}
 						}
 						else
 						{
-							string[] splitMarkup = stringBase.ToString().Split('=');
+							string[] splitMarkup = tagText.ToString().Split('=');
 							int hexColor;
 							
 							if(splitMarkup[0] == "color" && splitMarkup.Length > 1 && int.TryParse(splitMarkup[1], System.Globalization.NumberStyles.HexNumber, null, out hexColor))
@@ -323,14 +323,14 @@ public class BitmapFont : MonoBehaviour
 								color = HexToRGB(hexColor);
 								colorMarkup = true;
 								markup = false;							
-								stringBase = new StringBuilder();
+								tagText = new StringBuilder();
 							}
 							else
 							{
 								// Any other tag, or a colour that is not hex digits, is dropped.
 								Debug.Log("<color=yellow><b>BMFont Debug: </b></color><color=red><b>Error in Text markup!</b></color>");
 								markup = false;
-								stringBase = new StringBuilder();
+								tagText = new StringBuilder();
 							}
 						}
 					}
@@ -356,10 +356,10 @@ public class BitmapFont : MonoBehaviour
 			processLetters.Remove(removeEmpty[i]);	
 		}
 		
-		int goLines = processLetters.Count;
+		int lineCount = processLetters.Count;
 		// With no visible letters there are no lines to align, and the per-line loop would
 		// otherwise index an empty list.
-		if(goLines == 0)
+		if(lineCount == 0)
 			return totalLetters;
 		
 		float charOffsetYUp = 0.0f;
@@ -375,7 +375,7 @@ public class BitmapFont : MonoBehaviour
 			}
 		}
 		
-		foreach(LetterInfo loop in processLetters[goLines-1])
+		foreach(LetterInfo loop in processLetters[lineCount-1])
 		{
 			if(loop.size.y > sizeYDown)
 			{
@@ -389,7 +389,7 @@ public class BitmapFont : MonoBehaviour
 		}
 		
 		
-		for(int i=0 ;i<goLines; ++i)
+		for(int i=0 ;i<lineCount; ++i)
 		{
 			int lenght = processLetters[i].Count;
 			
@@ -403,7 +403,7 @@ public class BitmapFont : MonoBehaviour
 			
 			// Line width is the gap between the first and last letter origins, not counting glyph
 			// widths.
-			float testLine = Mathf.Abs(offsetLast - offsetFirst);
+			float lineWidth = Mathf.Abs(offsetLast - offsetFirst);
 			
 			foreach(LetterInfo loop in processLetters[i])
 			{
@@ -414,10 +414,10 @@ public class BitmapFont : MonoBehaviour
 					loop.offsetX -= (boxSize.x/2) - ((sizeFirst - charOffsetXFirst)*scale);
 					break;
 				case TextH.Center:
-					loop.offsetX -= (testLine/2);
+					loop.offsetX -= (lineWidth/2);
 					break;
 				case TextH.Right:
-					loop.offsetX += (boxSize.x/2)-(testLine + ((sizeLast + charOffsetXLast)*scale));
+					loop.offsetX += (boxSize.x/2)-(lineWidth + ((sizeLast + charOffsetXLast)*scale));
 					break;
 				}
 				
@@ -430,10 +430,10 @@ public class BitmapFont : MonoBehaviour
 					break;
 				case TextV.Down:
 					loop.offsetY = -(boxSize.y/2) + (sizeYDown - charOffsetYDown)*scale + charOffsetYDown*scale;
-					loop.offsetY += (lineHeight)*((goLines-1) - i);
+					loop.offsetY += (lineHeight)*((lineCount-1) - i);
 					break;
 				case TextV.Middle:
-					float totalHeight = goLines*lineHeight;
+					float totalHeight = lineCount*lineHeight;
 					// Middle keeps the wrapped Y positions and shifts the block up by half its
 					// total height minus half a line.
 					loop.offsetY += (totalHeight/2) - (lineHeight/2);
@@ -480,33 +480,33 @@ public class BitmapFont : MonoBehaviour
 	
 	private Vector3[] CreateVerticles(List<LetterInfo> letters, float scale, float line)
 	{
-		Vector3[] baseAlt;
+		Vector3[] corners;
 		float lineScale = line*scale;
 		
 		List<Vector3> newVertices = new List<Vector3>();
 		vertsMarked.Clear();
 
 		int i = 0; //used to store vert's index per letter
-		for(int small = 0; small < letters.Count; ++small)
+		for(int letterIndex = 0; letterIndex < letters.Count; ++letterIndex)
 		{
-			float baseAltScale = letters[small].charOffsetX * scale;
-			float baseOffestScale = letters[small].charOffsetY * scale;
+			float charOffsetXScaled = letters[letterIndex].charOffsetX * scale;
+			float charOffsetYScaled = letters[letterIndex].charOffsetY * scale;
 
-			float sizeScaleX = letters[small].size.x*scale;
-			float sizeScaleY = letters[small].size.y*scale;
+			float sizeScaleX = letters[letterIndex].size.x*scale;
+			float sizeScaleY = letters[letterIndex].size.y*scale;
 
 
-			baseAlt = new Vector3[]{
+			corners = new Vector3[]{
 				new Vector3(-sizeScaleX, -sizeScaleY, 0.01f),
 				new Vector3(sizeScaleX, -sizeScaleY, 0.01f),
 				new Vector3(sizeScaleX, sizeScaleY, 0.01f),
 				new Vector3(-sizeScaleX, sizeScaleY, 0.01f)};
-			Vector3 offset = new Vector3(letters[small].offsetX, letters[small].offsetY, 0);
-			offset.x += baseAltScale;
+			Vector3 offset = new Vector3(letters[letterIndex].offsetX, letters[letterIndex].offsetY, 0);
+			offset.x += charOffsetXScaled;
 			
 			// The vertical glyph offset is doubled, as the quad extends by size in both directions
 			// from its centre.
-			float offsetOfset = baseOffestScale * 2.0f;
+			float offsetOfset = charOffsetYScaled * 2.0f;
 			
 			offset.y += ((lineScale - sizeScaleY) + offsetOfset);
 			
@@ -514,14 +514,14 @@ public class BitmapFont : MonoBehaviour
 			
 			for (int v = 0; v < 4; ++v) 
 			{
-				quadVertices[v] = baseAlt[v] + offset;
+				quadVertices[v] = corners[v] + offset;
 				newVertices.Add(quadVertices[v]);
 				
-				if(letters[small].color != Color.clear)
+				if(letters[letterIndex].color != Color.clear)
 				{
 					// Keys are vertex indices, four per letter, matching the vertex order of the
 					// mesh.
-					vertsMarked.Add(i, letters[small].color);
+					vertsMarked.Add(i, letters[letterIndex].color);
 				}
 				
 				i++;
@@ -552,23 +552,23 @@ public class BitmapFont : MonoBehaviour
 			newTriangles[i] = new List<int>();
 		}
 		
-		int smallLoop = 0;
+		int firstVertex = 0;
 		int letterNow = 0;
 		
-		for(int big = 0; big < size; ++big)
+		for(int quad = 0; quad < size; ++quad)
 		{
 			// Triangles go to the submesh of the letter's atlas; letters and quads are in the same
 			// order, one quad each.
 			int atlas = letterInfo[letterNow].atlas;
 			
-			smallLoop=(4*big);
+			firstVertex=(4*quad);
 			
-			newTriangles[atlas].Add(smallLoop+baseTexCoord[0]);
-			newTriangles[atlas].Add(smallLoop+baseTexCoord[1]);
-			newTriangles[atlas].Add(smallLoop+baseTexCoord[2]);
-			newTriangles[atlas].Add(smallLoop+baseTexCoord[3]);
-			newTriangles[atlas].Add(smallLoop+baseTexCoord[4]);
-			newTriangles[atlas].Add(smallLoop+baseTexCoord[5]);
+			newTriangles[atlas].Add(firstVertex+baseTexCoord[0]);
+			newTriangles[atlas].Add(firstVertex+baseTexCoord[1]);
+			newTriangles[atlas].Add(firstVertex+baseTexCoord[2]);
+			newTriangles[atlas].Add(firstVertex+baseTexCoord[3]);
+			newTriangles[atlas].Add(firstVertex+baseTexCoord[4]);
+			newTriangles[atlas].Add(firstVertex+baseTexCoord[5]);
 			
 			letterNow++;
 		}
@@ -647,7 +647,7 @@ public class BitmapFont : MonoBehaviour
 	{
 		List<int> atlasIndexList = new List<int>();
 		List<char> charList = new List<char>();
-		List<Vector2[]> xyLenght = new List<Vector2[]>();
+		List<Vector2[]> uvsList = new List<Vector2[]>();
 		List<float> xOfsetList = new List<float>();
 		List<float> yOfsetList = new List<float>();
 		List<Vector2> sizeVector = new List<Vector2>();
@@ -666,13 +666,13 @@ public class BitmapFont : MonoBehaviour
 				}
 				if (reader.NodeType == XmlNodeType.Element && reader.Name == "glyph" && reader.HasAttributes) 
 				{ 
-					int glypAtlasLoad = int.Parse(reader.GetAttribute("t"));
-					atlasIndexList.Add(glypAtlasLoad);
+					int glyphAtlas = int.Parse(reader.GetAttribute("t"));
+					atlasIndexList.Add(glyphAtlas);
 					
 					// UVs are normalised by that atlas texture's size, so materials must be
 					// assigned before parsing.
-					float texHeight = FontMaterialsData[glypAtlasLoad].mainTexture.height;
-					float texWidth = FontMaterialsData[glypAtlasLoad].mainTexture.width;
+					float texHeight = FontMaterialsData[glyphAtlas].mainTexture.height;
+					float texWidth = FontMaterialsData[glyphAtlas].mainTexture.width;
 					
 					
 					float letterX = int.Parse(reader.GetAttribute("w"));
@@ -695,7 +695,7 @@ public class BitmapFont : MonoBehaviour
 					
 					sizeVector.Add(new Vector2(letterX + (FontPadding) , letterY));
 					
-					xyLenght.Add(uvxy);
+					uvsList.Add(uvxy);
 					
 					// fontHeight tracks the tallest glyph, which sets lineHeight below.
 					if(fontHeight < ((int.Parse(reader.GetAttribute("dry")) + (FontPadding / 2)) - (int.Parse(reader.GetAttribute("uly")) - (FontPadding / 2))))
@@ -716,15 +716,15 @@ public class BitmapFont : MonoBehaviour
 			}
 
 			//process data
-			scale = 1.0f / ((float)FontSize / (FontPixelSize / (100f)));
+			scale = 1.0f / (FontSize / (FontPixelSize / (100f)));
 			// LineSpace scales the tallest glyph height; e.g. height 60, LineSpace 10 and scale
 			// 0.005 give 60 × 0.05 = 3.
-			lineHeight = (fontHeight)*((float)LineSpace*scale*0.1f);
+			lineHeight = (fontHeight)*(LineSpace*scale*0.1f);
 			
 			for(int i=0 ;i<charList.Count; ++i)
 			{
 				// Duplicate characters in the font data throw here.
-				lettersDictionary.Add(charList[i], new LetterInfo(atlasIndexList[i], xyLenght[i], sizeVector[i], xOfsetList[i], yOfsetList[i]));
+				lettersDictionary.Add(charList[i], new LetterInfo(atlasIndexList[i], uvsList[i], sizeVector[i], xOfsetList[i], yOfsetList[i]));
 			}
 		}
 	}
