@@ -71,7 +71,6 @@ public class GuiStyleScript : MonoBehaviour {
 	{
         // Each listed element starts neutral, then values are taken from the children actually
         // present.
-        Vector3 neutral = new Vector3(0.0f, 0.5f, 0.5f);
         foreach(string elementName in adjustableElementsList)
 		{
 			adjustments[elementName] = new Vector3(0.0f, 0.5f, 0.5f);
@@ -141,12 +140,7 @@ public class GuiStyleScript : MonoBehaviour {
 		JSON file = new JSON();
 		file.serialized = serializedData;
 		
-		Vector3 defaultData = new Vector3();
-		defaultData.x = 0.0f;
-		defaultData.y = 0.5f;
-		defaultData.z = 0.5f;
-		
-		Vector3 powIn = new Vector3();
+		Vector3 hsb = new Vector3();
 		foreach(string element in adjustableElementsList)
 		{
 			JSON elementData = file.ToJSON(element);
@@ -155,22 +149,20 @@ public class GuiStyleScript : MonoBehaviour {
 			if(elementData != null && elementData.fields.Count > 0)
 			{
 				// read the data
-				float.TryParse(elementData["h"].ToString(), out powIn.x);
-				float.TryParse(elementData["s"].ToString(), out powIn.y);
-				float.TryParse(elementData["b"].ToString(), out powIn.z);
+				float.TryParse(elementData["h"].ToString(), out hsb.x);
+				float.TryParse(elementData["s"].ToString(), out hsb.y);
+				float.TryParse(elementData["b"].ToString(), out hsb.z);
 				
 				// adjust the dictionary entry
-				adjustments[element] = powIn;
+				adjustments[element] = hsb;
 			}
 		}
 		
 		// apply the changes
-		GameObject selfGameObject = this.gameObject;
-		Transform selfTransform = selfGameObject.transform;
-		int size = selfGameObject.transform.childCount;
+		int size = transform.childCount;
 		for(int i = 0; i < size; ++i)
 		{
-			Transform child = selfTransform.GetChild(i);
+			Transform child = transform.GetChild(i);
 			HSBAdjustmentScript hsbAdjustment = child.GetComponent<HSBAdjustmentScript>();
 			if(hsbAdjustment)
 			{
@@ -226,20 +218,18 @@ public class GuiStyleScript : MonoBehaviour {
 	private void _updateAdjustmentValues()
 	{
 		// retrieve hsb components
-		GameObject selfGameObject = this.gameObject;
-		Transform selfTransform = selfGameObject.transform;
-		int size = selfGameObject.transform.childCount;
-		Vector3 powIn;
+		int size = transform.childCount;
+		Vector3 hsb;
 		for(int i = 0; i < size; ++i)
 		{
-			Transform child = selfTransform.GetChild(i);
+			Transform child = transform.GetChild(i);
 			HSBAdjustmentScript hsbAdjustment = child.GetComponent<HSBAdjustmentScript>();
 			if(hsbAdjustment)
 			{
-				powIn.x = hsbAdjustment.HueShift;
-				powIn.y = hsbAdjustment.Saturation;
-				powIn.z = hsbAdjustment.Brigthness;
-				adjustments[child.name] = powIn;
+				hsb.x = hsbAdjustment.HueShift;
+				hsb.y = hsbAdjustment.Saturation;
+				hsb.z = hsbAdjustment.Brigthness;
+				adjustments[child.name] = hsb;
 			}
 		}
 	}
