@@ -18,21 +18,21 @@ public class HSBAdjustmentScript : MonoBehaviour {
     {
         appliedColorCorrection = true;
         
-        sprite = GetComponent<SpriteRenderer>();
-        Texture2D texture = sprite.sprite.texture;
+        spriteRenderer = GetComponent<SpriteRenderer>();
+        Texture2D texture = spriteRenderer.sprite.texture;
 
         // Usefull warning for any texture altering.
-        if (sprite.sprite.packed)
+        if (spriteRenderer.sprite.packed)
         {
             Debug.LogWarning("Changing texture packed in an atlas!");
-            if (sprite.sprite.packingMode == SpritePackingMode.Tight)
+            if (spriteRenderer.sprite.packingMode == SpritePackingMode.Tight)
             {
                 Debug.LogWarning("Tight packing is NOT supported by HSBAdjustment. \r\n                    Use Full Rectangle instead.");
                 return;
             }
         }
 
-        Rect textureRect = sprite.sprite.textureRect;
+        Rect textureRect = spriteRenderer.sprite.textureRect;
 
         bool updateCache = false;
         // The first call caches the untouched pixels, so later calls always recolour from the
@@ -74,20 +74,20 @@ public class HSBAdjustmentScript : MonoBehaviour {
 
     private void _revertColorCorrections()
     {
-        Texture2D texture = sprite.sprite.texture;
+        Texture2D texture = spriteRenderer.sprite.texture;
 
         // Usefull warning for any texture altering.
-        if (sprite.sprite.packed)
+        if (spriteRenderer.sprite.packed)
         {
             Debug.LogWarning("Changing texture packed in an atlas!");
-            if (sprite.sprite.packingMode == SpritePackingMode.Tight)
+            if (spriteRenderer.sprite.packingMode == SpritePackingMode.Tight)
             {
                 Debug.LogWarning("Tight packing is NOT supported by HSBAdjustment. \r\n                    Use Full Rectangle instead.");
                 return;
             }
         }
 
-        Rect textureRect = sprite.sprite.textureRect;
+        Rect textureRect = spriteRenderer.sprite.textureRect;
 
         int arrayPosition = 0;
 
@@ -102,7 +102,7 @@ public class HSBAdjustmentScript : MonoBehaviour {
         texture.Apply();
     }
     
-    private SpriteRenderer sprite;
+    private SpriteRenderer spriteRenderer;
     private HSBColor[] originalData;
     [Range( 0.0f, 1.0f )]
     public float HueShift;

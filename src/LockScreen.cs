@@ -17,7 +17,7 @@ public class LockScreen : MonoBehaviour
 	/// Lock types on screens, if one is not fullfilled player cant play next chapter. Dictionary
 	/// Amount of wich element belongs to this chapter. Amounts are taken from server JSOn file. 
 	/// </summary>
-	static Dictionary<string, int> hb;
+	static Dictionary<string, int> lockAmounts;
 
 	public void SetType (string type, int neededAmount)
 	{
