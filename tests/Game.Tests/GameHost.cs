@@ -23,7 +23,18 @@ namespace Game.Tests
 
 		public string SavePath => Path.Combine(DataPath, "User/Player/save.txt");
 
+		readonly string oldData = System.Environment.GetEnvironmentVariable("GAME_DATA_PATH");
+		readonly string oldAssets = System.Environment.GetEnvironmentVariable("GAME_ASSETS_PATH");
+
 		public GameHost() { Directory.CreateDirectory(DataPath); }
+
+		/// <summary>Starts the game in this process through the host's Shell, over this data folder; Dispose sets the settings back.</summary>
+		public void StartInProcess()
+		{
+			System.Environment.SetEnvironmentVariable("GAME_DATA_PATH", DataPath);
+			System.Environment.SetEnvironmentVariable("GAME_ASSETS_PATH", Path.Combine(Root, "Assets"));
+			Host.Shell.Start();
+		}
 
 		/// <summary>The save as the game reads it back.</summary>
 		public WyrmTale.JSON ReadSave()
@@ -101,6 +112,8 @@ namespace Game.Tests
 
 		public void Dispose()
 		{
+			System.Environment.SetEnvironmentVariable("GAME_DATA_PATH", oldData);
+			System.Environment.SetEnvironmentVariable("GAME_ASSETS_PATH", oldAssets);
 			try { Directory.Delete(DataPath, true); } catch (IOException) { }
 		}
 	}

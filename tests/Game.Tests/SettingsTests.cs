@@ -38,41 +38,29 @@ namespace Game.Tests
 		[Fact]
 		public void TheMusicAndSoundTogglesSetTheVolumesAndAreKeptAfterARestart()
 		{
-			string oldData = Environment.GetEnvironmentVariable("GAME_DATA_PATH");
-			string oldAssets = Environment.GetEnvironmentVariable("GAME_ASSETS_PATH");
 			using (var game = new GameHost())
 			{
-				try
-				{
-					Environment.SetEnvironmentVariable("GAME_DATA_PATH", game.DataPath);
-					Environment.SetEnvironmentVariable("GAME_ASSETS_PATH", Path.Combine(GameHost.Root, "Assets"));
-					Shell.Start();
-					string shown = Run("wait 1", "click " + Pack, "wait 4", "key Escape", "click pause_menu/btn_options",
-						"click pause_menu/options/music", "click pause_menu/options/sound", "tree pause_menu/options");
-					Assert.Contains("music [toggle_base] off", shown);
-					Assert.Contains("sound [toggle_base] off", shown);
-					Assert.Equal(0f, SoundController.Instance.GetMusicSource().volume);
-					Assert.Equal(0f, SoundController.Instance.GetSoundSource().volume);
-					Run("click pause_menu/options/btn_back", "wait 1");
+				game.StartInProcess();
+				string shown = Run("wait 1", "click " + Pack, "wait 4", "key Escape", "click pause_menu/btn_options",
+					"click pause_menu/options/music", "click pause_menu/options/sound", "tree pause_menu/options");
+				Assert.Contains("music [toggle_base] off", shown);
+				Assert.Contains("sound [toggle_base] off", shown);
+				Assert.Equal(0f, SoundController.Instance.GetMusicSource().volume);
+				Assert.Equal(0f, SoundController.Instance.GetSoundSource().volume);
+				Run("click pause_menu/options/btn_back", "wait 1");
 
-					Shell.Start();
-					Run("wait 1");
-					Assert.Equal(0f, SoundController.Instance.GetMusicSource().volume);
-					Assert.Equal(0f, SoundController.Instance.GetSoundSource().volume);
-					WyrmTale.JSON player = game.ReadSave().ToJSON("player");
-					Assert.Equal(0f, player.ToFloat("musicVolume"));
-					Assert.Equal(0f, player.ToFloat("soundVolume"));
+				Shell.Start();
+				Run("wait 1");
+				Assert.Equal(0f, SoundController.Instance.GetMusicSource().volume);
+				Assert.Equal(0f, SoundController.Instance.GetSoundSource().volume);
+				WyrmTale.JSON player = game.ReadSave().ToJSON("player");
+				Assert.Equal(0f, player.ToFloat("musicVolume"));
+				Assert.Equal(0f, player.ToFloat("soundVolume"));
 
-					shown = Run("click " + Pack, "wait 4", "key Escape", "click pause_menu/btn_options", "click pause_menu/options/music",
-						"tree pause_menu/options/music");
-					Assert.Contains("music [toggle_base] on", shown);
-					Assert.Equal(1f, SoundController.Instance.GetMusicSource().volume);
-				}
-				finally
-				{
-					Environment.SetEnvironmentVariable("GAME_DATA_PATH", oldData);
-					Environment.SetEnvironmentVariable("GAME_ASSETS_PATH", oldAssets);
-				}
+				shown = Run("click " + Pack, "wait 4", "key Escape", "click pause_menu/btn_options", "click pause_menu/options/music",
+					"tree pause_menu/options/music");
+				Assert.Contains("music [toggle_base] on", shown);
+				Assert.Equal(1f, SoundController.Instance.GetMusicSource().volume);
 			}
 		}
 

@@ -145,16 +145,12 @@ namespace Game.Tests
 		[Fact]
 		public void CoinsBoughtWhileTheDailyBonusCoinsFlyAreCountedOnTheLabel()
 		{
-			string oldData = Environment.GetEnvironmentVariable("GAME_DATA_PATH");
-			string oldAssets = Environment.GetEnvironmentVariable("GAME_ASSETS_PATH");
 			using (var game = new GameHost())
 			{
 				try
 				{
 					game.Play(null, "wait 1");
-					Environment.SetEnvironmentVariable("GAME_DATA_PATH", game.DataPath);
-					Environment.SetEnvironmentVariable("GAME_ASSETS_PATH", Path.Combine(GameHost.Root, "Assets"));
-					Shell.Start();
+					game.StartInProcess();
 					Shell.Run("wait 3");
 					Shell.Run("click DailyBonus/PopupDialog/GetRewardButton");
 					Shell.Run("wait 1");
@@ -169,8 +165,6 @@ namespace Game.Tests
 				finally
 				{
 					AppStore.Paid = false;
-					Environment.SetEnvironmentVariable("GAME_DATA_PATH", oldData);
-					Environment.SetEnvironmentVariable("GAME_ASSETS_PATH", oldAssets);
 				}
 			}
 		}

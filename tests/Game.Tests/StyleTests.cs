@@ -13,26 +13,19 @@ namespace Game.Tests
 	/// the end screens' timed prefabs and their background.</summary>
 	public class StyleTests : IDisposable
 	{
-		readonly string data = Path.Combine(Path.GetTempPath(), "pairs-style-" + Guid.NewGuid().ToString("N"));
-		readonly string oldData = Environment.GetEnvironmentVariable("GAME_DATA_PATH");
-		readonly string oldAssets = Environment.GetEnvironmentVariable("GAME_ASSETS_PATH");
+		readonly GameHost game = new GameHost();
 		readonly string oldDir = Directory.GetCurrentDirectory();
 
 		public StyleTests()
 		{
-			Directory.CreateDirectory(data);
-			Environment.SetEnvironmentVariable("GAME_DATA_PATH", data);
-			Environment.SetEnvironmentVariable("GAME_ASSETS_PATH", Path.Combine(GameHost.Root, "Assets"));
-			Shell.Start();
+			game.StartInProcess();
 			Run("wait 1", "click Canvas/Pager/HorizontalLayoutPanel/GridLayoutNamed(Clone)/GridLayout/Holder(Clone)/LevelPackPrefab(Clone)", "wait 4");
 		}
 
 		public void Dispose()
 		{
 			Directory.SetCurrentDirectory(oldDir);
-			Environment.SetEnvironmentVariable("GAME_DATA_PATH", oldData);
-			Environment.SetEnvironmentVariable("GAME_ASSETS_PATH", oldAssets);
-			try { Directory.Delete(data, true); } catch (IOException) { }
+			game.Dispose();
 		}
 
 		static string Run(params string[] commands)
@@ -54,9 +47,9 @@ namespace Game.Tests
 			Assert.Equal(1f, Pixel("HUD/bonus_meter").r, 3);
 
 			// the save key writes under the working folder: the temp folder here, not the tracked file
-			Directory.SetCurrentDirectory(data);
+			Directory.SetCurrentDirectory(game.DataPath);
 			Run("key G");
-			var saved = new WyrmTale.JSON { serialized = File.ReadAllText(Path.Combine(data, "Assets/Resources/Themes/gui/table.txt")) };
+			var saved = new WyrmTale.JSON { serialized = File.ReadAllText(Path.Combine(game.DataPath, "Assets/Resources/Themes/gui/table.txt")) };
 			Assert.Equal("0.45", saved.ToJSON("main_hud").ToString("b"));
 			Assert.Equal("0.3", saved.ToJSON("holder1").ToString("h"));
 			Assert.Equal(0.9f, Pixel("HUD/main_hud").r, 3);
